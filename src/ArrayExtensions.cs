@@ -1,0 +1,88 @@
+using System;
+using UnityEngine;
+
+public static class ArrayExtensions
+{
+	public static T RandomItem<T>(this T[] array)
+	{
+		// Range with int arguments excludes the max, so the index is 0..Length-1; an empty array
+		// throws.
+		return array[UnityEngine.Random.Range(0, array.Length)];
+	}
+
+    /// <summary>
+    /// Items are unique only when count is smaller than the array length; otherwise repeats are
+    /// allowed, so a count of 5 from 3 items always works.
+    /// </summary>
+    public static T[] RandomArray<T>(this T[] array, int count)
+    {
+        T[] randomizedArray = new T[count];
+
+        for(int i = 0 ; i < count; i++)
+        {
+            if(count < array.Length)
+            {
+                T randomItem = array.RandomItem();
+                // Uniqueness relies on Equals, so an array with duplicate values still gives
+                // distinct results, and null items are never treated as already taken.
+                while(randomizedArray.Contains(randomItem))
+                    randomItem = array.RandomItem();
+                randomizedArray[i] = randomItem;  
+            }
+            else
+                randomizedArray[i] = array.RandomItem();
+        }
+
+		return randomizedArray;
+    }
+
+    /// <summary>
+    /// Same as RandomArray, but canRepeat=true skips the uniqueness check even when count is small.
+    /// </summary>
+    public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat)
+    {
+        T[] randomizedArray = new T[count];
+
+        for(int i = 0 ; i < count; i++)
+        {
+            if(count < array.Length)
+            {
+                T randomItem = array.RandomItem();
+                if(!canRepeat)
+                {
+                    while(randomizedArray.Contains(randomItem))
+                        randomItem = array.RandomItem();
+                }
+                randomizedArray[i] = randomItem;  
+            }
+            else
+                randomizedArray[i] = array.RandomItem();
+        }
+
+		return randomizedArray;
+    }
+
+    public static bool Contains<T>(this T[] array, T obj)
+    {
+        for(int i = 0 ; i < array.Length; i++)
+        {
+            // Null entries never match, so searching for null returns false.
+            if(array[i] != null && array[i].Equals(obj))
+                return true;
+        }
+
+        return false;
+    }
+
+
+	public static Transform[] Childs(this Transform transform)
+	{
+		Transform[] childs = new Transform[transform.childCount];
+
+		for (int i = 0, count = transform.childCount; i < count; i++)
+			childs[i] = transform.GetChild(i);
+		
+		return childs;
+	}
+
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Base stats for one bot type.
+/// </summary>
+[CreateAssetMenu(fileName = "DefaultBot")]
+public class DefaultBot : ScriptableObject
+{
+    public Bot.BotType type;
+    public float damage;
+    public float health;
+    public float speedCoefficient;
+}
+
+[CreateAssetMenu(fileName = "GameSettings", menuName = "Game Settings")]
+public class GameManagerSettings : ScriptableObject
+{
+    /// <summary>
+    /// Editor labels and hints are in Russian; the cloud id names a Google Sheets table, and the
+    /// amazon field holds the starting money for the Amazon build.
+    /// </summary>
+    [Prefix("AngryAnimal", "True если проект — AngryAnimal", PrefixAttribute.PrefixType.Show)]
+    public bool isAngryAnimal;
+    [Prefix("CloudId", "Id таблицы из гугл таблиц. Ткни лида, чтобы выдал тебе такую", PrefixAttribute.PrefixType.Show)]
+    public string cloudId;
+    [Prefix("Стартовые деньги Amazon", "Стартовые деньги амазон версии", PrefixAttribute.PrefixType.Show)]
+    public int amazonStartMoney;
+    [Prefix("Музыка в меню", null, PrefixAttribute.PrefixType.Show)] public AudioClip inMenuMusic;
+    [Prefix("Музыка в игре", null, PrefixAttribute.PrefixType.Show)] public AudioClip inGameMusic;
+    [Prefix("Лицензия на музыку", null, PrefixAttribute.PrefixType.Show)] public string licensesText;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[Prefix("Бар яда")]
+[RequiredAbility(typeof(PoisonAttack))]
+public class Venom : StatAbility
+{
+
+}
