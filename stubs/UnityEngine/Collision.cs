@@ -1,0 +1,21 @@
+// Stand-in for UnityEngine.Collision (engine): what OnCollisionEnter/Stay/Exit receive about the other collider.
+namespace UnityEngine
+{
+	public class Collision
+	{
+		internal Collider m_Collider;
+		internal Rigidbody m_Rigidbody;
+		internal Vector3 m_RelativeVelocity;
+		internal ContactPoint[] m_Contacts = new ContactPoint[0];
+
+		public Collider collider => m_Collider;
+		public Rigidbody rigidbody => m_Rigidbody;
+		// As Unity: the other Rigidbody's object if it has one, else the other collider's.
+		public GameObject gameObject => m_Rigidbody != null ? m_Rigidbody.gameObject : m_Collider != null ? m_Collider.gameObject : null;
+		public Transform transform => m_Rigidbody != null ? m_Rigidbody.transform : m_Collider != null ? m_Collider.transform : null;
+		public Vector3 relativeVelocity => m_RelativeVelocity;
+		public ContactPoint[] contacts => m_Contacts;
+		public int contactCount => m_Contacts.Length;
+		public ContactPoint GetContact(int index) => m_Contacts[index];
+	}
+}

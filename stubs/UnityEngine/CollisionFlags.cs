@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine.CollisionFlags (engine): where CharacterController.Move touched something.
+using System;
+
+namespace UnityEngine
+{
+	[Flags]
+	public enum CollisionFlags
+	{
+		None = 0,
+		Sides = 1,
+		Above = 2,
+		Below = 4,
+		CollidedSides = 1,
+		CollidedAbove = 2,
+		CollidedBelow = 4
+	}
+}

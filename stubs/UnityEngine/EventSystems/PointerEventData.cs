@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.EventSystems.BaseEventData and PointerEventData (engine): the data of one pointer event.
+namespace UnityEngine.EventSystems
+{
+	public class BaseEventData
+	{
+		protected readonly EventSystem m_EventSystem;
+
+		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left, Right, Middle }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+
+		public int pointerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public InputButton button { get; set; }
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine.EventSystems.UIBehaviour (engine): the base of the UI components, a MonoBehaviour.
+namespace UnityEngine.EventSystems
+{
+	public abstract class UIBehaviour : MonoBehaviour
+	{
+		public virtual bool IsActive() => enabled && gameObject.activeInHierarchy;
+	}
+}

@@ -1,0 +1,101 @@
+// Stand-in for UnityEngine.Input (engine): reads what the host sets through SetAxis/SetButton/SetPointer; Down/Up flags last until EndFrame.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public static class Input
+	{
+		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
+		static bool mouseHeld, mouseDown, mouseUp;
+		static Touch? touch;
+		static Vector3 framePosition;
+
+		public static Vector3 mousePosition { get; private set; }
+
+		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+		public static bool GetButton(string buttonName) => held.Contains(buttonName);
+		public static bool GetButtonDown(string buttonName) => down.Contains(buttonName);
+		public static bool GetButtonUp(string buttonName) => up.Contains(buttonName);
+
+		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
+		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
+		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
+
+		public static int touchCount => touch.HasValue ? 1 : 0;
+		public static Touch[] touches => touch.HasValue ? new[] { touch.Value } : new Touch[0];
+
+		public static Touch GetTouch(int index)
+		{
+			if (index < 0 || index >= touchCount) throw new ArgumentException("Index out of bounds.");
+			return touch.Value;
+		}
+
+		// Host hooks.
+		public static void SetAxis(string name, float value) => axes[name] = value;
+
+		public static void SetButton(string name, bool pressed)
+		{
+			if (pressed && held.Add(name)) down.Add(name);
+			else if (!pressed && held.Remove(name)) up.Add(name);
+		}
+
+		// The mouse and the first touch together: Began presses, Moved drags, Ended/Canceled lifts.
+		public static void SetPointer(Vector3 screenPosition, TouchPhase phase)
+		{
+			mousePosition = screenPosition;
+			if (phase == TouchPhase.Began)
+			{
+				mouseHeld = mouseDown = true;
+				framePosition = screenPosition;
+			}
+			else if (!mouseHeld)
+				return;
+			else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
+			{
+				mouseHeld = false;
+				mouseUp = true;
+			}
+			else if (mouseDown || touch?.phase == TouchPhase.Moved)
+				phase = touch.Value.phase;   // began or already moved this frame: keep that phase
+			else
+				phase = screenPosition.x == framePosition.x && screenPosition.y == framePosition.y ? TouchPhase.Stationary : TouchPhase.Moved;
+
+			touch = new Touch
+			{
+				fingerId = 0,
+				position = new Vector2(screenPosition.x, screenPosition.y),
+				deltaPosition = new Vector2(screenPosition.x - framePosition.x, screenPosition.y - framePosition.y),
+				phase = phase
+			};
+		}
+
+		// Called by Engine.Frame at the end of each frame.
+		public static void EndFrame()
+		{
+			down.Clear();
+			up.Clear();
+			mouseDown = mouseUp = false;
+			framePosition = mousePosition;
+			if (!touch.HasValue) return;
+			var t = touch.Value;
+			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
+				touch = null;
+			else
+				touch = new Touch { fingerId = t.fingerId, position = t.position, phase = TouchPhase.Stationary };
+		}
+
+		public static void ResetAll()
+		{
+			axes.Clear();
+			held.Clear();
+			down.Clear();
+			up.Clear();
+			mouseHeld = mouseDown = mouseUp = false;
+			touch = null;
+			mousePosition = framePosition = default;
+		}
+	}
+}

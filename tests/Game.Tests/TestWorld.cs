@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+	// Each test starts the program afresh, as the host does, with its own empty GAME_DATA.
+	public abstract class TestWorld : IDisposable
+	{
+		protected readonly string dataPath;
+
+		protected TestWorld()
+		{
+			dataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(dataPath);
+			Environment.SetEnvironmentVariable("GAME_DATA", dataPath);
+			PlayerPrefs.ReloadFromDisk();
+			Engine.Reset();
+			Host.Scenes.Register();
+			SceneManager.LoadScene(0);
+		}
+
+		public void Dispose()
+		{
+			Engine.Reset();
+			try { Directory.Delete(dataPath, true); } catch (IOException) { }
+		}
+	}
+}
