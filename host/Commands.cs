@@ -6,6 +6,7 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using UnityStandardAssets.CrossPlatformInput;
 
 namespace Host
 {
@@ -26,6 +27,7 @@ namespace Host
 					return Click(parts[1]);
 				case "axis":
 					var value = float.Parse(parts[2], Inv);
+					CrossPlatformInputManager.SetAxis(parts[1], value);
 					Input.SetAxis(parts[1], value);
 					Input.SetButton(parts[1], value != 0);
 					return null;

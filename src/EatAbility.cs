@@ -1,5 +1,4 @@
 using System;
-using ToggleGroup;
 using UnityEngine;
 using yLO7381rgHe99365616vXXEhky;
 

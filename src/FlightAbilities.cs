@@ -1,4 +1,3 @@
-using UltimateJoystickExample;
 using UnityEngine;
 using yLO7381rgHe99365616vXXEhky;
 

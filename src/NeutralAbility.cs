@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.AI;
 
 [Prefix("Пасиивный бот", "Neutral/passive. Переключает между мирным и агрессивным при получении урона")]
 [RequiredAbility(typeof(PeacefulAbility), typeof(AgressiveAbility))]

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Photon;
 using UnityEngine.SceneManagement;
 
 using UniRx;

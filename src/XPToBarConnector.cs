@@ -1,5 +1,4 @@
 using UnityEngine;
-using TMPro;
 using UniRx;
 
 using Animals.Abilities;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using GameLogic;
 using UniRx;
 using Animals.GameModes;
-using Animals.Player;
 using Animals.Abilities;
 using System;
 using Animals.SaveSystem;
