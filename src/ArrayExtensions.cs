@@ -85,4 +85,37 @@ public static class ArrayExtensions
 		return childs;
 	}
 
+	// The List versions: an empty list gives default (null for objects) instead of throwing,
+	// which callers rely on.
+	public static T RandomItem<T>(this System.Collections.Generic.List<T> list)
+	{
+		if (list.Count == 0)
+			return default(T);
+		return list[UnityEngine.Random.Range(0, list.Count)];
+	}
+
+	public static T LastItem<T>(this System.Collections.Generic.List<T> list)
+	{
+		if (list.Count == 0)
+			return default(T);
+		return list[list.Count - 1];
+	}
+
+	/// <summary>
+	/// Up to count different items in random order; a shorter list gives all its items.
+	/// </summary>
+	public static System.Collections.Generic.List<T> RandomItems<T>(this System.Collections.Generic.List<T> list, int count)
+	{
+		var pool = new System.Collections.Generic.List<T>(list);
+		var result = new System.Collections.Generic.List<T>();
+		while (result.Count < count && pool.Count > 0)
+		{
+			int i = UnityEngine.Random.Range(0, pool.Count);
+			result.Add(pool[i]);
+			pool[i] = pool[pool.Count - 1];
+			pool.RemoveAt(pool.Count - 1);
+		}
+		return result;
+	}
+
 }

@@ -107,7 +107,7 @@ public class AttackAbility : ActiveAbility
 					var enemyHealth = enemy.GetAbility<Health>();
 					if (enemyHealth != null)
 					{
-						var killed = enemyHealth.ApplyDamage(this, "attacked by " + animal.name, damage * damageMultiplier);
+						var killed = enemyHealth.ApplyDamage(this, "attacked by " + animal.name, damage * damageMultiplier, true);
 						if (Attacked != null)
 						{
 							Attacked(this, enemyHealth);

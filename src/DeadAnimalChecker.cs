@@ -1,5 +1,4 @@
 using UnityEngine;
-using Research;
 
 /// <summary>
 /// Copies the player's selected customisation onto the dead-animal shop item's mannequin when that

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using yLO7381rgHe99365616vXXEhky;
 
 [UsesAnimation("eat")]
 [Prefix("Способность есть")]
@@ -84,7 +83,7 @@ public class EatAbility : ActiveAbility, IItemChecker
             if (normilizedAte > 0)
             {
                 if (playerAbility)
-                    UIController.Instance.ShowProgress(buttonSprite, currentFood.progress, show: false);
+                    UIController.Instance.ShowProgress(buttonSprite, currentFood.progress);
 
                 if (health != null)
                     health.Value += normilizedAte * currentFood.healthRestore;

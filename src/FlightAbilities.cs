@@ -1,5 +1,4 @@
 using UnityEngine;
-using yLO7381rgHe99365616vXXEhky;
 
 
 [Prefix("Скорость полета")]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using yLO7381rgHe99365616vXXEhky;
 
 /// <summary>
 /// Recruits same-side animals as allies and keeps the group in PlayerPrefs between sessions.

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using yLO7381rgHe99365616vXXEhky;
 using Image = UnityEngine.UI.Image;
 
 /// <summary>

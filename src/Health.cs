@@ -48,7 +48,7 @@ public class Health : StatAbility
         Value = maxValue;
     }
 
-    public bool ApplyDamage(Object source, string message, float damage, bool isAttack, bool playSound = true)
+    public bool ApplyDamage(Object source, string message, float damage, bool isAttack = false, bool playSound = true)
     {
         // A dead target takes no more damage, raises no events and reports no second kill.
         if (this.Value == 0)

@@ -527,7 +527,7 @@ public class SaveManager : Singleton<SaveManager>
         SaveObject(unityObject, true, true);
     }
 
-    public void SaveObject (Object targetObject, bool saveInstantiatedOnly = false, bool excludeSavables = true)
+    public void SaveObject (Object targetObject, bool saveInstantiatedOnly = false, bool excludeSavables = true, bool overwrite = true)
     {
         Object myObj = targetObject;
 
@@ -558,6 +558,7 @@ public class SaveManager : Singleton<SaveManager>
         string location = SavesPath;
         string fileName = id;
 
+        if (!overwrite && File.Exists(Path.Combine(location, fileName))) return;
         Save(targetObject, location, fileName);
 
         if (instantiated != null)

@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 
 using Animals.Missions;
 using Animals.UI;
-using yLO7381rgHe99365616vXXEhky;
 using System;
 using TELLEREN;
 
@@ -281,7 +280,7 @@ public class UIController : MonoBehaviour
     /// One bar per sprite: reuses and restarts an existing bar, or creates one, then shows the
     /// clamped value for the given duration.
     /// </summary>
-    public void ShowProgress(Sprite sprite, float targetValue, float duration, bool ignoreTimeScale)
+    public void ShowProgress(Sprite sprite, float targetValue, float duration = 1f, bool ignoreTimeScale = false)
     {
         if (progressBars.ContainsKey(sprite))
         {

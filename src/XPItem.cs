@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using yLO7381rgHe99365616vXXEhky;
 
 public class XPItem : MonoBehaviour
 {

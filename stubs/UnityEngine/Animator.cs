@@ -26,8 +26,6 @@ namespace UnityEngine
 			set { float elapsed = Elapsed(); mode = value; stateStart = Clock() - elapsed; }
 		}
 
-		public static int StringToHash(string name) => AnimatorStateInfo.Hash(name);
-
 		public void SetBool(string name, bool value) => bools[name] = value;
 		public bool GetBool(string name) => bools.TryGetValue(name, out var v) ? v : triggers.Contains(name);
 		public void SetFloat(string name, float value) => floats[name] = value;

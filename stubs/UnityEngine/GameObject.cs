@@ -91,6 +91,7 @@ namespace UnityEngine
 			}
 			AddRequiredComponents(componentType);
 			var c = (Component)Activator.CreateInstance(componentType, true);
+			ObjectCopier.FillSerializedDefaults(c);
 			c.m_GameObject = this;
 			m_Components.Add(c);
 			Engine.SyncComponent(c);

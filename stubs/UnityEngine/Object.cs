@@ -24,7 +24,8 @@ namespace UnityEngine
 			if (m_InstanceID != 0) return;
 			lock (s_Live)
 			{
-				m_InstanceID = ++s_NextId;
+				// Objects made at run time have negative ids, as in Unity.
+				m_InstanceID = -(++s_NextId);
 				s_Live[m_InstanceID] = new WeakReference<Object>(this);
 			}
 		}

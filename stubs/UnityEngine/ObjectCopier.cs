@@ -114,7 +114,7 @@ namespace UnityEngine
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
 					if (!engine && (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || !IsSerializable(f.FieldType)))
 						continue;
 					if (TryCopyValue(f.GetValue(source), engine, map, depth, out object value))
@@ -130,8 +130,10 @@ namespace UnityEngine
 			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableElement(t.GetGenericArguments()[0]);
 			if (t.IsAbstract || t.IsInterface || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
 			if (t.Assembly == typeof(object).Assembly || (t.Namespace != null && t.Namespace.StartsWith("System"))) return false;
-			return t.IsSerializable || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
+			return IsMarkedSerializable(t) || (t.IsValueType && t.Assembly == typeof(Object).Assembly);
 		}
+
+		static bool IsMarkedSerializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false);
 
 		static bool IsSerializableElement(Type t) =>
 			!t.IsArray && !(t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(t);
@@ -182,7 +184,7 @@ namespace UnityEngine
 				return true;
 			}
 			bool system = t.Assembly == typeof(object).Assembly || (t.Namespace != null && t.Namespace.StartsWith("System"));
-			if (!system && (t.IsSerializable || engine && t.Assembly == typeof(Object).Assembly))
+			if (!system && (IsMarkedSerializable(t) || engine && t.Assembly == typeof(Object).Assembly))
 			{
 				object copy = NewInstance(t);
 				CopyFields(value, copy, map, depth + 1);
@@ -193,6 +195,34 @@ namespace UnityEngine
 		}
 
 		static object Default(Type t) => t.IsValueType ? Activator.CreateInstance(t) : null;
+
+		// Unity's serializer never leaves a serialised string, array, List or [Serializable] class of a game type null:
+		// a new component or asset starts with empty ones.
+		internal static void FillSerializedDefaults(object target, int depth = 0)
+		{
+			if (depth >= MaxDepth) return;
+			for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
+			{
+				if (IsCoreType(t) || t.Assembly == typeof(Object).Assembly) continue;
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+						|| !IsSerializable(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsValueType) continue;
+					if (f.GetValue(target) != null) continue;
+					Type ft = f.FieldType;
+					object value;
+					if (ft == typeof(string)) value = "";
+					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) value = Activator.CreateInstance(ft);
+					else
+					{
+						value = NewInstance(ft);
+						FillSerializedDefaults(value, depth + 1);
+					}
+					f.SetValue(target, value);
+				}
+			}
+		}
 
 		// A listener bound to an object of the copied hierarchy is bound to its copy.
 		static Delegate RemapDelegate(Delegate d, Dictionary<Object, Object> map)

@@ -15,6 +15,7 @@ namespace UnityEngine
 				return null;
 			}
 			var so = (ScriptableObject)Activator.CreateInstance(type, true);
+			ObjectCopier.FillSerializedDefaults(so);
 			Engine.WakeAsset(so);
 			return so;
 		}

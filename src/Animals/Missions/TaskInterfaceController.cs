@@ -2,10 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using GameLogic;
 using UniRx;
-using Animals.GameModes;
 using Animals.Abilities;
 using System;
-using Animals.SaveSystem;
 
 namespace Animals.Missions
 {

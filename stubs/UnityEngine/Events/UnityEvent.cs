@@ -7,7 +7,9 @@ namespace UnityEngine.Events
 	[Serializable]
 	public abstract class UnityEventBase
 	{
-		[NonSerialized] readonly List<Delegate> calls = new List<Delegate>();
+		// Copied by Instantiate like Unity's inspector-set listeners (the host wires those with AddListener);
+		// a listener bound to an object of the copied hierarchy is bound to its copy.
+		readonly List<Delegate> calls = new List<Delegate>();
 
 		protected void Add(Delegate call) => calls.Add(call);
 		protected void Remove(Delegate call) => calls.RemoveAll(c => c.Equals(call));

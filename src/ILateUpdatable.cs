@@ -1,0 +1,7 @@
+/// <summary>
+/// Called every frame after Update by the TimeManager while registered.
+/// </summary>
+public interface ILateUpdatable
+{
+	void OnLateUpdate();
+}

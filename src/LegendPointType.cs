@@ -1,0 +1,15 @@
+/// <summary>
+/// Kinds of marks on the map and in its legend.
+/// </summary>
+public enum LegendPointType
+{
+	Player,
+	Home,
+	Ally,
+	Female,
+	Kids,
+	Boss,
+	RemotePlayer,
+	EpicBattle,
+	TargetMark
+}
