@@ -55,7 +55,7 @@ namespace Host
 			var button = Engine.Objects.Where(o => o.activeInHierarchy && o.name == name)
 				.Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled);
 			if (button == null) return "no active button " + name;
-			if (!button.IsInteractable()) return "button " + name + " can't be pressed";
+			if (!Pressable(button)) return "button " + name + " can't be pressed";
 			button.onClick.Invoke();
 			return null;
 		}
@@ -66,6 +66,23 @@ namespace Host
 			if (field == null) return "no active input field " + name;
 			field.text = text;
 			return null;
+		}
+
+		// Interactable and not under an overlay: a later sibling of it or of a parent that fills
+		// their parent with a graphic takes the touch.
+		static bool Pressable(Button button)
+		{
+			if (!button.IsInteractable()) return false;
+			for (var t = button.transform; t.parent != null; t = t.parent)
+				for (int i = t.GetSiblingIndex() + 1; i < t.parent.childCount; i++)
+				{
+					var over = t.parent.GetChild(i);
+					var graphic = over.GetComponent<Graphic>();
+					if (over.gameObject.activeInHierarchy && graphic != null && graphic.enabled && graphic.raycastTarget
+						&& over is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one)
+						return false;
+				}
+			return true;
 		}
 
 		public static string Screen()
@@ -93,7 +110,7 @@ namespace Host
 			var input = t.GetComponent<InputField>();
 			if (input != null) items.Append(" input=\"" + input.text + "\"");
 			var button = t.GetComponent<Button>();
-			if (button != null) items.Append(button.IsInteractable() ? " [button]" : " [button, not pressable]");
+			if (button != null) items.Append(Pressable(button) ? " [button]" : " [button, not pressable]");
 			if (items.Length > 0 || t.childCount > 0)
 				sb.AppendLine(new string(' ', depth * 2) + t.name + items);
 			for (int i = 0; i < t.childCount; i++)

@@ -1,6 +1,7 @@
 // The world part of the host's `screen`: each active animal's name, position and health.
 using System.Globalization;
 using System.Text;
+using UnityEngine;
 
 namespace Host
 {
@@ -8,6 +9,17 @@ namespace Host
 	{
 		public static void Print(StringBuilder sb)
 		{
+			var inv = CultureInfo.InvariantCulture;
+			foreach (var animal in Object.FindObjectsOfType<Animal>())
+			{
+				var p = animal.animalTransform != null ? animal.animalTransform.position : animal.transform.position;
+				var health = animal.GetAbility<Health>();
+				sb.Append("  ").Append(animal.name).Append(" at (").Append(p.x.ToString("0.0", inv)).Append(", ")
+					.Append(p.y.ToString("0.0", inv)).Append(", ").Append(p.z.ToString("0.0", inv)).Append(")");
+				if (health != null)
+					sb.Append(" health ").Append(health.Value.ToString("0", inv)).Append("/").Append(health.maxValue.ToString("0", inv));
+				sb.AppendLine();
+			}
 		}
 	}
 }

@@ -28,6 +28,9 @@ namespace UnityEngine
 		{
 			var text = message == null ? "Null" : message.ToString();
 			var tag = type == LogType.Log ? "Log" : type == LogType.Warning ? "Warning" : "Error";
+			// An exception also shows where it was thrown.
+			if (type == LogType.Exception && stackTrace.Length > 0)
+				text += " " + stackTrace.TrimStart().Split('\n')[0].Trim();
 			lock (gate)
 				Console.WriteLine("[" + tag + "] " + text);
 			Application.RaiseLog(text, stackTrace, type);
