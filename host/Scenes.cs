@@ -9,8 +9,51 @@ using static Host.Build;
 
 namespace Host
 {
-	public static class Scenes
+	// What a scene's builder has made so far, for the parts that jobs add to it.
+	public class MenuScene
 	{
+		public GameManager gameManager;
+		public Player player;
+		public Transform canvas;
+	}
+
+	public class GameScene
+	{
+		public GameManager gameManager;
+		public Player player;
+		public UIController ui;
+		public Transform canvas, hud, controls, stats;
+		public PlayerTriggerCollider trigger;
+		public GamePrefabsSO prefabs;
+		public GamePrefabs gamePrefabs;
+		public Home home;
+		public Transform explorePoints;
+		public GameObject missions;
+	}
+
+	public static partial class Scenes
+	{
+		// Each job adds what its part of a scene holds; a part nobody wrote yet is left out.
+		static partial void Moving(GameScene s);
+		static partial void Survival(GameScene s);
+		static partial void Eating(GameScene s);
+		static partial void Fighting(GameScene s);
+		static partial void Pack(GameScene s);
+		static partial void Growing(GameScene s);
+		static partial void Shop(GameScene s);
+		static partial void ShopMenu(MenuScene m);
+		static partial void Missions(GameScene s);
+		static partial void Bots(GameScene s);
+		static partial void OnlineRoom(GameScene s);
+		static partial void Map(GameScene s);
+		static partial void Settings(GameScene s);
+		static partial void SettingsMenu(MenuScene m);
+		static partial void Cheats(GameScene s);
+		static partial void Angry(GameScene s);
+		static partial void Streaming(GameScene s);
+		static partial void Ads(GameScene s);
+		static partial void AdsMenu(MenuScene m);
+
 		public static void Register()
 		{
 			Engine.RegisterScene(0, "Loading", Boot);
@@ -75,9 +118,10 @@ namespace Host
 		static void Menu()
 		{
 			Managers();
-			PlayerAnimal(Vector3.zero);
+			var player = PlayerAnimal(Vector3.zero);
 			var gameManager = GameManager();
 			var canvas = Canvas("MenuCanvas").transform;
+			var m = new MenuScene { gameManager = gameManager, player = player, canvas = canvas };
 			var nickname = NicknamePanel(canvas);
 			var modes = Panel("SelectModePanel", canvas, false);
 			var slot = Panel("MultiplayerSlot", modes.transform);
@@ -86,6 +130,9 @@ namespace Host
 			Button("Missions", modes.transform, gameManager.ButtonPlayMissions);
 			Button("FreePlay", modes.transform, gameManager.ButtonPlayFree);
 			gameManager.menuPanels = new[] { nickname.gameObject, modes };
+			ShopMenu(m);
+			SettingsMenu(m);
+			AdsMenu(m);
 			Add<UserInfosSaver>(Root("UserInfosSaver"));
 			Wake();
 		}
@@ -211,6 +258,30 @@ namespace Host
 			gameManager.tutorialPanel = tutorial.gameObject;
 			gameManager.nicknamePanel = NicknamePanel(canvas).gameObject;
 			Add<InterfaceChanger>(Root("InterfaceChanger"), c => c.interfaceType = InterfaceTypes.Classic);
+
+			var s = new GameScene
+			{
+				gameManager = gameManager, player = player, ui = ui, canvas = canvas, hud = hud.transform,
+				controls = ui.ControlButtons.transform, stats = stats.transform, trigger = triggerCollider,
+				prefabs = prefabs, gamePrefabs = gamePrefabs, home = home.GetComponent<Home>(), explorePoints = explore,
+				missions = missions,
+			};
+			Moving(s);
+			Survival(s);
+			Eating(s);
+			Fighting(s);
+			Pack(s);
+			Growing(s);
+			Shop(s);
+			Missions(s);
+			Bots(s);
+			OnlineRoom(s);
+			Map(s);
+			Settings(s);
+			Cheats(s);
+			Angry(s);
+			Streaming(s);
+			Ads(s);
 			Add<UserInfosSaver>(Root("UserInfosSaver"));
 			Wake();
 		}
