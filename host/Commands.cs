@@ -62,6 +62,9 @@ namespace Host
 
 		static string Type(string name, string text)
 		{
+			// A slider named NAME is moved to the value TEXT.
+			var slider = FindActive(name)?.GetComponent<Slider>();
+			if (slider != null) { slider.value = float.Parse(text, Inv); return null; }
 			var field = FindActive(name)?.GetComponent<InputField>();
 			if (field == null) return "no active input field " + name;
 			field.text = text;
