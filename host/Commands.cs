@@ -24,7 +24,7 @@ namespace Host
 					Engine.RunFrames(int.Parse(parts[1], Inv));
 					return null;
 				case "click":
-					return Click(parts[1]);
+					return Click(parts[1], parts.Length > 2 ? int.Parse(parts[2], Inv) : 1);
 				case "axis":
 					var value = float.Parse(parts[2], Inv);
 					CrossPlatformInputManager.SetAxis(parts[1], value);
@@ -50,10 +50,11 @@ namespace Host
 			return Engine.Objects.FirstOrDefault(o => o.activeInHierarchy && o.name == name);
 		}
 
-		static string Click(string name)
+		// `click NAME N` presses the N-th of the buttons named NAME (copies of one prefab share a name).
+		static string Click(string name, int nth = 1)
 		{
 			var button = Engine.Objects.Where(o => o.activeInHierarchy && o.name == name)
-				.Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.enabled);
+				.Select(o => o.GetComponent<Button>()).Where(b => b != null && b.enabled).Skip(nth - 1).FirstOrDefault();
 			if (button == null) return "no active button " + name;
 			if (!Pressable(button)) return "button " + name + " can't be pressed";
 			button.onClick.Invoke();

@@ -1,4 +1,4 @@
-// The world part of the host's `screen`: each active animal's name, position and health.
+// The world part of the host's `screen`: each active animal's name, position, health and skin.
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -18,6 +18,9 @@ namespace Host
 					.Append(p.y.ToString("0.0", inv)).Append(", ").Append(p.z.ToString("0.0", inv)).Append(")");
 				if (health != null)
 					sb.Append(" health ").Append(health.Value.ToString("0", inv)).Append("/").Append(health.maxValue.ToString("0", inv));
+				var skin = animal.GetAbility<CustomizeMaterialAbility>();
+				if (skin != null && skin.renderers != null && skin.renderers.Length > 0 && skin.renderers[0].sharedMaterial != null)
+					sb.Append(" skin ").Append(skin.renderers[0].sharedMaterial.name);
 				sb.AppendLine();
 			}
 		}

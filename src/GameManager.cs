@@ -119,6 +119,10 @@ public class GameManager : MonoBehaviour
 			UIController.Instance.SetMoney(Money);
 		if (infoPanel != null)
 			infoPanel.SetActive(false);
+		// The shop is set up at the start, so the player wears the saved skin before it is opened.
+		var shop = shopPanel != null ? shopPanel.GetComponentInChildren<ShopController>(true) : null;
+		if (shop != null)
+			shop.Initialize();
 
 		bool inGame = SceneManager.GetActiveScene().name.Contains("game");
 		if (settings != null)

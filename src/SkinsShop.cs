@@ -296,7 +296,7 @@ public class SkinsShop : ShopPanel
             {
                 skinShopItem.stateText.text = "Select";
             }
-            skinsItems[index].stateText.text = "Selected";
+            skinsItems[selectedSkin].stateText.text = "Selected";
         }else{
                 skinsItems[0].stateText.text = "Selected";
         }
@@ -337,7 +337,7 @@ public class SkinsShop : ShopPanel
             {
                 skinShopItem.stateText.text = "Select";
             }
-            skinsItems[index].stateText.text = "Selected";
+            skinsItems[selectedSkin].stateText.text = "Selected";
         }else{
                 skinsItems[0].stateText.text = "Selected";
         }

@@ -1,0 +1,123 @@
+// The shop, in the game and in the menu: the shop button opens the shop panel with its tabs. The
+// skins tab holds a card per skin (pressing a card buys it, then selects it; the arrows preview the
+// skins and page the cards); the player wears the selected skin, and the lose panel shows the dead
+// animal in it. More tabs are added in BuildShop with AddShopTab.
+using System.Collections.Generic;
+using System.Linq;
+using TELLEREN;
+using UnityEngine;
+using UnityEngine.UI;
+using static Host.Build;
+
+namespace Host
+{
+	public static partial class Scenes
+	{
+		// The skins: a material each, worn by the player and by the shop's models.
+		static readonly (string name, int price, string description)[] skinList =
+		{
+			("Brown", 0, "The coat it was born with"),
+			("Red", 100, "A fox-red coat"),
+			("Golden", 500, "A coat that shines"),
+		};
+
+		static partial void Shop(GameScene s)
+		{
+			var shop = BuildShop(s.canvas, s.gameManager, s.player);
+			s.ui.moneyCounters = s.ui.moneyCounters.Append(shop.transform.Find("ShopMoney").GetComponent<Text>()).ToArray();
+			s.ui.shopButton.AddComponent<Image>();
+			s.ui.shopButton.AddComponent<Button>().onClick.AddListener(s.gameManager.ButtonShop);
+
+			// The lose panel shows the dead animal in the player's skin.
+			var lose = s.gameManager.losePanel;
+			var playerSkin = (CustomizeMaterialAbility)shop.skinsShop.customize;
+			var deadAnimal = ShopModel<ShopItem>("DeadAnimal", lose.transform, playerSkin);
+			Add<DeadAnimalChecker>(lose, d => { d.playerCustomize = playerSkin; d.deadAnimalItem = deadAnimal; });
+		}
+
+		static partial void ShopMenu(MenuScene m)
+		{
+			var shop = BuildShop(m.canvas, m.gameManager, m.player);
+			Add<UIController>(Root("UIController"), ui => ui.moneyCounters = new[] { shop.transform.Find("ShopMoney").GetComponent<Text>() });
+			Button("Shop", m.canvas.Find("SelectModePanel"), m.gameManager.ButtonShop);
+		}
+
+		// The shop panel of a scene (the game manager's shopPanel) and the player's skin ability.
+		static ShopController BuildShop(Transform canvas, GameManager gameManager, Player player)
+		{
+			var materials = skinList.Select(skin => new Material((Shader)null) { name = skin.name }).ToArray();
+			var playerSkin = WearSkins(player.transform.Find("Model"), player.transform, materials);
+
+			// The analytics config in Resources, with the shops' buy event.
+			var buyEvents = ScriptableObject.CreateInstance<TELLEREN_ModuleBasic>();
+			buyEvents.availableEvents = new List<TELLEREN_Event> { new TELLEREN_Event { Event = "Buy Item", Keys = "%type%;%item%", GameObjSearchName = "" } };
+			var analytics = ScriptableObject.CreateInstance<TELLEREN_Core>();
+			analytics.connectedModules = new List<TELLEREN_ModuleBasic> { buyEvents };
+			Resources.Register("TELLEREN_CoreCfg", analytics);
+
+			var panel = Overlay("ShopPanel", canvas);
+			panel.SetActive(false);
+			var shop = panel.AddComponent<ShopController>();
+			Text("ShopMoney", panel.transform);
+			Panel("Tabs", panel.transform);
+			Button("CloseShop", panel.transform, gameManager.ButtonResume);
+			gameManager.shopPanel = panel;
+
+			var skins = shop.skinsShop = AddShopTab<SkinsShop>(shop, "Skins").panel;
+			skins.mainShop = true;
+			skins.customize = playerSkin;
+			skins.customizeName = playerSkin.GetType().FullName;
+			skins.skins = skinList.Select(s => new Skin { name = s.name, price = s.price, description = s.description }).ToList();
+			var view = Panel("Cards", skins.transform).AddComponent<ScrollRect>();
+			view.content = (RectTransform)Panel("Content", view.transform).transform;
+			var grid = Panel("Grid", view.content).AddComponent<GridLayoutGroup>();
+			var card = skins.templateSkin = ShopModel<SkinShopItem>("SkinCard", grid.transform, playerSkin);
+			card.shop = skins;
+			card.skinName = Text("Name", card.transform);
+			card.descriptionText = Text("Description", card.transform);
+			card.priceText = Text("Price", card.transform);
+			card.stateText = Text("State", card.transform);
+			card.gameObject.AddComponent<Image>();
+			card.gameObject.AddComponent<Button>().onClick.AddListener(card.Select);
+			var pages = view.gameObject.AddComponent<ScrollViewHelper>();
+			pages.itemsPerScroll = 1;
+			Button("ScrollLeft", skins.transform, pages.ScrollLeft);
+			Button("ScrollRight", skins.transform, pages.ScrollRight);
+			Button("PreviousSkin", skins.transform, () => skins.ChangeSkin(-1));
+			Button("NextSkin", skins.transform, () => skins.ChangeSkin(1));
+			return shop;
+		}
+
+		// A tab: its button on the tab bar (Tab.Select) and its panel.
+		static (T panel, Tab tab) AddShopTab<T>(ShopController shop, string name) where T : ShopPanel
+		{
+			var button = Button(name + "Tab", shop.transform.Find("Tabs"), null);
+			var tab = button.gameObject.AddComponent<Tab>();
+			button.onClick.AddListener(tab.Select);
+			var panel = Panel(name + "Panel", shop.transform, false).AddComponent<T>();
+			shop.tabs.Add(new ShopController.ShopTab { name = button.name, panel = panel, button = button.GetComponent<Image>() });
+			return (panel, tab);
+		}
+
+		// A shop item with its preview image and the model (a mannequin once the item initializes)
+		// that wears the skins of the given ability.
+		static T ShopModel<T>(string name, Transform parent, CustomizeMaterialAbility skins) where T : ShopItem
+		{
+			var item = Panel(name, parent).AddComponent<T>();
+			item.skinImage = Panel("Preview", item.transform).AddComponent<RawImage>();
+			item.mannequinTarget = Child("Mannequin", item.transform).transform;
+			WearSkins(item.mannequinTarget, item.mannequinTarget, skins.skins.Select(skin => skin.materials[0]).ToArray());
+			return item;
+		}
+
+		static CustomizeMaterialAbility WearSkins(Transform model, Transform owner, Material[] materials)
+		{
+			model.gameObject.AddComponent<SkinnedMeshRenderer>().sharedMaterial = materials[0];
+			return Add<CustomizeMaterialAbility>(Child("CustomizeMaterialAbility", owner), c =>
+			{
+				c.RootForFind = model;
+				c.skins = materials.Select(m => new CustomizeMaterialAbility.Skin { materials = new[] { m } }).ToArray();
+			});
+		}
+	}
+}
