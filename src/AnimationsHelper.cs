@@ -21,8 +21,8 @@ public class CharacterAction
 
 	public void Act()
 	{
-		// Every event must have a non-null go; PlayAnimation fills missing ones, but Act is called
-		// before it in ApplyAction.
+		// Every event must have a non-null go; PlayAnimation fills missing ones before ApplyAction
+		// calls Act.
 		foreach(AnimationEvent e in events)
 			e.go.BroadcastMessage(e.functionName);
 	}
@@ -99,12 +99,11 @@ public class AnimationsHelper : MonoBehaviour
 		{
 			if(actions[i].name == _name)
 			{	
-				actions[i].Act();
-
 				// currentAction changes only when the animation starts now; a queued animation
 				// leaves it for Update to pick up.
 				if(PlayAnimation(actions[i]))
 					currentAction = actions[i];
+				actions[i].Act();
 
 				break;
 			}

@@ -44,11 +44,7 @@ namespace MyTools.Threads
 		{
 			public int? iterator;
 			 
-			/// <summary>
-			/// The callbacks go to the base constructor and are added again here, so a non-null
-			/// callback may be registered twice.
-			/// </summary>
-			public TempJobClass(System.Action<ThreadedJob> onFinishCallback = null, System.Action<ThreadedJob> onFailedCallback = null) : base(onFinishCallback, onFailedCallback)
+			public TempJobClass(System.Action<ThreadedJob> onFinishCallback = null, System.Action<ThreadedJob> onFailedCallback = null) : base(null, null)
 			{
 				AddFinishedCallback(onFinishCallback);
 				AddFailedCallback(onFailedCallback);
