@@ -191,8 +191,8 @@ namespace Host
 			var stats = Panel("Stats", hud.transform);
 			ui.statsLayout = stats.AddComponent<GridLayoutGroup>();
 			ui.inGameProgressBarsContainer = Panel("ProgressBars", hud.transform).AddComponent<GridLayoutGroup>();
-			ui.templateProgressBar = StatBar("ProgressBarTemplate", hud.transform);
-			ui.templateProgressBar.gameObject.SetActive(false);
+			// Progress bars are copies of the template's hidden frame.
+			ui.templateProgressBar = StatBar("ProgressBarTemplate", Panel("ProgressBarFrame", hud.transform, false).transform);
 			ui.missionInfo = Text("MissionInfo", hud.transform);
 			ui.enemyHealthBar = StatBar("EnemyHealth", hud.transform);
 			ui.shopButton = Panel("ShopButton", hud.transform);
