@@ -23,6 +23,10 @@ namespace Host
 					sb.Append(" skin ").Append(skin.renderers[0].sharedMaterial.name);
 				sb.AppendLine();
 			}
+			// Things that can be broken, and whether they are.
+			foreach (var thing in Object.FindObjectsOfType<Breakeable>())
+				if (thing.GetComponent<Animal>() == null)
+					sb.Append("  ").Append(thing.name).AppendLine(thing.health > 0 ? " whole" : " broken");
 		}
 	}
 }

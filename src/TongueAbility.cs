@@ -100,9 +100,8 @@ public class TongueAbility : ActiveAbility, IItemChecker
 
 		while (Time.time <= endTime)
 		{
-			// Progress is elapsed seconds, not a 0..1 fraction: with animatorDelay 0.2 it only
-			// reaches 0.2, so the tongue covers about a fifth of the way.
-			float progress = animatorDelay - (endTime - Time.time);
+			// Progress runs 0..1 over animatorDelay, so the tongue reaches the prey.
+			float progress = (animatorDelay - (endTime - Time.time)) / animatorDelay;
 			tongueTargetPos = Vector3.Lerp(tongueBone.parent.position, target.transform.position, progress);
 			yield return 0;
 		}
@@ -137,7 +136,7 @@ public class TongueAbility : ActiveAbility, IItemChecker
 
 		while (Time.time <= endTime)
 		{
-			float progress = animatorDelay - (endTime - Time.time);
+			float progress = (animatorDelay - (endTime - Time.time)) / animatorDelay;
 			target.transform.position = Vector3.Lerp(startPos, endTransform.position, progress);
 			tongueTargetPos = Vector3.Lerp(startPos, tongueBone.parent.TransformPoint(tongueStartPos), progress);
 			yield return null;
