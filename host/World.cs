@@ -1,4 +1,4 @@
-// The world part of the host's `screen`: each active animal's name, position, health and skin.
+// The world part of the host's `screen`: each active animal's name, position, health, skin and age.
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -21,6 +21,9 @@ namespace Host
 				var skin = animal.GetAbility<CustomizeMaterialAbility>();
 				if (skin != null && skin.renderers != null && skin.renderers.Length > 0 && skin.renderers[0].sharedMaterial != null)
 					sb.Append(" skin ").Append(skin.renderers[0].sharedMaterial.name);
+				var age = animal.GetAbility<AgeAbility>();
+				if (age != null && age.currentAge != null)
+					sb.Append(" age ").Append(age.currentAge.name).Append(" size ").Append(animal.animalTransform.localScale.x.ToString("0.00", inv));
 				sb.AppendLine();
 			}
 			// Things that can be broken, and whether they are.

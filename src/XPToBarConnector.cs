@@ -33,8 +33,9 @@ public class XPToBarConnector : MonoBehaviour {
     {
         if (prevXP != xp) {
             var maxXP = Player.Instance.GetAbility<LevelAbility>().currentLevel.xpToNextLevel;
-            // Level is shown one-based; e.g. 30 xp with 120 needed fills the bar to 0.25.
-            valueBar.Set("Level " + (userInfo.level.Value + 1), (float)xp / maxXP);
+            // Level is shown one-based; e.g. 30 xp with 120 needed fills the bar to 0.25. The
+            // current xp is read: a level-up resets it to zero while this change is still sent.
+            valueBar.Set("Level " + (userInfo.level.Value + 1), (float)userInfo.xp.Value / maxXP);
             prevXP = xp;
         }
     }

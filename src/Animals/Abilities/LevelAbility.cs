@@ -63,9 +63,9 @@ namespace Animals.Abilities
 		{
 			dlyaTogoChtoProducerPridumalKostyl = new DlyaTogoChtoProducerPridumalKostyl();
 			
-			// Presets are reloaded from the balance sheet on start, replacing any list set in the
-			// inspector; index in the list is the level number.
-			levels = new List<LevelPreset>(BalanceCoreExtensions.ReadSheet<LevelPreset>(GameManager.balanceSheetId, "Leveling"));
+			// Presets are reloaded from the balance sheet on start, replacing the list set in the
+			// inspector when the sheet has one; index in the list is the level number.
+			levels = new List<LevelPreset>(BalanceCoreExtensions.ReadSheet<LevelPreset>(GameManager.balanceSheetId, "Leveling") ?? levels.ToArray());
 			foreach (var levelPreset in levels)
 			{
 				// Rows with a blank age name keep whatever age the sheet gave them, so levels
