@@ -37,6 +37,7 @@ namespace Host
 					var rest = parts[2].Split(' ');
 					var phase = rest[1] == "down" ? TouchPhase.Began : rest[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
 					Input.SetPointer(new Vector3(float.Parse(parts[1], Inv), float.Parse(rest[0], Inv)), phase);
+					Pointer.Send(Input.mousePosition, phase);
 					return null;
 				case "screen":
 					return Screen();

@@ -26,6 +26,10 @@ namespace Host
 					sb.Append(" age ").Append(age.currentAge.name).Append(" size ").Append(animal.animalTransform.localScale.x.ToString("0.00", inv));
 				sb.AppendLine();
 			}
+			// Where the view is: the main camera's position and heading.
+			var camera = Camera.main;
+			if (camera != null)
+				sb.AppendLine("  camera at " + camera.transform.position + " facing " + camera.transform.eulerAngles.y.ToString("0", inv));
 			// Things that can be broken, and whether they are.
 			foreach (var thing in Object.FindObjectsOfType<Breakeable>())
 				if (thing.GetComponent<Animal>() == null)

@@ -14,6 +14,7 @@ public class HowlAbility : ActiveAbility
         base.AbilityStart();
         endurance = GetAbility<Endurance>();
         move = GetAbility<MoveAbility>();
+        AddActivator(this);
     }
 
     public override void Act()

@@ -10,6 +10,9 @@ namespace UnityStandardAssets.CrossPlatformInput
 	{
 		static readonly Dictionary<string, VirtualAxis> axes = new Dictionary<string, VirtualAxis>();
 
+		// A fresh start (Engine.Reset) has no virtual axes.
+		internal static void ResetAll() => axes.Clear();
+
 		public static bool AxisExists(string name)
 		{
 			return axes.ContainsKey(name);

@@ -99,6 +99,7 @@ namespace UnityEngine
 				SceneManager.ResetState();
 				Time.Reset();
 				Input.ResetAll();
+				UnityStandardAssets.CrossPlatformInput.CrossPlatformInputManager.ResetAll();
 				Physics.ResetState();
 			}
 			finally
