@@ -1,7 +1,10 @@
 // The shop, in the game and in the menu: the shop button opens the shop panel with its tabs. The
 // skins tab holds a card per skin (pressing a card buys it, then selects it; the arrows preview the
 // skins and page the cards); the player wears the selected skin, and the lose panel shows the dead
-// animal in it. More tabs are added in BuildShop with AddShopTab.
+// animal in it. The upgrade tabs hold a row per ability (its level bar, the price of the next level
+// and its Upgrade button); the Howl tab is paid: the howl stays locked until the tab is bought on
+// the buy screen that opens over it. Levels and bought tabs are kept per skin. More tabs are added
+// in BuildShop with AddShopTab.
 using System.Collections.Generic;
 using System.Linq;
 using TELLEREN;
@@ -13,12 +16,13 @@ namespace Host
 {
 	public static partial class Scenes
 	{
-		// The skins: a material each, worn by the player and by the shop's models.
-		static readonly (string name, int price, string description)[] skinList =
+		// The skins: a material each, worn by the player and by the shop's models; the levels of a
+		// base upgrade start at the skin's bonus and stop at its maximum.
+		static readonly (string name, int price, string description, int bonus, int max)[] skinList =
 		{
-			("Brown", 0, "The coat it was born with"),
-			("Red", 100, "A fox-red coat"),
-			("Golden", 500, "A coat that shines"),
+			("Brown", 0, "The coat it was born with", 0, 3),
+			("Red", 100, "A fox-red coat", 0, 4),
+			("Golden", 500, "A coat that shines", 1, 5),
 		};
 
 		static partial void Shop(GameScene s)
@@ -33,6 +37,10 @@ namespace Host
 			var playerSkin = (CustomizeMaterialAbility)shop.skinsShop.customize;
 			var deadAnimal = ShopModel<ShopItem>("DeadAnimal", lose.transform, playerSkin);
 			Add<DeadAnimalChecker>(lose, d => { d.playerCustomize = playerSkin; d.deadAnimalItem = deadAnimal; });
+
+			// What a level of the upgraded stats adds.
+			s.player.GetComponentInChildren<Health>(true).perLevelBonus = 10;
+			s.player.GetComponentInChildren<Endurance>(true).perLevelBonus = 10;
 		}
 
 		static partial void ShopMenu(MenuScene m)
@@ -59,7 +67,10 @@ namespace Host
 			panel.SetActive(false);
 			var shop = panel.AddComponent<ShopController>();
 			Text("ShopMoney", panel.transform);
-			Panel("Tabs", panel.transform);
+			var tabs = Panel("Tabs", panel.transform);
+			((RectTransform)tabs.transform).sizeDelta = new Vector2(600, 100);
+			Add<GridLayoutGroup>(tabs, g => { g.cellSize = new Vector2(250, 100); g.spacing = new Vector2(20, 0); });
+			Add<GridLayoutScaler>(tabs, g => g.shopCtrl = shop);
 			Button("CloseShop", panel.transform, gameManager.ButtonResume);
 			gameManager.shopPanel = panel;
 
@@ -67,7 +78,7 @@ namespace Host
 			skins.mainShop = true;
 			skins.customize = playerSkin;
 			skins.customizeName = playerSkin.GetType().FullName;
-			skins.skins = skinList.Select(s => new Skin { name = s.name, price = s.price, description = s.description }).ToList();
+			skins.skins = skinList.Select(s => new Skin { name = s.name, price = s.price, description = s.description, minValue = s.bonus, maxValue = s.max }).ToList();
 			var view = Panel("Cards", skins.transform).AddComponent<ScrollRect>();
 			view.content = (RectTransform)Panel("Content", view.transform).transform;
 			var grid = Panel("Grid", view.content).AddComponent<GridLayoutGroup>();
@@ -85,7 +96,47 @@ namespace Host
 			Button("ScrollRight", skins.transform, pages.ScrollRight);
 			Button("PreviousSkin", skins.transform, () => skins.ChangeSkin(-1));
 			Button("NextSkin", skins.transform, () => skins.ChangeSkin(1));
+
+			UpgradeTab(shop, player, "Upgrades", ("Health", typeof(Health), new[] { 50, 100, 150, 200, 250 }, true),
+				("Endurance", typeof(Endurance), new[] { 30, 60, 90 }, false), ("Sleep", typeof(SleepAbility), new[] { 40, 80 }, false));
+			var howl = UpgradeTab(shop, player, "Howl", ("Howl", typeof(HowlAbility), new[] { 100, 200, 300 }, false));
+			if (howl != null)
+			{
+				howl.paid = true;
+				howl.price = 200;
+				howl.connectedAbilityTypeName = nameof(HowlAbility);
+				howl.lockIcon = Text("Lock", howl.transform, "Locked").gameObject;
+			}
+			// Over the tabs: a locked paid tab offers itself here.
+			var buyTab = Overlay("BuyTabScreen", panel.transform);
+			buyTab.SetActive(false);
+			var buyScreen = shop.buyTabScreen = buyTab.AddComponent<BuyTabScreen>();
+			buyScreen.priceText = Text("TabPrice", buyTab.transform);
+			Button("BuyTab", buyTab.transform, buyScreen.Buy);
+			Button("CloseBuyTab", buyTab.transform, buyScreen.Close);
 			return shop;
+		}
+
+		// An upgrade tab with a row for each of the abilities the scene's player holds (the menu's
+		// animal holds none of them); with no row, no tab.
+		static Tab UpgradeTab(ShopController shop, Player player, string name, params (string name, System.Type ability, int[] prices, bool baseUpgrade)[] rows)
+		{
+			rows = rows.Where(r => player.GetComponentInChildren(r.ability, true) != null).ToArray();
+			if (rows.Length == 0) return null;
+			var (panel, tab) = AddShopTab<AbilitiesShop>(shop, name);
+			foreach (var r in rows)
+			{
+				var row = Panel(r.name + "Row", panel.transform).AddComponent<UpgradableAbility>();
+				row.abilityTypeName = r.ability.FullName;
+				row.levelsPrices = r.prices;
+				row.baseUpgrade = r.baseUpgrade;
+				row.nameText = Text("Name", row.transform, r.name);
+				row.bar = Panel("Level", row.transform).AddComponent<Bar>();
+				row.bar.segmentTemplate = Image("Segment", row.bar.transform, true);
+				row.priceText = Text("Price", row.transform);
+				row.buyButton = Button("Upgrade", row.transform, row.Upgrade).gameObject;
+			}
+			return tab;
 		}
 
 		// A tab: its button on the tab bar (Tab.Select) and its panel.
