@@ -3,8 +3,10 @@
 // skins and page the cards); the player wears the selected skin, and the lose panel shows the dead
 // animal in it. The upgrade tabs hold a row per ability (its level bar, the price of the next level
 // and its Upgrade button); the Howl tab is paid: the howl stays locked until the tab is bought on
-// the buy screen that opens over it. Levels and bought tabs are kept per skin. More tabs are added
-// in BuildShop with AddShopTab.
+// the buy screen that opens over it. Levels and bought tabs are kept per skin. The Ages tab holds a
+// card per age of the player (the current age first, each on a model of that age) and the button
+// that buys the next age and grows to it (Buy while it isn't bought, Grow once it is); the menu's
+// animal has no ages, so no Ages tab there. More tabs are added in BuildShop with AddShopTab.
 using System.Collections.Generic;
 using System.Linq;
 using TELLEREN;
@@ -24,6 +26,9 @@ namespace Host
 			("Red", 100, "A fox-red coat", 0, 4),
 			("Golden", 500, "A coat that shines", 1, 5),
 		};
+
+		// The prices of the player's ages (the growing job's ages), by name.
+		static readonly (string name, int price)[] ageList = { ("Cub", 0), ("Young", 150), ("Adult", 400) };
 
 		static partial void Shop(GameScene s)
 		{
@@ -107,6 +112,9 @@ namespace Host
 				howl.connectedAbilityTypeName = nameof(HowlAbility);
 				howl.lockIcon = Text("Lock", howl.transform, "Locked").gameObject;
 			}
+			var playerAge = player.GetComponentInChildren<AgeAbility>(true);
+			if (playerAge != null)
+				AgesTab(shop, playerAge, playerSkin);
 			// Over the tabs: a locked paid tab offers itself here.
 			var buyTab = Overlay("BuyTabScreen", panel.transform);
 			buyTab.SetActive(false);
@@ -137,6 +145,24 @@ namespace Host
 				row.buyButton = Button("Upgrade", row.transform, row.Upgrade).gameObject;
 			}
 			return tab;
+		}
+
+		static void AgesTab(ShopController shop, AgeAbility playerAge, CustomizeMaterialAbility playerSkin)
+		{
+			var ages = AddShopTab<AgesShop>(shop, "Ages").panel;
+			ages.ageAbility = playerAge;
+			ages.customizeName = playerAge.GetType().FullName;
+			ages.ageItems = ageList.Select(a => new AgesShop.AgeItem { age = playerAge.ages.Find(age => age.name == a.name), price = a.price }).ToList();
+			ages.ageShopItems = ageList.Select(a =>
+			{
+				var card = ShopModel<AgesShopItem>("AgeCard", ages.transform, playerSkin);
+				card.ageName = Text("Name", card.transform);
+				Add<AgeAbility>(Child("AgeAbility", card.mannequinTarget), m => m.ages = playerAge.ages);
+				return card;
+			}).ToArray();
+			ages.priceText = Text("AgePrice", ages.transform);
+			ages.buttonBuy = Button("BuyAge", ages.transform, ages.UpgradeAge).gameObject;
+			ages.buttonGrow = Button("Grow", ages.transform, ages.UpgradeAge).gameObject;
 		}
 
 		// A tab: its button on the tab bar (Tab.Select) and its panel.
