@@ -34,6 +34,10 @@ namespace Host
 			foreach (var thing in Object.FindObjectsOfType<Breakeable>())
 				if (thing.GetComponent<Animal>() == null)
 					sb.Append("  ").Append(thing.name).AppendLine(thing.health > 0 ? " whole" : " broken");
+			// Food lying about, and how much of it is eaten.
+			foreach (var food in Object.FindObjectsOfType<Food>())
+				if (food.GetComponent<Animal>() == null)
+					sb.Append("  ").Append(food.name).Append(" food eaten ").AppendLine(food.progress.ToString("0.00", inv));
 		}
 	}
 }

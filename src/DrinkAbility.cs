@@ -37,7 +37,7 @@ public class DrinkAbility : ActiveAbility, IItemChecker {
         // Casts straight down from the pivot up to raycastDistance (1 by default), trigger
         // colliders included.
         raycasted = Physics.Raycast(ray, out RaycastHit hit, raycastDistance, raycastLayerMask, QueryTriggerInteraction.Collide);
-
+        UpdateState();
     }
 
     protected override void CheckState() {

@@ -74,6 +74,8 @@ namespace UnityEngine
 			foreach (var kv in previous)
 			{
 				if (current.TryGetValue(kv.Key, out var now) && now.trigger == kv.Value.trigger) continue;
+				// As Unity: a collider disabled, deactivated or destroyed while touching sends no exit.
+				if (!kv.Value.a.IsLive || !kv.Value.b.IsLive) continue;
 				Notify(kv.Value, "Exit");
 			}
 		}
