@@ -63,7 +63,7 @@ namespace Host
 
 			// The analytics config in Resources, with the shops' buy event.
 			var buyEvents = ScriptableObject.CreateInstance<TELLEREN_ModuleBasic>();
-			buyEvents.availableEvents = new List<TELLEREN_Event> { new TELLEREN_Event { Event = "Buy Item", Keys = "%type%;%item%", GameObjSearchName = "" } };
+			buyEvents.availableEvents = new List<TELLEREN_Event> { new TELLEREN_Event { Event = "Buy Item", Keys = "%type%;%item%;%level%", GameObjSearchName = "" } };
 			var analytics = ScriptableObject.CreateInstance<TELLEREN_Core>();
 			analytics.connectedModules = new List<TELLEREN_ModuleBasic> { buyEvents };
 			Resources.Register("TELLEREN_CoreCfg", analytics);

@@ -208,8 +208,14 @@ namespace UnityEngine
 				{
 					if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false))
 						|| !IsSerializable(f.FieldType) || typeof(Object).IsAssignableFrom(f.FieldType) || f.FieldType.IsValueType) continue;
-					if (f.GetValue(target) != null) continue;
 					Type ft = f.FieldType;
+					object current = f.GetValue(target);
+					if (current != null)
+					{
+						if (ft.IsClass && ft != typeof(string) && !ft.IsArray && !ft.IsGenericType)
+							FillSerializedDefaults(current, depth + 1);
+						continue;
+					}
 					object value;
 					if (ft == typeof(string)) value = "";
 					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
