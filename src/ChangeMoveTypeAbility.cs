@@ -24,6 +24,13 @@ public class ChangeMoveTypeAbility : PassiveAbility
 		moves = GetAbilities<BaseMoveAbility>();
 	}
 
+	public override void AbilityStart()
+	{
+		base.AbilityStart();
+		// Starts with the first move unblocked and the others blocked.
+		ChangeMoveType(moves[0]);
+	}
+
 	public override void Act()
 	{
 		base.Act();

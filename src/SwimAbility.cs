@@ -76,9 +76,8 @@ public class SwimAbility : BaseMoveAbility, IItemChecker
     }
     protected override void Move()
     {
-        // The speed eases toward its target, and moveSpeed is applied twice, here and on the next
-        // line, so the top speed grows as moveSpeed squared.
-        currentSwimSpeed = Mathf.Lerp(currentSwimSpeed, moveSpeed * moveDirection.z, Time.deltaTime * 4);
+        // The speed eases toward its target; moveSpeed is applied on the next line.
+        currentSwimSpeed = Mathf.Lerp(currentSwimSpeed, moveDirection.z, Time.deltaTime * 4);
         Vector3 moveVector = (animal.animalTransform.forward.XZ()).normalized * currentSwimSpeed * moveSpeed;
         Vector3 rotationVector = Vector3.up * moveDirection.y * moveSpeed;
         Vector3 totalVelocity = (moveVector + (rotationVector)) * speedMultiplier;

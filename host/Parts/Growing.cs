@@ -29,7 +29,7 @@ namespace Host
 
 			var item = Prefab("XPItem");
 			Child("Model", item.transform).AddComponent<Animator>();
-			var xpItem = Add<XPItem>(item, x => x.fallLayerMask = 1);
+			var xpItem = Add<XPItem>(item, x => x.fallLayerMask = LayerMask.GetMask("Default", "Ground"));
 			Add<XPSpawnController>(Root("XPSpawnController"), c => c.xpItemPrefab = xpItem);
 			// A finished task pays its XP.
 			foreach (var mission in s.missions.GetComponentsInChildren<Mission>(true))

@@ -2,6 +2,8 @@
 // stats, howl with its cooldown, the camera rig turned from the right half of the screen, and the
 // forward/back buttons. Sprint and the forward/back buttons are held: `pointer X Y down` on them
 // (Sprint at 1700 200, Forward at 160 400, Back at 160 200, the camera area x > 960), then `up`.
+// In the air, in water and on walls: see InAirAndWater below.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using static Host.Build;
@@ -77,6 +79,68 @@ namespace Host
 				button.gameObject.AddComponent<ControlsButton>().forward = forward;
 			}
 			additional.AddComponent<AdditionalControls>();
+			InAirAndWater(s);
+		}
+
+		// Flying, swimming, floating and climbing, one move at a time as ChangeMoveTypeAbility
+		// switches them: the TakeOff, Land, Dive, Climb and Walk buttons call it, and Fall drops the
+		// animal off a wall. Flying and swimming go up and down with Vertical and forward with the
+		// Forward axis (`axis Forward 1` or the forward button). A lake of water 3 deep on the
+		// ground from (32, 32) to (48, 48), and a wall 6 high across x -3..7 at z -20.
+		static void InAirAndWater(GameScene s)
+		{
+			var player = s.player;
+			var move = player.GetComponentInChildren<MoveAbility>(true);
+			int ground = LayerMask.NameToLayer("Ground");
+			// The terrain is on the Ground layer, where fliers land and crawlers crawl.
+			foreach (var go in Engine.Objects)
+				if (go.name == "Ground" && go.transform.parent == null) go.layer = ground;
+
+			// The player copies no target's move, so its switcher needs no refresh.
+			var change = Ability<ChangeMoveTypeAbility>(player);
+			change.type = PassiveAbility.RefreshType.None;
+			var longJump = player.GetComponentInChildren<LongJumpAbility>(true);
+			var sleep = player.GetComponentInChildren<SleepAbility>(true);
+
+			// Speed and turn as the flight stats give them at level 0.
+			var fly = Ability<FlyAbility>(player);
+			fly.moveSpeed = 8;
+			fly.rotateSpeed = 45;
+			fly.trigger = s.trigger;
+			fly.flyButton = Button("TakeOff", s.controls, () => change.ChangeMoveType(fly)).gameObject;
+			fly.landButton = Button("Land", s.controls, () => change.ChangeMoveType(move)).gameObject;
+
+			var swim = Ability<SwimAbility>(player);
+			swim.moveSpeed = 2;
+			swim.trigger = s.trigger;
+			swim.diveButton = Button("Dive", s.controls, () => change.ChangeMoveType(swim)).gameObject;
+
+			var surf = Ability<WaterSurfAbility>(player);
+			surf.type = PassiveAbility.RefreshType.FixedUpdate;
+			surf.layerMask = LayerMask.GetMask("Water");
+			surf.abilitiesToDeactivate = new Ability[] { longJump, sleep };
+			fly.abilitiesToDeactivate = new List<Ability> { longJump, sleep, surf };
+			swim.abilitiesToDeactivate = new List<Ability> { longJump, sleep, surf };
+
+			// Crawling takes its shape from a capsule, and a fall from it is left to the body's gravity.
+			Add<CapsuleCollider>(player.gameObject, c => { c.isTrigger = true; c.height = 1; c.radius = 0.5f; c.center = new Vector3(0, 0.5f, 0); });
+			Add<Rigidbody>(player.gameObject, r => r.useGravity = false);
+			var wall = Ability<WallMoveAbility>(player);
+			wall.moveSpeed = 2;
+			wall.raycastMask = LayerMask.GetMask("Ground");
+			wall.buttonFall = Button("Fall", s.controls, wall.FallOff).gameObject;
+			wall.buttonFall.SetActive(false);
+			Button("Climb", s.controls, () => change.ChangeMoveType(wall));
+			Button("Walk", s.controls, () => change.ChangeMoveType(move));
+
+			var lake = Root("LakeWater");
+			lake.layer = LayerMask.NameToLayer("Water");
+			lake.transform.position = new Vector3(40, 0, 40);
+			Add<BoxCollider>(lake, b => { b.isTrigger = true; b.size = new Vector3(16, 3, 16); b.center = new Vector3(0, 1.5f, 0); });
+			var wallObject = Root("Wall");
+			wallObject.layer = ground;
+			wallObject.transform.position = new Vector3(2, 0, -20);
+			Add<BoxCollider>(wallObject, b => { b.size = new Vector3(10, 6, 1); b.center = new Vector3(0, 3, 0); });
 		}
 	}
 }

@@ -10,7 +10,7 @@ public class AdsManager
 
 	public void HoldIntervalAdsForSeconds(float seconds)
 	{
-		HoldUntil = Mathf.Max(HoldUntil, Time.unscaledTime + seconds);
+		HoldUntil = Time.unscaledTime + seconds;
 		Debug.Log("AdsManager: interval ads held until " + HoldUntil + " (" + seconds + " s)");
 	}
 }
