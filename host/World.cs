@@ -38,6 +38,11 @@ namespace Host
 			foreach (var food in Object.FindObjectsOfType<Food>())
 				if (food.GetComponent<Animal>() == null)
 					sb.Append("  ").Append(food.name).Append(" food eaten ").AppendLine(food.progress.ToString("0.00", inv));
+			// Spawn groups, and how many of their items are out.
+			if (GamePrefabs.Instance != null)
+				foreach (var group in GamePrefabs.Instance.items)
+					if (group.spawned != null)
+						sb.Append("  spawn group ").Append(group.name).Append(": ").Append(group.spawned.FindAll(i => i.go != null).Count).AppendLine(" out");
 		}
 	}
 }

@@ -116,6 +116,7 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
 			if (distance > letItGoRadiusSquared)
 			{
 				activated = false;
+				agroTarget = null;
 				if (peaceful != null)
 				{
 					peaceful.RemoveDeactivator(this);

@@ -330,7 +330,10 @@ public class GamePrefabs : MonoBehaviour
                 return;
             }
 
-            // Unity's null check also matches objects that have been destroyed.
+            // Unity's null check also matches objects that have been destroyed; their points are
+            // free again.
+            if (!useGraphData)
+                usefulPoints.AddRange(spawned.FindAll(spawnedItem => spawnedItem.go == null).ConvertAll(spawnedItem => spawnedItem.point));
             int destroyedCnt = spawned.RemoveAll(spawnedItem => spawnedItem.go == null);
             if (destroyedCnt == 0 && useGraphData)
             {
@@ -361,8 +364,6 @@ public class GamePrefabs : MonoBehaviour
                     {
                         SpawnItem(usefulPoints.RandomItem());
                     }
-                    usefulPoints.Add(spawned[checkIndex].point);
-                    spawned.RemoveAt(checkIndex);
                 }
                 // The cursor moves down; once it goes negative, the next pass resets it.
                 checkIndex--;

@@ -43,6 +43,12 @@ public class PeacefulAbility : PassiveAbility, IUpdatable {
         this.EnableUpdates();
     }
 
+    // The base drops every update registration on activation, this ability's own one included.
+    protected override void OnActivate() {
+        base.OnActivate();
+        this.EnableUpdates();
+    }
+
     protected override void OnDisable() {
         base.OnDisable();
         this.DisableUpdates();
