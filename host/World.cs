@@ -37,7 +37,10 @@ namespace Host
 			// Food lying about, and how much of it is eaten.
 			foreach (var food in Object.FindObjectsOfType<Food>())
 				if (food.GetComponent<Animal>() == null)
-					sb.Append("  ").Append(food.name).Append(" food eaten ").AppendLine(food.progress.ToString("0.00", inv));
+					sb.Append("  ").Append(food.name).Append(" food eaten ").Append(food.progress.ToString("0.00", inv)).Append(" at ").AppendLine(food.transform.position.ToString());
+			// Each home, and how much food was brought to it.
+			foreach (var home in Object.FindObjectsOfType<Home>())
+				sb.Append("  ").Append(home.name).Append(" with ").Append(home.foodList.Count).AppendLine(" food brought");
 			// Spawn groups, and how many of their items are out.
 			if (GamePrefabs.Instance != null)
 				foreach (var group in GamePrefabs.Instance.items)

@@ -1,6 +1,6 @@
 // Eating: the eat button eats food in reach over time, the predator eats corpses, the drink button
-// drinks at water, the sleep button sleeps at Home; food, a boar and a pond south-west of the player,
-// and Home's den to sleep in.
+// drinks at water, the sleep button sleeps at Home, the grab button carries food home; food, a boar
+// and a pond south-west of the player, and Home's den to sleep in.
 using UnityEngine;
 using static Host.Build;
 
@@ -22,6 +22,21 @@ namespace Host
 			drink.trigger = s.trigger;
 			drink.raycastLayerMask = LayerMask.GetMask("Water");
 			drink.transform.localPosition = new Vector3(0, 0.5f, 0.6f);
+
+			// The grab button takes food in reach into the mouth and drops it on the ground below;
+			// with the mouth full the animal can't bite or drink. It stays switched on to let go of
+			// what it held once that is gone.
+			var grab = ActiveAbility<GrabAbility>(player, s.controls, "Grab");
+			grab.disableAbilityItself = false;
+			grab.triggerCollider = s.trigger;
+			grab.mouth = Child("#mouth", player.transform.Find("Model"), new Vector3(0, 0.7f, 0.6f)).transform;
+			grab.releaseRaycastMask = LayerMask.GetMask("Ground");
+			grab.buttonImage = grab.button.GetComponent<UnityEngine.UI.Image>();
+			grab.grabSprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+			grab.grabSprite.name = "Grab";
+			grab.releaseSprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
+			grab.releaseSprite.name = "Release";
+			grab.abilitiesToDeactivate = new System.Collections.Generic.List<Ability> { player.GetComponentInChildren<AttackAbility>(true), drink };
 
 			// Home's den: the player sleeps when inside it.
 			Add<BoxCollider>(s.home.gameObject, b => { b.isTrigger = true; b.size = new Vector3(4, 2, 4); b.center = new Vector3(0, 1, 0); });

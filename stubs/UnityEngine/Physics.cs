@@ -76,6 +76,9 @@ namespace UnityEngine
 				if (current.TryGetValue(kv.Key, out var now) && now.trigger == kv.Value.trigger) continue;
 				// As Unity: a collider disabled, deactivated or destroyed while touching sends no exit.
 				if (!kv.Value.a.IsLive || !kv.Value.b.IsLive) continue;
+				// Nor does one moved into the other's body (parented under its Rigidbody, as carried food).
+				var body = kv.Value.a.attachedRigidbody;
+				if (body != null && body == kv.Value.b.attachedRigidbody) continue;
 				Notify(kv.Value, "Exit");
 			}
 		}
