@@ -39,6 +39,7 @@ namespace Host
 			{
 				prefabs = new GameObject("Prefabs");
 				prefabs.SetActive(false);
+				prefabs.m_PrefabHolder = true;
 			}
 			return Child(name, prefabs.transform);
 		}

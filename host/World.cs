@@ -24,6 +24,10 @@ namespace Host
 				var age = animal.GetAbility<AgeAbility>();
 				if (age != null && age.currentAge != null)
 					sb.Append(" age ").Append(age.currentAge.name).Append(" size ").Append(animal.animalTransform.localScale.x.ToString("0.00", inv));
+				// An ally, and whether it is in the player's group.
+				var ally = animal.GetAbility<AllyAbility>();
+				if (ally != null && ally.isAlly)
+					sb.Append(Player.Instance?.GetAbility<GetAllysAbility>()?.allies?.Contains(ally) == true ? " ally in pack" : " ally");
 				sb.AppendLine();
 			}
 			// Where the view is: the main camera's position and heading.

@@ -31,8 +31,6 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		peacefulAbility = GetAbility<PeacefulAbility>();
 		attackAbility = GetAbility<AttackAbility>();
 		health = GetAbility<Health>();
-
-		health.Death += OnDeath;
 	}
 
 	void OnDeath(Health health, string source)
@@ -190,7 +188,6 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		{
 			BecameAlly(this);
 		}
-		// This handler is also added in AbilityAwake, so after SetAlly it runs twice per death.
 		health.Death += OnDeath;
 	}
 

@@ -98,7 +98,7 @@ public class ParentAbility : Ability
         {
             GrowChild(childs[0]);
         }
-        ChildsGrown(this, childs);
+        ChildsGrown?.Invoke(this, childs);
     }
     private void GrowChild(ChildAbility grownChild)
     {

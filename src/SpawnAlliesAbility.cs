@@ -31,9 +31,8 @@ public class SpawnAlliesAbility : ActiveAbility
     {
         base.OnActiveAbilityUpdate();
 
-        // Available only when the ally bar is full and the spawned count is at most MaxAllies;
-        // with <= one more ally than MaxAllies can be spawned.
-        if (spawnStat.Value == spawnStat.maxValue && sizeOfPackAbility.spawned <= sizeOfPackAbility.MaxAllies)
+        // Available only when the ally bar is full and fewer than MaxAllies are spawned.
+        if (spawnStat.Value == spawnStat.maxValue && sizeOfPackAbility.spawned < sizeOfPackAbility.MaxAllies)
         {
 
             AddActivator(this);
@@ -64,7 +63,7 @@ public class SpawnAlliesAbility : ActiveAbility
     public override void AnimalOnTriggerStay(Collider col)
     {
         AlliesSpawner spawner = col.GetComponent<AlliesSpawner>();
-        if (spawner != null && spawner.parentAnimal == animal && sizeOfPackAbility.spawned <= sizeOfPackAbility.MaxAllies)
+        if (spawner != null && spawner.parentAnimal == animal && sizeOfPackAbility.spawned < sizeOfPackAbility.MaxAllies)
         {
             // Progress rises 0.1 per second, so a spawner completes after about 10 seconds of
             // continuous contact.

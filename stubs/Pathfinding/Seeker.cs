@@ -78,9 +78,11 @@ namespace Pathfinding
 				return Path.Error("No route from " + start + " to " + end);
 
 			var p = new Path { path = nodes };
+			// As the default start/end modifier: the exact start and end points stand for the first and
+			// last nodes, so the path never leads back to the middle of the start node.
 			p.vectorPath.Add(start);
-			foreach (var n in nodes)
-				p.vectorPath.Add((Vector3)n.position);
+			for (int i = 1; i < nodes.Count - 1; i++)
+				p.vectorPath.Add((Vector3)nodes[i].position);
 			p.vectorPath.Add(end);
 			return p;
 		}

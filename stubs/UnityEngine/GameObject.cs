@@ -62,6 +62,23 @@ namespace UnityEngine
 			}
 		}
 
+		// The host's holder of prefabs: a prefab under it is an asset, outside any scene, so a search
+		// of its children counts their own active state up to the prefab, not the holder's.
+		internal bool m_PrefabHolder;
+
+		bool ActiveForSearch
+		{
+			get
+			{
+				for (Transform t = m_Transform; t != null; t = t.m_Parent)
+				{
+					if (t.m_GameObject.m_PrefabHolder) return true;
+					if (!t.m_GameObject.m_ActiveSelf) return false;
+				}
+				return true;
+			}
+		}
+
 		public void SetActive(bool value)
 		{
 			if (m_ActiveSelf == value || m_Destroyed) return;
@@ -173,7 +190,7 @@ namespace UnityEngine
 
 		static void CollectInto(Type type, GameObject go, bool includeInactive, int depth, List<Component> list)
 		{
-			if (depth != 0 && !includeInactive && !go.activeInHierarchy) return;
+			if (depth != 0 && !includeInactive && !go.ActiveForSearch) return;
 			foreach (var c in go.m_Components)
 				if (type.IsInstanceOfType(c) && !c.m_Destroyed)
 				{

@@ -1,0 +1,143 @@
+using System.Linq;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	// Home is at (10, 0, 10); foxes of the player's side stand at z 0.3, x 6, 7.5 and 9; apples lie
+	// at (-4, 0, -5) and (-4, 0, -3), a berry bush at (-8, 0, -4).
+	public class FamilyTests : TestWorld
+	{
+		public FamilyTests()
+		{
+			Engine.RunFrames(10);
+			Commands.Run("type NicknameInput Bobby");
+			Commands.Run("click OK");
+			Engine.RunFrames(2);
+			Commands.Run("click FreePlay");
+			Engine.RunFrames(5);
+			Commands.Run("click Next");
+			Commands.Run("click Next");
+		}
+
+		static ParentAbility Parent => Player.Instance.GetAbility<ParentAbility>();
+
+		static void StandAt(float x, float z, int frames = 2)
+		{
+			Player.Instance.transform.position = new Vector3(x, 0, z);
+			Engine.RunFrames(frames);
+		}
+
+		// A fox of the pack taken to Home, and the make-child press; the birth takes six seconds.
+		static void MakeKits(int frames = 350)
+		{
+			StandAt(4.5f, 2);
+			Commands.Run("click Recruit");
+			StandAt(10, 8);
+			Assert.Null(Commands.Run("click MakeChild"));
+			Engine.RunFrames(frames);
+		}
+
+		// Food from the ground into the mouth, then to the kits at Home.
+		static void Feed(float x, float z)
+		{
+			StandAt(x, z);
+			Assert.Null(Commands.Run("click Grab"));
+			StandAt(10, 9);
+			Assert.Null(Commands.Run("click FeedChild"));
+		}
+
+		static void Restart()
+		{
+			Commands.Run("click Pause");
+			Commands.Run("click MainMenu");
+			Engine.RunFrames(5);
+			Commands.Run("click FreePlay");
+			Engine.RunFrames(5);
+		}
+
+		[Fact]
+		public void KitsBornAtHomeGrowUpAfterThreeFeedsAndComeBackAfterARestart()
+		{
+			MakeKits();
+			var screen = Commands.Screen();
+			Assert.Equal(2, screen.Split("Kit(Clone) at").Length - 1);
+			Assert.Contains("age Kid size 0.50", screen);
+			Assert.DoesNotContain("ally in pack", screen);
+			Assert.Contains("Money text=\"50\"", screen);
+
+			Engine.RunFrames(250);
+			var satiety = Parent.childs.Select(c => c.GetAbility<Satiety>()).ToList();
+			Assert.All(satiety, s => Assert.True(s.Value < s.maxValue));
+			Feed(-4, -5.5f);
+			Assert.All(satiety, s => Assert.Equal(s.maxValue, s.Value));
+			Feed(-4, -2.5f);
+			Assert.Contains("age Kid", Commands.Screen());
+			Feed(-8, -4);
+			screen = Commands.Screen();
+			Assert.DoesNotContain("age Kid", screen);
+			Assert.Equal(2, screen.Split("age Grown size 1.00").Length - 1);
+
+			Restart();
+			Assert.Equal(2, Commands.Screen().Split("Kit(Clone) at").Length - 1);
+			Assert.Equal(2, Parent.grownChilds.Count);
+		}
+
+		[Fact]
+		public void WithoutAMateAtHomeNoKitComes()
+		{
+			StandAt(10, 8, 350);
+			Assert.Equal("no active button MakeChild", Commands.Run("click MakeChild"));
+			Assert.DoesNotContain("Kit", Commands.Screen());
+		}
+
+		// The birth is one a family: the button stays off until every kit is dead.
+		[Fact]
+		public void WhenAllKitsDieTheInfoSaysSoAndAnotherBirthCanCome()
+		{
+			MakeKits();
+			var makeChild = Player.Instance.GetAbility<MakeChildAbility>();
+			Assert.NotEmpty(makeChild.deactivators);
+			foreach (var kit in Parent.childs.ToArray())
+				kit.GetAbility<Health>().ApplyDamage(null, "test", 100);
+			Assert.Empty(Parent.childs);
+			Assert.Empty(makeChild.deactivators);
+			Assert.Contains("Info text=\"All your kids starved!\"", Commands.Screen());
+		}
+
+		// A grown kit taken into the pack comes back once, as an ally, not also as a grown kit.
+		[Fact]
+		public void AGrownKitRecruitedIntoThePackLeavesTheGrownList()
+		{
+			MakeKits();
+			Parent.GrowChilds();
+			StandAt(30, 30);
+			var kit = Parent.grownChilds[0].child.transform;
+			StandAt(kit.position.x + 1, kit.position.z);
+			Assert.Null(Commands.Run("click Recruit"));
+			Assert.Single(Parent.grownChilds);
+			Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+
+			Restart();
+			var screen = Commands.Screen();
+			Assert.Equal(2, screen.Split("Kit(Clone) at").Length - 1);
+			Assert.Equal(1, screen.Split("ally in pack").Length - 1);
+		}
+
+		// Laid eggs hatch into the kits after their timer.
+		[Fact]
+		public void EggsHatchIntoKits()
+		{
+			var makeChild = Player.Instance.GetAbility<MakeChildAbility>();
+			makeChild.useEggs = true;
+			makeChild.eggGrowTimer = 2;
+			MakeKits(320);
+			Assert.Equal(2, makeChild.eggs.Count);
+			Assert.DoesNotContain("Kit", Commands.Screen());
+			Engine.RunFrames(200);
+			Assert.Empty(makeChild.eggs);
+			Assert.Equal(2, Commands.Screen().Split("age Kid").Length - 1);
+		}
+	}
+}
