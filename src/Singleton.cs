@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Base for managers that exist once. Instance is the first live object of type T, found on first
-/// use and found again after it is destroyed; subclasses may set it themselves.
+/// use (also when it has switched itself off, as MissionManager does in the angry animal mode) and
+/// found again after it is destroyed; subclasses may set it themselves.
 /// </summary>
 public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
@@ -13,7 +14,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 		get
 		{
 			if (instance == null)
-				instance = FindObjectOfType<T>();
+				instance = FindObjectOfType<T>(true);
 			return instance;
 		}
 		protected set
