@@ -50,6 +50,26 @@ namespace Host
 				foreach (var group in GamePrefabs.Instance.items)
 					if (group.spawned != null)
 						sb.Append("  spawn group ").Append(group.name).Append(": ").Append(group.spawned.FindAll(i => i.go != null).Count).AppendLine(" out");
+			// The open map: where its camera looks, how far it sees, and the legend's marks on it.
+			var map = MapController.Instance;
+			if (map != null && map.isActiveAndEnabled)
+			{
+				var c = map.mapCamera;
+				sb.Append("  map view at (").Append(c.transform.position.x.ToString("0.0", inv)).Append(", ").Append(c.transform.position.z.ToString("0.0", inv))
+					.Append(") size ").AppendLine(c.orthographicSize.ToString("0.0", inv));
+				var marks = MapLegendController.Instance == null ? null : (System.Collections.Generic.List<MapLegendController.MapObject>)typeof(MapLegendController)
+					.GetField("mapObjectsList", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MapLegendController.Instance);
+				if (marks != null)
+					foreach (var m in marks)
+						if (m.mapMark != null)
+							sb.Append("  map mark ").Append(m.objectType).Append(" at (").Append(m.mapMark.position.x.ToString("0.0", inv)).Append(", ")
+								.Append(m.mapMark.position.z.ToString("0.0", inv)).AppendLine(")");
+			}
+			// Spawn groups, and how many of their items are out.
+			if (GamePrefabs.Instance != null)
+				foreach (var group in GamePrefabs.Instance.items)
+					if (group.spawned != null)
+						sb.Append("  spawn group ").Append(group.name).Append(": ").Append(group.spawned.FindAll(i => i.go != null).Count).AppendLine(" out");
 		}
 	}
 }
