@@ -45,11 +45,6 @@ namespace Host
 			// Each home, and how much food was brought to it.
 			foreach (var home in Object.FindObjectsOfType<Home>())
 				sb.Append("  ").Append(home.name).Append(" with ").Append(home.foodList.Count).AppendLine(" food brought");
-			// Spawn groups, and how many of their items are out.
-			if (GamePrefabs.Instance != null)
-				foreach (var group in GamePrefabs.Instance.items)
-					if (group.spawned != null)
-						sb.Append("  spawn group ").Append(group.name).Append(": ").Append(group.spawned.FindAll(i => i.go != null).Count).AppendLine(" out");
 			// The open map: where its camera looks, how far it sees, and the legend's marks on it.
 			var map = MapController.Instance;
 			if (map != null && map.isActiveAndEnabled)
