@@ -65,6 +65,11 @@ namespace Host
 				foreach (var group in GamePrefabs.Instance.items)
 					if (group.spawned != null)
 						sb.Append("  spawn group ").Append(group.name).Append(": ").Append(group.spawned.FindAll(i => i.go != null).Count).AppendLine(" out");
+			// World pieces streamed in around the player (LocationManager's container).
+			var location = GameObject.Find("Location");
+			if (location != null)
+				for (int i = 0; i < location.transform.childCount; i++)
+					sb.Append("  piece ").Append(location.transform.GetChild(i).name).Append(" at ").AppendLine(location.transform.GetChild(i).position.ToString());
 		}
 	}
 }

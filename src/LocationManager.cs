@@ -199,8 +199,6 @@ public class LocationManager: MonoBehaviour
 			if (jobThread != null)
 			{
 				jobThread.Abort();
-				itemsToDestroy.Clear();
-				itemsToSpawn.Clear();
 			}
 
 			if (manageObjectsCoroutine != null)
@@ -208,6 +206,8 @@ public class LocationManager: MonoBehaviour
 				StopCoroutine(manageObjectsCoroutine);
 				manageObjectsCoroutine = null;
 			}
+			itemsToDestroy.Clear();
+			itemsToSpawn.Clear();
 
 			int count = locationItems.Count;
 
@@ -346,11 +346,9 @@ public class LocationManager: MonoBehaviour
 		}
 
 
-		// One more frame before destroying, so new pieces appear before old ones vanish.
-		if (spawned != 0)
-		{
-			yield return 0;
-		}
+		// One more frame before destroying, so new pieces appear before old ones vanish; a pass with
+		// nothing to spawn waits too, so it never ends inside StartCoroutine, leaving its handle set.
+		yield return 0;
 
 		for (int i = 0; i < itemsToDestroy.Count; i++)
 		{
@@ -431,6 +429,8 @@ public class LocationManager: MonoBehaviour
 			StopCoroutine(manageObjectsCoroutine);
 		}
 
+		itemsToSpawn.Clear();
+		itemsToDestroy.Clear();
 		forceLoadThread              = CreateJob();
 		forceLoadThread.targetBounds = bounds;
 		forceLoadThread.CheckItems();
