@@ -58,7 +58,9 @@ namespace Host
 				.Select(o => o.GetComponent<Button>()).Where(b => b != null && b.enabled).Skip(nth - 1).FirstOrDefault();
 			if (button == null) return "no active button " + name;
 			if (!Pressable(button)) return "button " + name + " can't be pressed";
-			button.onClick.Invoke();
+			// As Unity's event system, an exception in a listener is logged and the game goes on.
+			try { button.onClick.Invoke(); }
+			catch (Exception e) { Debug.LogException(e); }
 			return null;
 		}
 

@@ -155,10 +155,16 @@ namespace Game.Tests
 		{
 			var cars = Out("Cars");
 			var start = cars.Select(c => c.transform.position.x).ToArray();
-			Go(-60, -100, 1);
+			// Standing on the road a quarter of the way from a car to a far point it drives to (no car waits there).
+			var path = cars[0].GetAbility<PathFindAbility>();
+			for (int i = 0; i < 1000 && (path.target == null || From(cars[0], path.target.position.x, path.target.position.z) < 50); i++)
+				Engine.RunFrames(1);
+			var ahead = Vector3.Lerp(cars[0].transform.position, path.target.position, 0.25f);
+			Go(ahead.x, ahead.z, 1);
 			for (int i = 0; i < 2000 && Hp(P) == 100; i++)
 				Engine.RunFrames(1);
-			Assert.Equal(50, Hp(P));
+			// The hit takes 50; regeneration may add a point in the same frame.
+			Assert.InRange(Hp(P), 50, 51);
 			var wreck = Assert.Single(cars, c => Hp(c) == 0);
 			var at = wreck.transform.position;
 			Assert.InRange(at.z, -102, -98);
