@@ -24,6 +24,14 @@ namespace Host
 				var age = animal.GetAbility<AgeAbility>();
 				if (age != null && age.currentAge != null)
 					sb.Append(" age ").Append(age.currentAge.name).Append(" size ").Append(animal.animalTransform.localScale.x.ToString("0.00", inv));
+				// A remote player's nickname shown over it.
+				var nick = animal.GetComponentInChildren<Canvas>()?.GetComponentInChildren<UnityEngine.UI.Text>();
+				if (nick != null)
+					sb.Append(" name \"").Append(nick.text).Append("\"");
+				// A bot led by tactics: the one it follows now, and how fed it is.
+				var tactic = animal.GetAbilities<Animals.Abilities.AI.TacticsAbility>().Find(t => t.active);
+				if (tactic != null)
+					sb.Append(" tactic ").Append(tactic.GetType().Name.Replace("TacticsAbility", "")).Append(" satiety ").Append(animal.GetAbility<Satiety>()?.Value.ToString("0", inv));
 				// An ally, and whether it is in the player's group.
 				var ally = animal.GetAbility<AllyAbility>();
 				if (ally != null && ally.isAlly)

@@ -190,8 +190,10 @@ public class PathFindAbility : PassiveAbility
 		if (TargetReached)
 		{
 			path = null;
-			// Stands still, turning toward the target when asked to.
-			moveDirection = needToLookAtTarget ? LocalDirection(target.position - position, false) : Vector3.zero;
+			// Stands still, turning toward the target when asked to, or to the target's heading when
+			// it stands on the target.
+			Vector3 look = (target.position - position).XZ().sqrMagnitude < 0.01f ? target.forward : target.position - position;
+			moveDirection = needToLookAtTarget ? LocalDirection(look, false) : Vector3.zero;
 			return;
 		}
 

@@ -2,8 +2,10 @@
 // its areas (animals in the north-west forest, a ring of graph points around the player, a boss in
 // the south-east, cars on the road at z -100, and "Birds", whose container holds no point), the bot
 // prefabs made from their DefaultBot settings, and spawn groups: berries on points, flowers on grid
-// nodes.
+// nodes. Bot tactics: lynxes south-east of the start at (60, -40), led by a strategy that draws
+// eat, hunt, idle or wander by priority, with mushrooms about their den.
 using System.Collections.Generic;
+using Animals.Abilities.AI;
 using Pathfinding;
 using UnityEngine;
 using static Host.Build;
@@ -57,6 +59,8 @@ namespace Host
 				Part<PathFindAbility>(go, p => p.nextWaypointDistance = 3);
 				Part<PeacefulAbility>(go, p => { p.type = timed; p.refreshTime = 2; });
 				Part<SplashBloodAbility>(go);
+				// Its body is food once dead.
+				Add<Food>(go, f => { f.size = 2; f.healthRestore = 20; f.satietyRestore = 40; });
 				if (settings.damage > 0)
 				{
 					var trigger = Add<PlayerTriggerCollider>(Child("Trigger", go.transform));
@@ -76,6 +80,37 @@ namespace Host
 			bear.GetComponentInChildren<AgressiveAbility>(true).letItGoRadius = 40;
 			Part<BossAbility>(bear.gameObject, b => { b.type = timed; b.refreshTime = 0.5f; b.letGoRadius = 15; });
 			s.prefabs.bossPrefab ??= bear;
+
+			// A lynx lives by its tactics: the strategy draws one by priority (eat or hunt when hungry
+			// or hurt, else stand and look about or wander over the grid) and switches the others off.
+			// It hunts the bots of the other sides in view, bites them and eats their bodies.
+			var lynx = Prefab("Lynx");
+			Add<CharacterController>(lynx, c => { c.height = 1; c.radius = 0.5f; c.center = new Vector3(0, 0.5f, 0); });
+			Child("Model", lynx.transform).AddComponent<Animator>();
+			var lynxBot = Add<Bot>(lynx, b => b.side = Animal.Side.Enemy);
+			var reach = Add<PlayerTriggerCollider>(Child("Trigger", lynx.transform));
+			Add<SphereCollider>(reach.gameObject, c => { c.isTrigger = true; c.radius = 1.5f; c.center = new Vector3(0, 0.5f, 0); });
+			Part<Health>(lynx, h => h.baseStats = h.maxValue = 50);
+			Part<Satiety>(lynx, st => { st.baseRegeneration = -1; st.type = timed; st.refreshTime = 1; });
+			Part<EatAbility>(lynx, e => e.trigger = reach);
+			Part<PredatorAbility>(lynx, p => p.triggerCollider = reach);
+			Part<AttackAbility>(lynx, a => { a.trigger = reach; a.damage = 10; });
+			Part<MoveAbility>(lynx, m => { m.moveSpeed = 5; m.rotateSpeed = 180; });
+			Part<PathFindAbility>(lynx, p => { p.nextWaypointDistance = 3; p.needToLookAtTarget = true; });
+			Part<StrategyAbility>(lynx, st => { st.type = timed; st.refreshTime = 0.3f; });
+			const TacticsGroup roaming = TacticsGroup.Easy | TacticsGroup.Manual;
+			T Tactics<T>(TacticsGroup group, float refresh, System.Action<T> set = null) where T : TacticsAbility => Part<T>(lynx, t =>
+			{
+				t.tacticsGroup = group;
+				t.type = timed;
+				t.refreshTime = refresh;
+				t.viewBounds = new Bounds(Vector3.zero, new Vector3(60, 20, 60));
+				set?.Invoke(t);
+			});
+			Tactics<EatTacticsAbility>(roaming, 0.2f, t => t.trigger = reach);
+			Tactics<HuntTacticsAbility>(roaming, 0.2f, t => t.trigger = reach);
+			Tactics<IdleTacticsAbility>(roaming | TacticsGroup.WalkingAround, 1);
+			Tactics<WalkingAroundTacticsAbility>(roaming | TacticsGroup.WalkingAround, 1);
 
 			// A car drives on the road graph between the car points and wrecks itself on what it hits.
 			var carObject = Prefab("Car");
@@ -127,6 +162,7 @@ namespace Host
 				b.botAreas.Add(Area("Bosses", Points("BossPoints", new[] { new Vector3(150, 0, -150) }), 0, 150, 1, false, bear));
 				b.botAreas.Add(Area("Cars", carPoints, 0, 150, 2, false, car));
 				b.botAreas.Add(Area("Birds", Points("BirdPoints", new Vector3[0]), 20, 120, 3, true, elk));
+				b.botAreas.Add(Area("Lynxes", Points("LynxPoints", new[] { new Vector3(56, 0, -36), new Vector3(64, 0, -44) }), 10, 60, 2, true, lynxBot));
 			});
 
 			// Berries on points west of the start, kept at three; flowers on free grid nodes around the
@@ -138,7 +174,16 @@ namespace Host
 			s.gamePrefabs.items.Add(new GamePrefabs.GameItem
 			{
 				name = "Berries", tag = "", items = new List<Object> { berry }, pointsContainer = berries,
-				spawnAll = false, spawnCount = 3, keepCount = true,
+				spawnAll = false, spawnCount = 3, keepCount = true, storeBounds = true,
+			});
+			// Mushrooms about the lynxes' den, kept at three.
+			var mushroom = Prefab("Mushroom");
+			Add<SphereCollider>(mushroom, c => { c.isTrigger = true; c.radius = 0.3f; c.center = new Vector3(0, 0.3f, 0); });
+			Add<Food>(mushroom, f => { f.size = 0.3f; f.healthRestore = 5; f.satietyRestore = 30; });
+			s.gamePrefabs.items.Add(new GamePrefabs.GameItem
+			{
+				name = "Mushrooms", tag = "", items = new List<Object> { mushroom }, spawnAll = false, spawnCount = 3, keepCount = true, storeBounds = true,
+				pointsContainer = Points("MushroomPoints", new[] { new Vector3(50, 0, -40), new Vector3(54, 0, -48), new Vector3(68, 0, -32), new Vector3(70, 0, -46) }),
 			});
 			var flower = Prefab("Flower");
 			Add<SphereCollider>(flower, c => { c.isTrigger = true; c.radius = 0.2f; });

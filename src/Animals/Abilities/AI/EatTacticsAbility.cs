@@ -112,6 +112,11 @@ namespace Animals.Abilities.AI
                             }
                         }
                         requestedJob = null;
+                        // Nothing found: it hunts, as while searching, and searches again next tick.
+                        if (targetFood == null)
+                        {
+                            DoFalloffTactics();
+                        }
                     }
                     else
                     {
@@ -217,7 +222,7 @@ namespace Animals.Abilities.AI
             // The missing part of the stat drives priority: health 30 of 100 adds 70, plus 10
             // during a raid fight.
             float priority = stat.maxValue - stat.Value;
-            if (BossRaid.Instance.Status == BossRaid.RaidStatus.Fight) priority += 10;
+            if (BossRaid.Instance != null && BossRaid.Instance.Status == BossRaid.RaidStatus.Fight) priority += 10;
             AddPriorityModifier(stat, priority);
         }
     }

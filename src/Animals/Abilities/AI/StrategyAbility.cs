@@ -80,7 +80,9 @@ namespace Animals.Abilities.AI
             pathFind = GetAbility<PathFindAbility>();
             pathFind.SetTarget(this, target);
             RecalculateAvailableTactics();
-            BossRaid.Instance.StatusChanged += OnRaidStatusChanged;
+            // Single player has no raid (it removes itself there).
+            if (BossRaid.Instance != null)
+                BossRaid.Instance.StatusChanged += OnRaidStatusChanged;
 
             AIPlayer aiPlayer = animal as AIPlayer;
             if (aiPlayer != null)
