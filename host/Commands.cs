@@ -39,6 +39,9 @@ namespace Host
 					Input.SetPointer(new Vector3(float.Parse(parts[1], Inv), float.Parse(rest[0], Inv)), phase);
 					Pointer.Send(Input.mousePosition, phase);
 					return null;
+				case "network":
+					Connectivity.Network.Connected = parts[1] == "on";
+					return null;
 				case "screen":
 					return Screen();
 				default:

@@ -38,7 +38,7 @@ public class AIPlayer : Animal, IUser
 		
 		if (mapMark == null && MapLegendController.Instance != null && MapLegendController.Instance != null && MapLegendController.Instance.HasType(LegendPointType.RemotePlayer))
 		{
-			MapLegendController.Instance.CreateMapMark(LegendPointType.RemotePlayer, transform);
+			mapMark = MapLegendController.Instance.CreateMapMark(LegendPointType.RemotePlayer, transform);
 			mapMarkTransform = mapMark.transform;
 		}
 

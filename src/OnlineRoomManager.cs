@@ -94,6 +94,7 @@ public class OnlineRoomManager : Singleton<OnlineRoomManager>
         {
             userInfosContainer.userInfos = new List<UserInfo>();
         }
+        userInfosContainer.SetNeedToSaveListener(container => Singleton<SaveManager>.Instance.SaveObject(container, false, true));
 
         // The local player is always the first entry, so it counts towards the room size but is
         // never picked for disconnecting.

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Linq;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	// In multiplayer the room keeps 3 to 7 players (the local one counts); members change every
+	// minRerandomTime..maxRerandomTime seconds, here shortened to 1 s before the room starts.
+	public class OnlineRoomTests : TestWorld
+	{
+		public OnlineRoomTests()
+		{
+			SceneManager.sceneLoaded += (_, _) =>
+			{
+				var room = Object.FindObjectOfType<OnlineRoomManager>(true);
+				if (room != null) room.minRerandomTime = room.maxRerandomTime = 1;
+			};
+			Engine.RunFrames(10);
+			Commands.Run("type NicknameInput Bobby");
+			Commands.Run("click OK");
+			Engine.RunFrames(2);
+		}
+
+		static void Play(string mode)
+		{
+			Commands.Run("click " + mode);
+			Engine.RunFrames(5);
+			Commands.Run("click Next");
+			Commands.Run("click Next");
+		}
+
+		static AIPlayer[] Remotes => Object.FindObjectsOfType<AIPlayer>();
+		static string Name(AIPlayer p) => ((IUser)p).GetUserInfo().username.Value;
+
+		[Fact]
+		public void RemotePlayersJoinWithNamesAndLevelsTheChatTellsWhoConnectedAndSomeLeave()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			Assert.NotEmpty(Remotes);
+			var screen = Commands.Screen();
+			foreach (var p in Remotes)
+			{
+				var info = ((IUser)p).GetUserInfo();
+				Assert.Contains("name \"" + info.username.Value + " (" + (info.level.Value + 1) + ")\"", screen);
+				Assert.NotNull(p.mapMark);
+			}
+
+			var seen = new HashSet<string>();
+			var chat = new HashSet<string>();
+			for (int i = 0; i < 60; i++)
+			{
+				Engine.RunFrames(25);
+				seen.UnionWith(Remotes.Select(Name));
+				chat.UnionWith(GameObject.Find("ChatPanel").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
+			}
+			Assert.Contains(chat, line => seen.Any(n => line == "<color=\"green\">" + n + " connected to the game</color>"));
+			Assert.True(seen.Count > Remotes.Length, "some remote players left");
+			Assert.InRange(Remotes.Length + 1, 1, 7);
+		}
+
+		[Fact]
+		public void ProfilesAreSavedAndLoadedAgainInTheNextRoom()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			var names = Remotes.Select(Name).ToArray();
+			Commands.Run("click Pause");
+			Commands.Run("click MainMenu");
+			Engine.RunFrames(5);
+			Play("Multiplayer");
+			Engine.RunFrames(5);
+			var saved = OnlineRoomManager.Instance.userInfosContainer.userInfos.Select(u => u.username.Value).ToList();
+			Assert.All(names, n => Assert.Contains(n, saved));
+		}
+
+		[Fact]
+		public void ALostConnectionShowsConnectFailedThenTheMainMenu()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			Connectivity.Network.Connected = false;
+			try
+			{
+				Engine.RunFrames(160);
+				Assert.Equal(GameManager.GameState.ConnectFailed, GameManager.Instance.state);
+				Assert.Contains("Message text=\"Connection lost\"", Commands.Screen());
+				Engine.RunFrames(160);
+				Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+			}
+			finally { Connectivity.Network.Connected = true; }
+		}
+
+		[Theory]
+		[InlineData("FreePlay")]
+		[InlineData("Missions")]
+		public void InSinglePlayerNoRemotePlayerComes(string mode)
+		{
+			Play(mode);
+			Engine.RunFrames(300);
+			Assert.Empty(Remotes);
+			Assert.DoesNotContain("RemotePlayer", Commands.Screen());
+		}
+
+		[Fact]
+		public void ADeadRemotePlayersProfileIsResetToLevelZeroWithoutAName()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			var p = Remotes[0];
+			var info = ((IUser)p).GetUserInfo();
+			info.level.Value = 4;
+			p.GetAbility<Health>().ApplyDamage(null, "test", 1000);
+			Engine.RunFrames(2);
+			Assert.Equal("", info.username.Value);
+			Assert.Equal(0, info.level.Value);
+			Assert.Equal(Vector3.zero, info.lastPosition.Value);
+		}
+	}
+}
