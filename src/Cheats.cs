@@ -89,7 +89,7 @@ public class Cheats : MonoBehaviour
 
     private void Awake()
     {               
-        if(!BuildConfig.cheats)
+        if(!DebugSettings.cheats)
         {
             Destroy(gameObject);
             return;
@@ -218,10 +218,7 @@ public class Cheats : MonoBehaviour
         while (printCount <= 20 && log.Count - printCount >= 0 && p < log.Count)
         {
             p++;
-            // printCount only increases when an entry is shown, so a filtered entry read here is
-            // not passed over and the same index is read again on the next step; p still ends the
-            // loop.
-            var logRecord = log[log.Count - printCount];
+            var logRecord = log[log.Count - p];
             switch (logRecord.type)
             {
                 case LogType.Assert:

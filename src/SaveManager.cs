@@ -108,7 +108,8 @@ public class SaveManager : Singleton<SaveManager>
             SavesPath = Path.Combine(Application.persistentDataPath, "saves/");
         }
 
-        Directory.Delete(SavesPath, true);
+        if (Directory.Exists(SavesPath))
+            Directory.Delete(SavesPath, true);
     }
 
     public void LoadData()
@@ -681,7 +682,7 @@ public class SaveManager : Singleton<SaveManager>
     {
         foreach (InstantiatedObject instance in instantiatedObjectsList)
         {
-            string fieldString = "\"m_FileID\":\\s*-[0-9]+,\\s*\"saveManagerID\":\\s*" + instance.saveId;
+            string fieldString = "\"m_FileID\":\\s*-[0-9]+,\\s*\"saveManagerID\":\\s*" + instance.saveId + "\\b";
             Regex fieldRegex = new Regex(fieldString, RegexOptions.Multiline | RegexOptions.IgnoreCase);
             MatchCollection fieldMatches = fieldRegex.Matches(json);
             List<int> idsInSave = new List<int> ();
@@ -705,7 +706,7 @@ public class SaveManager : Singleton<SaveManager>
 
             foreach (int id in idsInSave)
             {
-                json = json.Replace(id.ToString(), instance.instanceId.ToString());
+                json = fieldRegex.Replace(json, match => match.Value.Replace(id.ToString(), instance.instanceId.ToString()));
             }
         }
 

@@ -132,6 +132,14 @@ namespace Animals.Missions
 			}
 		}
 
+		void OnDestroy()
+		{
+			// Loaded tasks outlive the scene (SaveManager keeps them for the next load), so the
+			// mission lets go of its task, or it would still move on and pay with the next one.
+			if (missionData != null && currentTask != null)
+				currentTask.TaskCompleted -= OnTaskCompleted;
+		}
+
 		void OnTaskCompleted(Task task)
 		{
 			task.TaskCompleted -= OnTaskCompleted;
@@ -200,7 +208,7 @@ namespace Animals.Missions
 				{
 					activatable1.Activate();
 				}
-				TaskChanged.Invoke(currentTask);
+				TaskChanged?.Invoke(currentTask);
 				
 				currentTask.TaskChangedAction += OnTaskChanged;
 				nextTaskEvent?.Invoke();
@@ -222,11 +230,6 @@ namespace Animals.Missions
 				var completed = currentTask.AddProgress(target);
 
 				Debug.Log("NewMission > TaskProgress: " + progressType + " +1 / completed = " + completed);
-
-				if (completed)
-				{
-					NextTask();			
-				}
 
 				return completed;
 			}

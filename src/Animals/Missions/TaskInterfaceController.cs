@@ -44,6 +44,19 @@ namespace Animals.Missions
             {
                 TaskPanel.SetActive(false);
             }
+
+            // The panels follow the current task of the mission being played.
+            if (Singleton<MissionManager>.Instance != null && Singleton<MissionManager>.Instance.missionMode)
+            {
+                OnTaskChanged(Mission.Instance.currentTask);
+                Mission.Instance.TaskChanged += OnTaskChanged;
+            }
+        }
+
+        void OnTaskChanged(Task task)
+        {
+            SetBigPanelText(task.Description, task.currentProgress + "/" + task.neededProgress);
+            SetMiniPanelStats((float) task.currentProgress / task.neededProgress, 0);
         }
 
         public void SetBigPanelText(string descText, string progressText)
