@@ -20,14 +20,7 @@ namespace Game.Tests
 		static void Enter(bool angry = true)
 		{
 			Environment.SetEnvironmentVariable("ANGRY_ANIMAL", angry ? "1" : null);
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 		}
 
 		static void Act(string command, int frames = 20)

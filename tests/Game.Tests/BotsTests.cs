@@ -11,14 +11,7 @@ namespace Game.Tests
 	{
 		public BotsTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 		}
 
 		static Player P => Player.Instance;

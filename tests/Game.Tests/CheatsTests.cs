@@ -13,14 +13,7 @@ namespace Game.Tests
 	{
 		static void EnterGame(string mode)
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click " + mode);
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame(mode);
 			Engine.RunFrames(5);
 		}
 

@@ -10,14 +10,7 @@ namespace Game.Tests
 		// From the start into free play.
 		public FightingTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 		}
 
 		static void StandAt(float z)

@@ -15,14 +15,7 @@ namespace Game.Tests
 		// From the start into free play, past the first second of the scene.
 		public GrowingTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 			Engine.RunFrames(60);
 			player = Player.Instance;
 			user = player.GetUserInfo();

@@ -9,14 +9,7 @@ namespace Game.Tests
 	{
 		public MovingTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 			Player.Instance.transform.eulerAngles = new Vector3(0, 180, 0);
 			Engine.RunFrames(100);
 		}

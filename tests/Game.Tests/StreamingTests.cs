@@ -12,14 +12,7 @@ namespace Game.Tests
 	{
 		public StreamingTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 		}
 
 		// The live pieces (LocationManager's container, as `screen` lists it), by name.

@@ -12,14 +12,7 @@ namespace Game.Tests
 		// From the start into free play.
 		public SurvivalTests()
 		{
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame();
 			player = Player.Instance;
 		}
 

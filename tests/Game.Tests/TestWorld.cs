@@ -24,6 +24,19 @@ namespace Game.Tests
 			SceneManager.LoadScene(0);
 		}
 
+		// From the start through a new nickname and the tutorial into the game in the given mode.
+		protected static void IntoGame(string mode = "FreePlay")
+		{
+			Engine.RunFrames(10);
+			Host.Commands.Run("type NicknameInput Bobby");
+			Host.Commands.Run("click OK");
+			Engine.RunFrames(2);
+			Host.Commands.Run("click " + mode);
+			Engine.RunFrames(5);
+			Host.Commands.Run("click Next");
+			Host.Commands.Run("click Next");
+		}
+
 		public void Dispose()
 		{
 			Engine.Reset();

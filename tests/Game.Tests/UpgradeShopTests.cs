@@ -13,14 +13,7 @@ namespace Game.Tests
 		void IntoShop(int money, string mode = "FreePlay")
 		{
 			PlayerPrefs.SetInt("money", money);
-			Engine.RunFrames(10);
-			Commands.Run("type NicknameInput Bobby");
-			Commands.Run("click OK");
-			Engine.RunFrames(2);
-			Commands.Run("click " + mode);
-			Engine.RunFrames(5);
-			Commands.Run("click Next");
-			Commands.Run("click Next");
+			IntoGame(mode);
 			Engine.RunFrames(2);
 			Click("ShopButton");
 		}
