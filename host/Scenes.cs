@@ -45,6 +45,7 @@ namespace Host
 		static partial void Missions(GameScene s);
 		static partial void Bots(GameScene s);
 		static partial void OnlineRoom(GameScene s);
+		static partial void BossRaid(GameScene s);
 		static partial void Map(GameScene s);
 		static partial void Settings(GameScene s);
 		static partial void SettingsMenu(MenuScene m);
@@ -276,6 +277,7 @@ namespace Host
 			Missions(s);
 			Bots(s);
 			OnlineRoom(s);
+			BossRaid(s);
 			Map(s);
 			Settings(s);
 			Cheats(s);
