@@ -12,17 +12,19 @@ namespace Host
 {
 	public static partial class Scenes
 	{
+		// An age of that size that switches off the abilities named.
+		static Age NewAge(string name, float scale, params string[] deactivate)
+		{
+			var age = ScriptableObject.CreateInstance<Age>();
+			age.name = name;
+			age.Scale = scale;
+			age.AbilitiesTypesToDeactivate.AddRange(deactivate);
+			return age;
+		}
+
 		static partial void Growing(GameScene s)
 		{
 			// The player's ages: bigger with each; grown up, it is too big to crawl on walls.
-			Age NewAge(string name, float scale, params string[] deactivate)
-			{
-				var age = ScriptableObject.CreateInstance<Age>();
-				age.name = name;
-				age.Scale = scale;
-				age.AbilitiesTypesToDeactivate.AddRange(deactivate);
-				return age;
-			}
 			s.prefabs.playerAges = new List<Age> { NewAge("Cub", 1), NewAge("Young", 1.25f), NewAge("Adult", 1.5f, "WallMoveAbility") };
 			s.prefabs.xpGainedParticles = Prefab("XPGainedParticles");
 			s.prefabs.childGrowUpParticles ??= Prefab("GrowUpParticles");

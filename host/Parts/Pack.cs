@@ -79,14 +79,6 @@ namespace Host
 		// satiety, and the third feed grows them up. Grown kits are kept in PlayerPrefs.
 		static void Family(GameScene s, GameObject fox)
 		{
-			Age NewAge(string name, float scale, params string[] deactivate)
-			{
-				var age = ScriptableObject.CreateInstance<Age>();
-				age.name = name;
-				age.Scale = scale;
-				age.AbilitiesTypesToDeactivate.AddRange(deactivate);
-				return age;
-			}
 			var kid = NewAge("Kid", 0.5f);
 			var grown = NewAge("Grown", 1, nameof(ChildAbility), nameof(Satiety));
 

@@ -16,12 +16,6 @@ namespace Game.Tests
 
 		static ParentAbility Parent => Player.Instance.GetAbility<ParentAbility>();
 
-		static void StandAt(float x, float z, int frames = 2)
-		{
-			Player.Instance.transform.position = new Vector3(x, 0, z);
-			Engine.RunFrames(frames);
-		}
-
 		// A fox of the pack taken to Home, and the make-child press; the birth takes six seconds.
 		static void MakeKits(int frames = 350)
 		{

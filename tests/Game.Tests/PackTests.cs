@@ -16,12 +16,6 @@ namespace Game.Tests
 
 		static GetAllysAbility Pack => Player.Instance.GetAbility<GetAllysAbility>();
 
-		static void StandAt(float x, float z, int frames = 2)
-		{
-			Player.Instance.transform.position = new Vector3(x, 0, z);
-			Engine.RunFrames(frames);
-		}
-
 		static void Restart()
 		{
 			Commands.Run("click Pause");

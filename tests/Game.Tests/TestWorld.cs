@@ -37,6 +37,13 @@ namespace Game.Tests
 			Host.Commands.Run("click Next");
 		}
 
+		// The player put at (x, 0, z), then a few frames for its triggers.
+		protected static void StandAt(float x, float z, int frames = 2)
+		{
+			Player.Instance.transform.position = new Vector3(x, 0, z);
+			Engine.RunFrames(frames);
+		}
+
 		public void Dispose()
 		{
 			Engine.Reset();
