@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -36,8 +37,13 @@ namespace Game.Tests
 			Assert.Matches("Countdown text=\"\\d+s\"", Commands.Screen());
 			for (int i = 0; i < 1000 && Raid.Status != BossRaid.RaidStatus.Fight; i++) Engine.RunFrames(1);
 			Assert.Equal(BossRaid.RaidStatus.Fight, Raid.Status);
-			Engine.RunFrames(100);
+			// A running idle tactic gives way to a raid tactic only by chance on each strategy tick.
 			var screen = Commands.Screen();
+			for (int i = 0; i < 50 && !Regex.IsMatch(screen, "tactic (FightBoss|RunToRaidPoint)"); i++)
+			{
+				Engine.RunFrames(20);
+				screen = Commands.Screen();
+			}
 			Assert.Contains("Bear(Clone)", screen);
 			Assert.Contains("BossHealth", screen);
 			Assert.Matches("tactic (FightBoss|RunToRaidPoint)", screen);
