@@ -42,6 +42,10 @@ namespace Host
 			var ageAbility = Ability<AgeAbility>(s.player);
 			ageAbility.ages = s.prefabs.playerAges;
 			ageAbility.selected = 0;
+			// While the player is a cub, a grown kit of the family follows it as a ghost ally.
+			var ghost = Ability<SummonGhostAbility>(s.player);
+			ghost.childPlayerAge = s.prefabs.playerAges[0];
+			ghost.allyGhostAge = s.prefabs.allies.Find(a => a.name == "Kit").GetComponentInChildren<AgeAbility>(true).ages[1];
 			LevelAbility.LevelPreset Level(string age, int xp, float modifier) => new LevelAbility.LevelPreset
 			{
 				ageName = age, xpToNextLevel = xp, moveSpeedModifier = modifier, attackModifier = modifier, healthModifier = modifier,

@@ -39,7 +39,7 @@ namespace Game.Tests
 			Assert.Equal(BossRaid.RaidStatus.Fight, Raid.Status);
 			// A running idle tactic gives way to a raid tactic only by chance on each strategy tick.
 			var screen = Commands.Screen();
-			for (int i = 0; i < 50 && !Regex.IsMatch(screen, "tactic (FightBoss|RunToRaidPoint)"); i++)
+			for (int i = 0; i < 50 && Raid.Status == BossRaid.RaidStatus.Fight && !Regex.IsMatch(screen, "tactic (FightBoss|RunToRaidPoint)"); i++)
 			{
 				Engine.RunFrames(20);
 				screen = Commands.Screen();

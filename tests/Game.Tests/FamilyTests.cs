@@ -6,7 +6,8 @@ using Xunit;
 namespace Game.Tests
 {
 	// Home is at (10, 0, 10); foxes of the player's side stand at z 0.3, x 6, 7.5 and 9; apples lie
-	// at (-4, 0, -5) and (-4, 0, -3), a berry bush at (-8, 0, -4).
+	// at (-4, 0, -5) and (-4, 0, -3), a berry bush at (-8, 0, -4). The cub player's ghost is a grown
+	// kit too, so the screen shows one "Kit(Clone)" more than the kits born.
 	public class FamilyTests : TestWorld
 	{
 		public FamilyTests()
@@ -49,8 +50,7 @@ namespace Game.Tests
 		{
 			MakeKits();
 			var screen = Commands.Screen();
-			Assert.Equal(2, screen.Split("Kit(Clone) at").Length - 1);
-			Assert.Contains("age Kid size 0.50", screen);
+			Assert.Equal(2, screen.Split("age Kid size 0.50").Length - 1);
 			Assert.DoesNotContain("ally in pack", screen);
 			Assert.Contains("Money text=\"50\"", screen);
 
@@ -64,10 +64,10 @@ namespace Game.Tests
 			Feed(-8, -4);
 			screen = Commands.Screen();
 			Assert.DoesNotContain("age Kid", screen);
-			Assert.Equal(2, screen.Split("age Grown size 1.00").Length - 1);
+			Assert.Equal(3, screen.Split("age Grown size 1.00").Length - 1);
 
 			Restart();
-			Assert.Equal(2, Commands.Screen().Split("Kit(Clone) at").Length - 1);
+			Assert.Equal(3, Commands.Screen().Split("Kit(Clone) at").Length - 1);
 			Assert.Equal(2, Parent.grownChilds.Count);
 		}
 
@@ -76,7 +76,7 @@ namespace Game.Tests
 		{
 			StandAt(10, 8, 350);
 			Assert.Equal("no active button MakeChild", Commands.Run("click MakeChild"));
-			Assert.DoesNotContain("Kit", Commands.Screen());
+			Assert.DoesNotContain("age Kid", Commands.Screen());
 		}
 
 		// The birth is one a family: the button stays off until every kit is dead.
@@ -108,8 +108,19 @@ namespace Game.Tests
 
 			Restart();
 			var screen = Commands.Screen();
-			Assert.Equal(2, screen.Split("Kit(Clone) at").Length - 1);
+			Assert.Equal(3, screen.Split("Kit(Clone) at").Length - 1);
 			Assert.Equal(1, screen.Split("ally in pack").Length - 1);
+		}
+
+		// A cub is followed by a ghost ally, which goes when the cub grows.
+		[Fact]
+		public void ACubHasAGhostAllyUntilItGrows()
+		{
+			Engine.RunFrames(100);
+			Assert.Matches(@"Kit\(Clone\) at \(.*\) health 50/50 age Grown size 1.00 ally\n", Commands.Screen());
+			Player.Instance.GetAbility<AgeAbility>().Grow();
+			Engine.RunFrames(2);
+			Assert.DoesNotContain("Kit", Commands.Screen());
 		}
 
 		// Laid eggs hatch into the kits after their timer.
@@ -121,7 +132,7 @@ namespace Game.Tests
 			makeChild.eggGrowTimer = 2;
 			MakeKits(320);
 			Assert.Equal(2, makeChild.eggs.Count);
-			Assert.DoesNotContain("Kit", Commands.Screen());
+			Assert.DoesNotContain("age Kid", Commands.Screen());
 			Engine.RunFrames(200);
 			Assert.Empty(makeChild.eggs);
 			Assert.Equal(2, Commands.Screen().Split("age Kid").Length - 1);

@@ -112,7 +112,8 @@ namespace Game.Tests
 			Commands.Run("click Map");
 			Engine.RunFrames(1);
 			Assert.Single(Marks("Kids"));
-			Assert.Equal(3, Marks("Female").Length);
+			// The three foxes and the cub's ghost.
+			Assert.Equal(4, Marks("Female").Length);
 			Assert.Single(Marks("TargetMark"));
 
 			Player.Instance.transform.position = new Vector3(30, 0, -20);

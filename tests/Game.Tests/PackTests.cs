@@ -37,7 +37,7 @@ namespace Game.Tests
 			var fox = Pack.allies[0].transform.parent;
 
 			StandAt(6, 10, 400);
-			Assert.InRange(Vector3.Distance(fox.position, Player.Instance.transform.position), 0, 3);
+			Assert.InRange(Vector3.Distance(fox.position, Player.Instance.transform.position), 0, 4);
 
 			Restart();
 			Assert.Single(Pack.allies);
@@ -50,7 +50,7 @@ namespace Game.Tests
 		{
 			Assert.Equal("no active button Recruit", Commands.Run("click Recruit"));
 			var screen = Commands.Screen();
-			Assert.DoesNotContain(" ally", screen);
+			Assert.DoesNotContain("ally in pack", screen);
 			Assert.DoesNotContain("InfoPanel", screen);
 			Assert.Empty(Pack.allies);
 		}

@@ -20,6 +20,8 @@ namespace Game.Tests
 			Environment.SetEnvironmentVariable("GAME_DATA", dataPath);
 			PlayerPrefs.ReloadFromDisk();
 			Engine.Reset();
+			// The same draws each run, so where the cub's ghost comes and who moves where repeat.
+			UnityEngine.Random.InitState(1);
 			Host.Scenes.Register();
 			SceneManager.LoadScene(0);
 		}
