@@ -1,6 +1,6 @@
-// Moving on the ground: the walk's speed, sprint held on its button, the long jump with its flight
-// stats, howl with its cooldown, the camera rig turned from the right half of the screen, and the
-// forward/back buttons. Sprint and the forward/back buttons are held: `pointer X Y down` on them
+// Moving on the ground: the walk's speed, sprint held on its button, the plain jump, the long jump
+// with its flight stats, howl with its cooldown, the camera rig turned from the right half of the
+// screen, and the forward/back buttons. Sprint and the forward/back buttons are held: `pointer X Y down` on them
 // (Sprint at 1700 200, Forward at 160 400, Back at 160 200, the camera area x > 960), then `up`.
 // In the air, in water and on walls: see InAirAndWater below.
 using System.Collections.Generic;
@@ -65,6 +65,8 @@ namespace Host
 			Flight<FlightDistanceAbility>(0.25f, 0.3f, 0.35f, 0.4f, 0.45f, 0.5f);
 			Flight<FatigueAbility>(30, 27, 24, 21, 18, 15);
 
+			// The plain jump pushes the body (its Rigidbody, below) up and forward for 10 endurance.
+			ActiveAbility<JumpAbility>(player, s.controls, "Jump");
 			// Howl sets its cooldown's multiplier, then the button starts the 60 s cooldown.
 			var howl = ActiveAbility<HowlAbility>(player, s.controls, "Howl");
 			var cooldown = Image("Cooldown", howl.button.transform, true).gameObject.AddComponent<btnCd>();
@@ -101,6 +103,7 @@ namespace Host
 			change.type = PassiveAbility.RefreshType.None;
 			var longJump = player.GetComponentInChildren<LongJumpAbility>(true);
 			var sleep = player.GetComponentInChildren<SleepAbility>(true);
+			var plainJump = player.GetComponentInChildren<JumpAbility>(true);
 
 			// Speed and turn as the flight stats give them at level 0.
 			var fly = Ability<FlyAbility>(player);
@@ -118,13 +121,14 @@ namespace Host
 			var surf = Ability<WaterSurfAbility>(player);
 			surf.type = PassiveAbility.RefreshType.FixedUpdate;
 			surf.layerMask = LayerMask.GetMask("Water");
-			surf.abilitiesToDeactivate = new Ability[] { longJump, sleep };
-			fly.abilitiesToDeactivate = new List<Ability> { longJump, sleep, surf };
-			swim.abilitiesToDeactivate = new List<Ability> { longJump, sleep, surf };
+			surf.abilitiesToDeactivate = new Ability[] { longJump, plainJump, sleep };
+			fly.abilitiesToDeactivate = new List<Ability> { longJump, plainJump, sleep, surf };
+			swim.abilitiesToDeactivate = new List<Ability> { longJump, plainJump, sleep, surf };
 
-			// Crawling takes its shape from a capsule, and a fall from it is left to the body's gravity.
+			// Crawling takes its shape from a capsule, and a fall from it is left to the body's gravity;
+			// the body's drag lets a plain jump's push die away about its length forward.
 			Add<CapsuleCollider>(player.gameObject, c => { c.isTrigger = true; c.height = 1; c.radius = 0.5f; c.center = new Vector3(0, 0.5f, 0); });
-			Add<Rigidbody>(player.gameObject, r => r.useGravity = false);
+			Add<Rigidbody>(player.gameObject, r => { r.useGravity = false; r.drag = 1; });
 			var wall = Ability<WallMoveAbility>(player);
 			wall.moveSpeed = 2;
 			wall.raycastMask = LayerMask.GetMask("Ground");

@@ -80,6 +80,20 @@ namespace Game.Tests
 			Assert.InRange(Endurance.Value, 63, 68);
 		}
 
+		[Fact]
+		public void APlainJumpPushesTheAnimalUpAndForwardAndSpendsEndurance()
+		{
+			Frames("click Jump", 10);
+			Assert.True(Y > 0.5f);
+			Assert.Equal(90, Endurance.Value, 0);
+			Engine.RunFrames(200);
+			Assert.Equal(0, Y, 1);
+			// About its length of 3 forward, and still.
+			Assert.InRange(Z, -1.5f, -0.5f);
+			Engine.RunFrames(50);
+			Assert.InRange(Z, -1.5f, -0.5f);
+		}
+
 		[Theory]
 		[InlineData(0.5f, false)]   // less than one tick's fatigue (30 × 0.02): no jump
 		[InlineData(3f, true)]      // runs out in the air: a hop, and down again
