@@ -36,15 +36,6 @@ namespace Game.Tests
 			Assert.Null(Commands.Run("click FeedChild"));
 		}
 
-		static void Restart()
-		{
-			Commands.Run("click Pause");
-			Commands.Run("click MainMenu");
-			Engine.RunFrames(5);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-		}
-
 		[Fact]
 		public void KitsBornAtHomeGrowUpAfterThreeFeedsAndComeBackAfterARestart()
 		{

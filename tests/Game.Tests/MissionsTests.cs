@@ -26,15 +26,6 @@ namespace Game.Tests
 
 		static Task Current => Mission.Instance.currentTask;
 
-		static void Restart(string mode)
-		{
-			Commands.Run("click Pause");
-			Commands.Run("click MainMenu");
-			Engine.RunFrames(5);
-			Commands.Run("click " + mode);
-			Engine.RunFrames(5);
-		}
-
 		static void StandAt(float x, float z, float yaw = 0)
 		{
 			Player.Instance.transform.position = new Vector3(x, 0, z);

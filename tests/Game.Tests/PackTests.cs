@@ -16,15 +16,6 @@ namespace Game.Tests
 
 		static GetAllysAbility Pack => Player.Instance.GetAbility<GetAllysAbility>();
 
-		static void Restart()
-		{
-			Commands.Run("click Pause");
-			Commands.Run("click MainMenu");
-			Engine.RunFrames(5);
-			Commands.Run("click FreePlay");
-			Engine.RunFrames(5);
-		}
-
 		[Fact]
 		public void ARecruitedFoxFollowsThePlayerAndComesBackAfterARestart()
 		{

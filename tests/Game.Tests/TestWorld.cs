@@ -39,6 +39,16 @@ namespace Game.Tests
 			Host.Commands.Run("click Next");
 		}
 
+		// Back to the main menu from the pause panel, and into the game again in the given mode.
+		protected static void Restart(string mode = "FreePlay")
+		{
+			Host.Commands.Run("click Pause");
+			Host.Commands.Run("click MainMenu");
+			Engine.RunFrames(5);
+			Host.Commands.Run("click " + mode);
+			Engine.RunFrames(5);
+		}
+
 		// The player put at (x, 0, z), then a few frames for its triggers.
 		protected static void StandAt(float x, float z, int frames = 2)
 		{
