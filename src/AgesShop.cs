@@ -88,6 +88,8 @@ public class AgesShop : ShopPanel
 	            }
             }
             ageAbility.SetCustom(selectedAge);
+            // A level-up's age is kept as the shop's choice too, so a restart keeps it.
+            ageAbility.AgeChanged += age => { selectedAge = age.selected; SavePlayerPrefs(); };
 	        initialized = true;
 	    }
 	}

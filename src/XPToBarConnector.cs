@@ -46,11 +46,13 @@ public class XPToBarConnector : MonoBehaviour {
             prevLevel = level;
             var effect = Player.Instance.GetAbility<LevelAbility>().dlyaTogoChtoProducerPridumalKostyl;
 
-            // Health, endurance and hunger bonuses are fractions of each stat's maximum; speed and
-            // attack fractions are shown as percentages.
-            string s = "Health +" + (int)(effect.health * Player.Instance.GetAbility<Health>().maxValue);
-            s += '\n' + "Endurance +" + (int)(effect.endurance * Player.Instance.GetAbility<Endurance>().maxValue);
-            s += '\n' + "Hunger +" + (int)(effect.hunger * Player.Instance.GetAbility<Satiety>().maxValue);
+            // Health, endurance and hunger bonuses are fractions of each stat's maximum before the
+            // level's multiplier, which is already applied here; speed and attack fractions are
+            // shown as percentages.
+            int Bonus(float fraction, StatAbility stat) => Mathf.RoundToInt(fraction * stat.maxValue / stat.maxValueMultiplier);
+            string s = "Health +" + Bonus(effect.health, Player.Instance.GetAbility<Health>());
+            s += '\n' + "Endurance +" + Bonus(effect.endurance, Player.Instance.GetAbility<Endurance>());
+            s += '\n' + "Hunger +" + Bonus(effect.hunger, Player.Instance.GetAbility<Satiety>());
     s += '\n' + "Speed +" + (int)(effect.speed * 100);
             s += '\n' + "Attack +" + (int)(effect.attack * 100);
             

@@ -20,6 +20,8 @@ namespace Host
 			Stat<Satiety>(-1);
 			Stat<WaterStat>(-1.5f);
 			Stat<Sleepinness>(-0.3f);
+			// Standing refills endurance at its regenRate; a slow walk at half of this.
+			Stat<Endurance>(10);
 
 			var sleep = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
 			sleep.name = "Sleep";

@@ -45,6 +45,7 @@ namespace Game.Tests
 			Assert.Equal(0, BarWidth, 1);
 			Assert.Equal(1.2f, player.GetAbility<AttackAbility>().damageMultiplier, 3);
 			Assert.Equal(1.2f, player.GetAbility<Health>().maxValueMultiplier, 3);
+			Assert.Equal(120, player.GetAbility<Health>().maxValue, 3);
 			Assert.Equal(1.2f, player.GetAbility<MoveAbility>().speedMultiplier, 3);
 		}
 
@@ -118,6 +119,14 @@ namespace Game.Tests
 			Assert.Equal("Cub", Age.currentAge.name);
 			Assert.Equal(1f, player.transform.localScale.x);
 			Assert.Empty(sleep.deactivators);
+		}
+
+		[Fact]
+		public void TheAgeALevelGaveIsKeptAtTheNextStart()
+		{
+			user.level.Value = 2;
+			Restart();
+			Assert.Contains("age Young size 1.25", Commands.Screen());
 		}
 	}
 }

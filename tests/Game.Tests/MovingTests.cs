@@ -38,6 +38,8 @@ namespace Game.Tests
 			screen = Commands.Screen();
 			Assert.Contains("Player at (2.0, 0.0, -10.0)", screen);
 			Assert.Contains("camera at (2.0, 3.0, -4.0) facing 180", screen);
+			// Standing refills the endurance that the sprint took.
+			Assert.Equal(100, Endurance.Value, 0);
 		}
 
 		[Theory]
@@ -68,7 +70,7 @@ namespace Game.Tests
 		public void ALongJumpLiftsTheAnimalBringsItDownAndSpendsEndurance()
 		{
 			// Walking on, endurance doesn't come back.
-			Commands.Run("axis Vertical 1");
+			Frames("axis Vertical 1", 1);
 			Frames("click LongJump", 25);
 			Assert.True(Y > 1.4f);
 			Assert.DoesNotContain("LongJump", Commands.Screen());
@@ -85,7 +87,8 @@ namespace Game.Tests
 		{
 			Frames("click Jump", 10);
 			Assert.True(Y > 0.5f);
-			Assert.Equal(90, Endurance.Value, 0);
+			// 10 spent, and 0.2 s of standing's refill.
+			Assert.Equal(92, Endurance.Value, 0);
 			Engine.RunFrames(200);
 			Assert.Equal(0, Y, 1);
 			// About its length of 3 forward, and still.

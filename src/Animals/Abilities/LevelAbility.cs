@@ -169,6 +169,7 @@ namespace Animals.Abilities
 			
 			Health healthAbility = animal.GetAbility<Health>();
 			healthAbility.maxValueMultiplier = healthModifier;
+			healthAbility.UpdateLevel();
 			dlyaTogoChtoProducerPridumalKostyl.health = healthModifier - dlyaTogoChtoProducerPridumalKostyl.prevHealth;
 			dlyaTogoChtoProducerPridumalKostyl.prevHealth = healthModifier;
 
@@ -178,6 +179,7 @@ namespace Animals.Abilities
 			
 			Endurance enduranceAbility = animal.GetAbility<Endurance>();
 			enduranceAbility.maxValueMultiplier = enduranceModifier;
+			enduranceAbility.UpdateLevel();
 			dlyaTogoChtoProducerPridumalKostyl.endurance = enduranceModifier - dlyaTogoChtoProducerPridumalKostyl.prevEndurance;
 			dlyaTogoChtoProducerPridumalKostyl.prevEndurance = enduranceModifier;
 			
@@ -187,6 +189,7 @@ namespace Animals.Abilities
 			
 			Satiety hungerAbility = animal.GetAbility<Satiety>();
 			hungerAbility.maxValueMultiplier = hungerModifier;
+			hungerAbility.UpdateLevel();
 			dlyaTogoChtoProducerPridumalKostyl.hunger = hungerModifier - dlyaTogoChtoProducerPridumalKostyl.prevHunger;
 			dlyaTogoChtoProducerPridumalKostyl.prevHunger = hungerModifier;
 
@@ -196,6 +199,7 @@ namespace Animals.Abilities
 			
 			Sleepinness sleepinessAbility = animal.GetAbility<Sleepinness>();
 			sleepinessAbility.maxValueMultiplier = sleepModifier;
+			sleepinessAbility.UpdateLevel();
 		}
 	}
 }
