@@ -74,7 +74,10 @@ namespace Host
 		public static GameObject Canvas(string name)
 		{
 			var go = Root(name);
-			go.AddComponent<RectTransform>();
+			// A screen-space overlay: it covers the screen, whose corner is its point (0, 0).
+			var rect = go.AddComponent<RectTransform>();
+			rect.sizeDelta = new Vector2(Screen.width, Screen.height);
+			rect.localPosition = rect.sizeDelta / 2;
 			go.AddComponent<Canvas>();
 			return go;
 		}

@@ -36,7 +36,10 @@ namespace Host
 				case "pointer":
 					var rest = parts[2].Split(' ');
 					var phase = rest[1] == "down" ? TouchPhase.Began : rest[1] == "up" ? TouchPhase.Ended : TouchPhase.Moved;
-					Input.SetPointer(new Vector3(float.Parse(parts[1], Inv), float.Parse(rest[0], Inv)), phase);
+					var at = new Vector3(float.Parse(parts[1], Inv), float.Parse(rest[0], Inv));
+					// `pointer X Y PHASE 2`: a second finger beside the first, as for a pinch.
+					if (rest.Length > 2 && rest[2] == "2") { Input.SetSecondTouch(at, phase); return null; }
+					Input.SetPointer(at, phase);
 					Pointer.Send(Input.mousePosition, phase);
 					return null;
 				case "network":

@@ -1,7 +1,7 @@
 // The event system's part of the host's `pointer`: of the raycast-target graphics under a held
 // finger the last made is taken as the front-most, and the nearest handler at or above it gets the
 // pointer events as Unity sends them for a touch: enter and down when pressed, exit and enter as the
-// finger slides, up and exit when lifted. Canvases are screen-space overlays centred on the screen.
+// finger slides, up and exit when lifted. Canvases are screen-space overlays: a point is the screen's.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -16,10 +16,9 @@ namespace Host
 		public static void Send(Vector2 point, TouchPhase phase)
 		{
 			var data = new PointerEventData(EventSystem.current) { position = point };
-			var world = new Vector3(point.x - Screen.width / 2f, point.y - Screen.height / 2f);
 			var hit = !Input.GetMouseButton(0) ? null : Engine.Objects.LastOrDefault(o => o.activeInHierarchy
 				&& o.GetComponent<Graphic>() is Graphic g && g.enabled && g.raycastTarget
-				&& g.rectTransform.rect.Contains(g.rectTransform.InverseTransformPoint(world)));
+				&& g.rectTransform.rect.Contains(g.rectTransform.InverseTransformPoint(point)));
 			if (phase == TouchPhase.Ended)
 				Handler<IPointerUpHandler>(pressed)?.OnPointerUp(data);
 			if (hit != over)

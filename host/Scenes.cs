@@ -202,6 +202,10 @@ namespace Host
 			ui.damageFader = Image("DamageFader", canvas);
 			ui.ingamePanel = RecordsPanel("RecordsPanel", hud.transform);
 			var map = Panel("MapPanel", canvas, false);
+			var mapRect = (RectTransform)map.transform;
+			mapRect.anchorMin = Vector2.zero;
+			mapRect.anchorMax = Vector2.one;
+			mapRect.sizeDelta = Vector2.zero;
 			var mapCamera = Root("MapCamera");
 			mapCamera.transform.position = new Vector3(0, 100, 0);
 			mapCamera.transform.rotation = Quaternion.Euler(90, 0, 0);

@@ -1,6 +1,8 @@
 // The map: the Map button opens the map panel (state Map), whose camera centres on the player and
 // stays inside the corners (-200, -200) and (200, 200); a one-finger drag (`pointer X Y down`,
-// `move`, `frames 1`, `up`) pans it, half a unit a pixel at the start zoom. The legend controller
+// `move`, `frames 1`, `up`) pans it, half a unit a pixel at the start zoom; two fingers (the second
+// is `pointer X Y down|move|up 2`) zoom it; with the cheats on, a double click moves the player to
+// that spot (the map panel covers the screen). The legend controller
 // lists the legend rows on the panel and puts marks at the map camera's height: the player, home,
 // the pack's foxes (Female, kits Kids), the boss and the current mission target. CloseMap goes back.
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Input (engine): reads what the host sets through SetAxis/SetButton/SetPointer; Down/Up flags last until EndFrame.
+// Stand-in for UnityEngine.Input (engine): reads what the host sets through SetAxis/SetButton/SetPointer/SetSecondTouch; Down/Up flags last until EndFrame.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -9,8 +10,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
 		static bool mouseHeld, mouseDown, mouseUp;
-		static Touch? touch;
-		static Vector3 framePosition;
+		static Touch? touch, second;
+		static Vector3 framePosition, secondFrame;
 
 		public static Vector3 mousePosition { get; private set; }
 
@@ -24,13 +25,13 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 
-		public static int touchCount => touch.HasValue ? 1 : 0;
-		public static Touch[] touches => touch.HasValue ? new[] { touch.Value } : new Touch[0];
+		public static int touchCount => touches.Length;
+		public static Touch[] touches => new[] { touch, second }.Where(t => t.HasValue).Select(t => t.Value).ToArray();
 
 		public static Touch GetTouch(int index)
 		{
 			if (index < 0 || index >= touchCount) throw new ArgumentException("Index out of bounds.");
-			return touch.Value;
+			return touches[index];
 		}
 
 		// Host hooks.
@@ -72,6 +73,21 @@ namespace UnityEngine
 			};
 		}
 
+		// The second finger, as for a pinch: no mouse; Began puts it down, Moved drags, Ended lifts.
+		public static void SetSecondTouch(Vector3 screenPosition, TouchPhase phase)
+		{
+			if (phase == TouchPhase.Began) secondFrame = screenPosition;
+			else if (!second.HasValue) return;
+			else if (second.Value.phase == TouchPhase.Began) phase = TouchPhase.Began;
+			second = new Touch
+			{
+				fingerId = 1,
+				position = new Vector2(screenPosition.x, screenPosition.y),
+				deltaPosition = new Vector2(screenPosition.x - secondFrame.x, screenPosition.y - secondFrame.y),
+				phase = phase
+			};
+		}
+
 		// Called by Engine.Frame at the end of each frame.
 		public static void EndFrame()
 		{
@@ -79,6 +95,12 @@ namespace UnityEngine
 			up.Clear();
 			mouseDown = mouseUp = false;
 			framePosition = mousePosition;
+			if (second.HasValue)
+			{
+				var f = second.Value;
+				secondFrame = f.position;
+				second = f.phase == TouchPhase.Ended ? (Touch?)null : new Touch { fingerId = 1, position = f.position, phase = TouchPhase.Stationary };
+			}
 			if (!touch.HasValue) return;
 			var t = touch.Value;
 			if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled)
@@ -94,7 +116,7 @@ namespace UnityEngine
 			down.Clear();
 			up.Clear();
 			mouseHeld = mouseDown = mouseUp = false;
-			touch = null;
+			touch = second = null;
 			mousePosition = framePosition = default;
 		}
 	}

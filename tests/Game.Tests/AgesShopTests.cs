@@ -38,7 +38,7 @@ namespace Game.Tests
 			Assert.Contains("Player at (2.0, 0.0, 2.0) health 100/100 skin Brown age Young size 1.25", screen);
 			Assert.Equal(new[] { "Young", "Adult", "Cub" }, AgesShop.Instance.ageShopItems.Select(card => card.ageName.text));
 			Assert.Contains("AgePrice text=\"400\"", screen);
-			Assert.Contains("Mannequin at (0.0, 0.0, 0.0) skin Brown age Young size 1.25", screen);
+			Assert.Contains("Mannequin at (960.0, 540.0, 0.0) skin Brown age Young size 1.25", screen);
 		}
 
 		// The harmless mistake: an age dearer than the money is refused and stays on offer.

@@ -73,21 +73,58 @@ namespace Game.Tests
 			Assert.Contains("map view at (-150.0, -150.0) size 50.0", Commands.Screen());
 		}
 
+		// Two fingers from 300 px apart to the given distance, half a unit of size a pixel.
+		static void Pinch(float distance)
+		{
+			Commands.Run("pointer 810 540 down");
+			Commands.Run("pointer 1110 540 down 2");
+			Engine.RunFrames(1);
+			foreach (var phase in new[] { "move", "up" })
+			{
+				Commands.Run(FormattableString.Invariant($"pointer {960 - distance / 2} 540 {phase}"));
+				Commands.Run(FormattableString.Invariant($"pointer {960 + distance / 2} 540 {phase} 2"));
+				Engine.RunFrames(1);
+			}
+		}
+
 		[Fact]
-		public void TheZoomStaysWithinItsLimitsAndThePanSpeedFollowsIt()
+		public void ThePinchZoomStaysWithinItsLimitsAndThePanSpeedFollowsIt()
 		{
 			Enter("FreePlay");
+			Commands.Run("click Map");
+			Pinch(320);
+			Assert.Contains("map view at (2.0, 2.0) size 40.0", Commands.Screen());
+			Pinch(200);
+			Assert.Contains("map view at (2.0, 2.0) size 90.0", Commands.Screen());
 			// Wider than the area: the view keeps to half its shorter side, centred.
-			MapCamera.orthographicSize = 1000;
-			Commands.Run("click Map");
+			Pinch(0);
 			Assert.Contains("map view at (0.0, 0.0) size 200.0", Commands.Screen());
-			Commands.Run("click CloseMap");
-			MapCamera.orthographicSize = 1;
-			Commands.Run("click Map");
-			Assert.Contains("map view at (2.0, 2.0) size 10.0", Commands.Screen());
+			Pinch(1900);
+			Assert.Contains("map view at (0.0, 0.0) size 10.0", Commands.Screen());
 			// At size 10 a 100 px drag moves 100 * 2 * 10 / 200 = 10.
 			Drag(100, 0);
-			Assert.Contains("map view at (-8.0, 2.0) size 10.0", Commands.Screen());
+			Assert.Contains("map view at (-10.0, 0.0) size 10.0", Commands.Screen());
+		}
+
+		// With the cheats on, a double click on the map moves the player to that spot, and the world
+		// loads around it.
+		[Fact]
+		public void ADoubleClickOnTheMapMovesThePlayerThereAndTheWorldLoads()
+		{
+			Enter("FreePlay");
+			for (int i = 0; i < 10; i++)
+				Commands.Run(i % 2 == 0 ? "click CheatsTapLeft" : "click CheatsTapRight");
+			Commands.Run("click Map");
+			// The house at (-90, 90) to the view's centre.
+			Drag(184, -176);
+			Commands.Run("pointer 960 540 down");
+			Engine.RunFrames(2);
+			Commands.Run("pointer 960 540 down");
+			Engine.RunFrames(50);
+			var screen = Commands.Screen();
+			Assert.Contains("Player at (-90.0, 0.0, 90.0)", screen);
+			Assert.Contains("piece House(Clone) at (-90.0, 0.0, 90.0)", screen);
+			Assert.DoesNotContain("piece Rock(Clone)", screen);
 		}
 
 		[Theory]
