@@ -67,6 +67,8 @@ public class AIPlayer : Animal, IUser
 
 	void IUser.AddReplyRaidRequestCallback(System.Action<IUser, bool> raidRequestReplyAction)
 	{
+		// Removed first so a raid that asks again is not answered twice.
+		raidRequestReplyCallback -= raidRequestReplyAction;
 		raidRequestReplyCallback += raidRequestReplyAction;
 	}
 

@@ -222,10 +222,12 @@ public class BossRaid : MonoBehaviour
 
     private void GetRequestReply(IUser replier, bool reply)
     {
+        // An answer that comes once the fight has begun or the raid is over is too late.
+        if (Status == RaidStatus.Fight || Status == RaidStatus.Ended) return;
         // Remove first so CheckRequests sees this reply as answered whether it was accept or
-        // decline.
+        // decline; a dead user's yes counts as a no.
         awaitedPlayersList.Remove(replier);
-        if (reply)
+        if (reply && (replier as Animal).GetAbility<Health>().Value > 0)
         {
             AddParticipant(replier);
             // The first to accept triggers the invites to every other user.

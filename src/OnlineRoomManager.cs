@@ -185,8 +185,10 @@ public class OnlineRoomManager : Singleton<OnlineRoomManager>
                 for (int i = 0; i < playersCount; i++)
                 {
                     playerToDisconnect = players[i] as AIPlayer;
-                    // Bots in the BossRaid tactics group are never removed.
-                    if (playerToDisconnect != null && playerToDisconnect.GetAbility<StrategyAbility>().CurrentTacticsGroup != TacticsGroup.BossRaid)
+                    // Bots in the BossRaid tactics group, or in a raid before its fight, are never
+                    // removed.
+                    if (playerToDisconnect != null && playerToDisconnect.GetAbility<StrategyAbility>().CurrentTacticsGroup != TacticsGroup.BossRaid
+                        && (BossRaid.Instance == null || !BossRaid.Instance.participantsList.Contains(playerToDisconnect)))
                     {
                         availablePlayers.Add(playerToDisconnect);
                     }
@@ -210,6 +212,7 @@ public class OnlineRoomManager : Singleton<OnlineRoomManager>
         // Subscribers are told before the user leaves the list and before the object is destroyed,
         // so they can still read it.
         players.Remove(iUser);
+        Destroy(aIPlayer.mapMark);
         Destroy(aIPlayer.gameObject);
     }
 

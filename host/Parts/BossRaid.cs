@@ -1,7 +1,8 @@
 // The boss raid (multiplayer only): a raid point north of the start whose trigger asks the player
 // to start a raid, walls that close the arena during the countdown and the fight, the players'
 // circle and the boss's spot; the raid's interface (invitation and request panels with Yes/No, the
-// countdown and the boss bar); and the raid tactics of the simulated players.
+// countdown and the boss bar), beside the game panel so that it runs on under the map; and the raid
+// tactics of the simulated players.
 using System.Collections.Generic;
 using Animals.Abilities.AI;
 using Animals.UI;
@@ -30,7 +31,7 @@ namespace Host
 				r.minParticipantsCount = 3;
 			});
 
-			var module = Add<BossRaidUIModule>(Panel("BossRaidPanel", s.hud, false));
+			var module = Add<BossRaidUIModule>(Panel("BossRaidPanel", s.canvas, false));
 			RequestRaidUIPanel Request(string name, string message)
 			{
 				var panel = Add<RequestRaidUIPanel>(Panel(name, module.transform, false));

@@ -1,6 +1,6 @@
 // The online room: the remote player prefab the OnlineRoomManager fills the room with (an AIPlayer
 // led by a strategy that idles or wanders, wearing one of two skins, its nickname shown over it),
-// the levels new profiles are drawn from, the nickname canvas and the chat that tells who connected and the panel of a lost connection.
+// the levels new profiles are drawn from, the nickname canvas (a billboard) and the chat that tells who connected and the panel of a lost connection.
 using Animals.Abilities.AI;
 using UnityEngine;
 using UnityEngine.UI;
@@ -20,6 +20,7 @@ namespace Host
 			nickCanvas.AddComponent<RectTransform>();
 			nickCanvas.transform.localPosition = new Vector3(0, 2, 0);
 			s.prefabs.canvasNickname = nickCanvas.AddComponent<Canvas>();
+			nickCanvas.AddComponent<Billboard>();
 			Text("Nickname", nickCanvas.transform);
 
 			T Part<T>(GameObject go, System.Action<T> set = null) where T : Component => Add(Child(typeof(T).Name, go.transform), set);
@@ -39,7 +40,8 @@ namespace Host
 			Part<StrategyAbility>(go, st => { st.type = timed; st.refreshTime = 0.5f; });
 			foreach (var tactics in new TacticsAbility[] { Part<IdleTacticsAbility>(go), Part<WalkingAroundTacticsAbility>(go) })
 			{
-				tactics.tacticsGroup = TacticsGroup.WalkingAround;
+				// Near the player or far from it (Easy or Manual) as well as in the raid's wake.
+				tactics.tacticsGroup = TacticsGroup.WalkingAround | TacticsGroup.Easy | TacticsGroup.Manual;
 				tactics.type = timed;
 				tactics.refreshTime = 1;
 				tactics.viewBounds = new Bounds(Vector3.zero, new Vector3(60, 20, 60));

@@ -38,7 +38,8 @@ namespace UnityEngine
 			{
 				bounds[i] = cols[i].bounds;
 				rbs[i] = cols[i].attachedRigidbody;
-				hasBody[i] = rbs[i] != null || cols[i].GetComponentInParent<CharacterController>() != null;
+				// As Unity: a disabled CharacterController is no body.
+				hasBody[i] = rbs[i] != null || cols[i].GetComponentInParent<CharacterController>() is CharacterController cc && cc.IsLive;
 			}
 
 			var current = new Dictionary<(int, int), Contact>();

@@ -30,6 +30,8 @@ namespace Game.Tests
 			foreach (var remote in Object.FindObjectsOfType<AIPlayer>())
 				typeof(AIPlayer).GetField("acceptRaidRequestPossibility", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(remote, 1f);
 			Commands.Run("click Yes");
+			// The raid's interface goes on under the open map.
+			Commands.Run("click Map");
 			for (int i = 0; i < 2000 && Raid.Status != BossRaid.RaidStatus.Countdown; i++) Engine.RunFrames(1);
 			Assert.True(Raid.participantsList.Count >= Raid.minParticipantsCount);
 			Assert.True(Raid.wallCollidersGameObject.activeSelf);
@@ -76,6 +78,59 @@ namespace Game.Tests
 			Engine.RunFrames(5);
 			Assert.Equal(BossRaid.RaidStatus.RequestSended, Raid.Status);
 			Assert.Contains("InvitePanel", Commands.Screen());
+		}
+
+		// A remote player answers each request once, however often the raid has asked for its
+		// answer.
+		[Fact]
+		public void ARemotePlayerAnswersEachRequestOnce()
+		{
+			IntoGame("Multiplayer");
+			Engine.RunFrames(20);
+			IUser remote = Object.FindObjectsOfType<AIPlayer>()[0];
+			int answers = 0;
+			System.Action<IUser, bool> count = (_, _) => answers++;
+			remote.AddReplyRaidRequestCallback(count);
+			remote.AddReplyRaidRequestCallback(count);
+			remote.RequestRaid(remote);
+			Engine.RunFrames(650);
+			Assert.Equal(1, answers);
+		}
+
+		// A dead player lying at the raid point asks nothing: a corpse is no body that enters.
+		[Fact]
+		public void ADeadPlayerAtTheRaidPointStartsNoRaid()
+		{
+			IntoGame("Multiplayer");
+			Engine.RunFrames(20);
+			var remote = Object.FindObjectsOfType<AIPlayer>()[0];
+			remote.GetAbility<Health>().ApplyDamage(null, "test", 1000);
+			remote.transform.position = new Vector3(2, 0, 12);
+			Engine.RunFrames(5);
+			Assert.Equal(BossRaid.RaidStatus.None, Raid.Status);
+		}
+
+		// A yes from the dead counts as a no, and answers that come after the fight has begun
+		// start no second countdown: one boss, and the fight goes on.
+		[Fact]
+		public void DeadAndLateAnswersLeaveTheRaidAsItIs()
+		{
+			ToRaidPoint();
+			var remotes = Object.FindObjectsOfType<AIPlayer>();
+			foreach (var remote in remotes)
+				typeof(AIPlayer).GetField("acceptRaidRequestPossibility", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(remote, 1f);
+			Commands.Run("click Yes");
+			var dead = remotes[0];
+			dead.GetAbility<Health>().ApplyDamage(null, "test", 1000);
+			for (int i = 0; i < 2000 && Raid.Status != BossRaid.RaidStatus.Fight; i++) Engine.RunFrames(1);
+			Assert.DoesNotContain(dead, Raid.participantsList);
+			Raid.boss.GetAbility<Health>().maxValue = 1e6f;
+			Raid.boss.GetAbility<Health>().Value = 1e6f;
+			// Asked again, as when walking into the raid's trigger.
+			((IUser)remotes[1]).RequestRaid(remotes[1]);
+			Engine.RunFrames(650);
+			Assert.Equal(BossRaid.RaidStatus.Fight, Raid.Status);
+			Assert.Single(Object.FindObjectsOfType<Bot>(), b => b.name == "Bear(Clone)");
 		}
 	}
 }

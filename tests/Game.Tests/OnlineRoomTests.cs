@@ -60,6 +60,50 @@ namespace Game.Tests
 			Assert.Contains(chat, line => seen.Any(n => line == "<color=\"green\">" + n + " connected to the game</color>"));
 			Assert.True(seen.Count > Remotes.Length, "some remote players left");
 			Assert.InRange(Remotes.Length + 1, 1, 7);
+			// Those who left took their map marks with them.
+			Commands.Run("click Map");
+			Assert.Equal(Remotes.Length, Commands.Screen().Split('\n').Count(l => l.StartsWith("  map mark RemotePlayer")));
+		}
+
+		// The name and level over a remote player is a billboard: twice as far from the camera, it
+		// is drawn twice as large, so it keeps its size on the screen.
+		[Fact]
+		public void TheNameOverARemotePlayerKeepsItsSizeOnTheScreen()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			var camera = Camera.main.transform;
+			Remotes[0].transform.position = camera.position + camera.forward * 10 - Vector3.up * 2;
+			Remotes[1].transform.position = camera.position + camera.forward * 20 - Vector3.up * 2;
+			Engine.RunFrames(1);
+			var near = Remotes[0].GetComponentInChildren<Canvas>().transform.localScale.x;
+			Assert.InRange(Remotes[1].GetComponentInChildren<Canvas>().transform.localScale.x / near, 1.9f, 2.1f);
+		}
+
+		// Far from the player (the cheap, Manual group) remote players still wander.
+		[Fact]
+		public void RemotePlayersFarFromThePlayerStillMove()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			var far = Remotes[0];
+			far.transform.position = new Vector3(90, 0, 90);
+			Engine.RunFrames(1000);
+			Assert.False(far.Active);
+			Assert.NotEqual(new Vector3(90, 0, 90), far.transform.position);
+		}
+
+		// Players in a raid are kept in the room until it ends, even before its fight starts.
+		[Fact]
+		public void TheRoomDropsNoPlayerWhoJoinedARaid()
+		{
+			Play("Multiplayer");
+			Engine.RunFrames(20);
+			OnlineRoomManager.Instance.minRoomMembers = OnlineRoomManager.Instance.maxRoomMembers = 1;
+			var joined = Remotes;
+			BossRaid.Instance.participantsList.AddRange(joined);
+			Engine.RunFrames(500);
+			Assert.Equal(joined.Length, Remotes.Length);
 		}
 
 		[Fact]
