@@ -91,6 +91,8 @@ public class AllyAbility : PassiveAbility, IItemChecker
 			var targetHealth = targetAnimal.GetAbility<Health>();
 			if (pathFindAbility.target == ally.transform || targetAnimal != null && targetHealth.Value == 0)
 			{
+				// A dead target is let go: the ally is followed unless another enemy is found.
+				if (targetHealth.Value == 0) pathFindAbility.SetTarget(this, ally.transform);
 				bool allyPresent = false;
 				// When following the ally or a dead target, looks around for active aggressive
 				// creatures to defend against; it returns to the ally if the ally is not in range.
@@ -102,7 +104,7 @@ public class AllyAbility : PassiveAbility, IItemChecker
 					{
 						var agressiveAbility = overAnimal.GetAbility<AgressiveAbility>();
 						var overHealth = overAnimal.GetAbility<Health>();
-						if (agressiveAbility != null && agressiveAbility.activated && overHealth != null && overHealth.Value >= 0)
+						if (agressiveAbility != null && agressiveAbility.activated && overHealth != null && overHealth.Value > 0)
 						{
 							pathFindAbility.SetTarget(this, overAnimal.transform);
 						}

@@ -54,6 +54,8 @@ public class FeedChildAbility : ActiveAbility, IItemChecker
 
     public void Fed()
     {
+        // With nothing in the mouth there is nothing to feed.
+        if (grabAbility.foodInMouth == null) return;
         feedTimes++;
 
         foreach (ChildAbility childAbility in parentAbility.childs)

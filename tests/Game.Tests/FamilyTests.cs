@@ -48,6 +48,11 @@ namespace Game.Tests
 			Engine.RunFrames(250);
 			var satiety = Parent.childs.Select(c => c.GetAbility<Satiety>()).ToList();
 			Assert.All(satiety, s => Assert.True(s.Value < s.maxValue));
+			// The harmless mistake: with an empty mouth, feeding does nothing and counts for nothing.
+			StandAt(10, 9);
+			Assert.Null(Commands.Run("click FeedChild"));
+			Assert.Equal(0, Player.Instance.GetAbility<FeedChildAbility>().feedTimes);
+			Assert.All(satiety, s => Assert.True(s.Value < s.maxValue));
 			Feed(-4, -5.5f);
 			Assert.All(satiety, s => Assert.Equal(s.maxValue, s.Value));
 			Feed(-4, -2.5f);

@@ -74,6 +74,10 @@ namespace Game.Tests
 			wolf.Damaged += (source, health, message) => bitten |= ((Component)source).transform.IsChildOf(fox);
 			Engine.RunFrames(400);
 			Assert.True(bitten);
+			// Its enemy dead, the ally follows the player again.
+			wolf.ApplyDamage(Player.Instance, "test", 1000);
+			StandAt(-4, 2, 300);
+			Assert.InRange(Vector3.Distance(fox.position, Player.Instance.transform.position), 0, 4);
 		}
 
 		[Fact]
