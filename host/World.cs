@@ -1,4 +1,5 @@
-// The world part of the host's `screen`: each active animal's name, position, health, skin and age.
+// The world part of the host's `screen`: each active animal's name, position, health, skin and age,
+// and the rest of the world down to the sounds that play.
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -78,6 +79,10 @@ namespace Host
 			if (location != null)
 				for (int i = 0; i < location.transform.childCount; i++)
 					sb.Append("  piece ").Append(location.transform.GetChild(i).name).Append(" at ").AppendLine(location.transform.GetChild(i).position.ToString());
+			// What is heard: each playing clip and its volume.
+			foreach (var source in Object.FindObjectsOfType<AudioSource>())
+				if (source.isPlaying)
+					sb.Append("  playing ").Append(source.clip.name).Append(" volume ").AppendLine(source.volume.ToString("0.00", inv));
 		}
 	}
 }

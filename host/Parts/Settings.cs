@@ -1,5 +1,7 @@
-// Settings and sound: the menu's settings panel with the sound and music sliders, and the music
-// the game manager's settings name for the menu and the game.
+// Settings and sound: the menu's settings panel with the sound and music sliders, the music the
+// game manager's settings name for the menu and the game, and the sounds of the abilities (named
+// after them), of moving (Step) and of bodies (Hurt, Death), as blank clips of a second.
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using static Host.Build;
@@ -31,6 +33,16 @@ namespace Host
 		static partial void Settings(GameScene s)
 		{
 			s.gameManager.settings.inGameMusic = Music("GameMusic");
+			static AudioClip Sound(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+			foreach (var ability in Object.FindObjectsOfType<ActiveAbility>(true))
+				ability.actionSounds = new List<AudioClip> { Sound(ability.GetType().Name.Replace("Ability", "")) };
+			foreach (var move in Object.FindObjectsOfType<BaseMoveAbility>(true))
+				move.moveSound = Sound("Step");
+			foreach (var health in Object.FindObjectsOfType<Health>(true))
+			{
+				health.attackedSound = Sound("Hurt");
+				health.deathSound = Sound("Death");
+			}
 		}
 	}
 }

@@ -106,7 +106,7 @@ namespace Game.Tests
 			Engine.RunFrames(40);
 			var screen = Commands.Screen();
 			Assert.Single(System.Text.RegularExpressions.Regex.Matches(screen, "Apple food"));
-			Assert.DoesNotContain("Grab", screen);
+			Assert.DoesNotContain("Grab [button", screen);
 			Assert.Contains("Attack [button]", screen);
 
 			StandAt(-4, -4.5f, 180);

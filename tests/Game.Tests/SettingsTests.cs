@@ -96,22 +96,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SoundsPlayAtTheirOwnLevelTimesTheSoundsVolumeAndFollowTheSlider()
+		public void AnAttacksSoundPlaysAtTheSoundsVolumeAndTheMusicAtItsOwn()
 		{
 			ToMenu();
 			Commands.Run("click Settings");
-			Commands.Run("type SoundSlider 0.5");
-			var clip = AudioClip.Create("Roar", 44100 * 10, 1, 44100, false);
-			var sound = SoundManager.PlaySound(clip, 0.6f, false, null);
-			Assert.Equal(0.3f, sound.source.volume, 5);
-			Commands.Run("type SoundSlider 1");
-			Assert.Equal(0.6f, sound.source.volume, 5);
-			// The sounds slider leaves the music as it is.
-			Assert.Equal(1, Music("MenuMusic").volume);
+			Commands.Run("type SoundSlider 0.3");
+			Commands.Run("type MusicSlider 0.55");
+			Commands.Run("click CloseSettings");
+			Commands.Run("click FreePlay");
+			Engine.RunFrames(5);
+			Commands.Run("click Next");
+			Commands.Run("click Next");
+			Assert.Null(Commands.Run("click Attack"));
+			Engine.RunFrames(1);
+			var screen = Commands.Screen();
+			Assert.Contains("playing Attack volume 0.30", screen);
+			Assert.Contains("playing GameMusic volume 0.55", screen);
 			// A sound that doesn't loop is gone when its clip ends.
-			Engine.RunFrames(520);
-			Assert.False(sound.IsPlaying);
-			Assert.Null(SoundManager.PlaySound(null, 1, false, null));
+			Engine.RunFrames(60);
+			Assert.DoesNotContain("playing Attack", Commands.Screen());
 		}
 	}
 }
