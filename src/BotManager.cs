@@ -38,6 +38,8 @@ public class BotManager : MonoBehaviour
         //Options for random item
         public Bot[] botsPrefabs;
         internal List<Bot> spawnedBots;
+        // The graph search queued last, aborted when the scene goes.
+        internal GetGraphPointsThreaded pointsJob;
         [Header("Удалять ли ботов на расстоянии. Выключает их, если false")]
         public bool destroyBotsOnDistance = true;
         public bool randomizeActiveBots;
@@ -164,7 +166,7 @@ public class BotManager : MonoBehaviour
         {
             if (threaded)
             {
-                var getGraphPointsThreaded = new GetGraphPointsThreaded();
+                var getGraphPointsThreaded = pointsJob = new GetGraphPointsThreaded();
                 getGraphPointsThreaded.outerBounds = outerBounds;
                 getGraphPointsThreaded.innerBounds = innerBounds;
                 ThreadsManager.Instance.AddJob(getGraphPointsThreaded);
@@ -394,6 +396,12 @@ public class BotManager : MonoBehaviour
     private void AddBot(Bot bot)
     {
         allBotsList.Add(bot);
+    }
+
+    private void OnDestroy()
+    {
+        // A search still queued when the scene goes would read a grid that is gone.
+        foreach (var area in botAreas) area.pointsJob?.Abort();
     }
 
     private void Start()

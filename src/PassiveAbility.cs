@@ -69,6 +69,13 @@ public abstract class PassiveAbility : Ability, IUpdatable, IFixedUpdatable
         StopMainCoroutine();
     }
 
+    protected virtual void OnDestroy()
+    {
+        // A part destroyed with its scene leaves no update behind, even one that a neighbour's
+        // teardown switched on again.
+        StopMainCoroutine();
+    }
+
     private void StopMainCoroutine()
     {
         if (mainCoroutine != null) 

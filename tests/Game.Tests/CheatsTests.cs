@@ -80,7 +80,9 @@ namespace Game.Tests
 			Commands.Run("click ClearPrefs");
 			Engine.RunFrames(10);
 			Shows("scene: Menu", "NicknamePanel");
+			// The game scene's teardown leaves nothing running into the next one.
 			Assert.DoesNotContain("DirectoryNotFound", Commands.Screen());
+			Assert.DoesNotContain("EXCEPTION", Commands.Screen());
 			Assert.False(Directory.Exists(Path.Combine(dataPath, "saves", "1")));
 		}
 

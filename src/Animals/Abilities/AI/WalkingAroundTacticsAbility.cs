@@ -57,6 +57,13 @@ namespace Animals.Abilities.AI
 			targetPosition = selectedNode == null ? animal.animalTransform.position : (Vector3)selectedNode.position;
 		}
 
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+			// A search still queued when the scene goes would read a grid that is gone.
+			getNodesThreadedJob?.Abort();
+		}
+
 		class GetNodesThreaded : ThreadedJob
 		{
 			public GraphNode selectedNode;
