@@ -47,9 +47,10 @@ public class TimeManager : MonoBehaviour
 	private List<IFixedUpdatable> fixedUpdatables = new List<IFixedUpdatable>();
 	private List<ILateUpdatable> lateUpdatables = new List<ILateUpdatable>();
 	/// <summary>
-	/// With scale 0.5 and 10 s of Unity time, Time is 5.
+	/// Starts at 0, so Time and DeltaTime read 0 until TimeScale is set. With scale 0.5 and 10 s of
+	/// Unity time, Time is 5.
 	/// </summary>
-	private float timeScale = 1;
+	private float timeScale;
 	private float deltaTime = 0;
 	public static float Time
 	{

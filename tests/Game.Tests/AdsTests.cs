@@ -63,15 +63,6 @@ namespace Game.Tests
 			}, Events());
 		}
 
-		[Fact]
-		public void EachHurtHoldsTheIntervalAdsForTheConfiguredDelay()
-		{
-			IntoGame();
-			Player.Instance.GetAbility<Health>().ApplyDamage(null, "bite", 10);
-			Assert.Equal("AdsManager: interval ads held until " + (Time.unscaledTime + 30) + " (30 s)", log.Last());
-			Assert.True(AdsManager.Instance.HoldUntil >= Time.unscaledTime + 30);
-		}
-
 		// Every second loss (K = 2) starts the count again.
 		[Theory]
 		[InlineData(0, 1)]

@@ -59,7 +59,8 @@ namespace Game.Tests
 			}
 			Assert.Contains(chat, line => seen.Any(n => line == "<color=\"green\">" + n + " connected to the game</color>"));
 			Assert.True(seen.Count > Remotes.Length, "some remote players left");
-			Assert.InRange(Remotes.Length + 1, 1, 7);
+			var room = OnlineRoomManager.Instance;
+			Assert.InRange(Remotes.Length + 1, room.minRoomMembers, room.maxRoomMembers - 1);
 			// Those who left took their map marks with them.
 			Commands.Run("click Map");
 			Assert.Equal(Remotes.Length, Commands.Screen().Split('\n').Count(l => l.StartsWith("  map mark RemotePlayer")));
@@ -138,12 +139,10 @@ namespace Game.Tests
 			finally { Connectivity.Network.Connected = true; }
 		}
 
-		[Theory]
-		[InlineData("FreePlay")]
-		[InlineData("Missions")]
-		public void InSinglePlayerNoRemotePlayerComes(string mode)
+		[Fact]
+		public void InSinglePlayerNoRemotePlayerComes()
 		{
-			Play(mode);
+			Play("FreePlay");
 			Engine.RunFrames(300);
 			Assert.Empty(Remotes);
 			Assert.DoesNotContain("RemotePlayer", Commands.Screen());

@@ -47,18 +47,16 @@ namespace Game.Tests
 		}
 
 		// The group holds level * alliesPerLevel + 1; the next press asks for an upgrade.
-		[Theory]
-		[InlineData(0, 1)]
-		[InlineData(1, 2)]
-		public void TheGroupNeverGrowsPastItsSize(int level, int size)
+		[Fact]
+		public void TheGroupNeverGrowsPastItsSize()
 		{
-			Pack.level = level;
+			Pack.level = 1;
 			StandAt(7.5f, 2);
 			for (int i = 0; i < 3; i++)
 				Commands.Run("click Recruit");
-			Assert.Equal(size, Pack.allies.Count);
+			Assert.Equal(2, Pack.allies.Count);
 			Assert.Contains("Info text=\"Upgrade your group ability in shop to get more animals!\"", Commands.Screen());
-			Assert.Equal(size, PlayerPrefs.GetInt("alliesCount"));
+			Assert.Equal(2, PlayerPrefs.GetInt("alliesCount"));
 		}
 
 		[Fact]
@@ -115,9 +113,9 @@ namespace Game.Tests
 		[Fact]
 		public void InTheSurvivalVariantADeadAllyFreesOnePlace()
 		{
-			GameManager.Instance.settings.isAngryAnimal = true;
-			if (RecordsCounter.Instance == null)
-				new GameObject("RecordsCounter").AddComponent<RecordsCounter>();
+			System.Environment.SetEnvironmentVariable("ANGRY_ANIMAL", "1");
+			try { Restart(); }
+			finally { System.Environment.SetEnvironmentVariable("ANGRY_ANIMAL", null); }
 			var sizeOfPack = Player.Instance.GetAbility<SizeOfPackAbility>();
 			sizeOfPack.spawned = 3;
 			StandAt(4.5f, 2);

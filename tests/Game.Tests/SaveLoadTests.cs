@@ -94,9 +94,11 @@ namespace Game.Tests
 		public void AnEmptyDataFolderStartsANewGame()
 		{
 			var errors = new System.Collections.Generic.List<string>();
-			Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+			Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error || type == LogType.Exception) errors.Add(text); };
+			Application.logMessageReceived += log;
 			Assert.Empty(Directory.GetFileSystemEntries(dataPath));
 			IntoGame("Missions");
+			Application.logMessageReceived -= log;
 			var screen = Commands.Screen();
 			Assert.Contains("Money text=\"0\"", screen);
 			Assert.Contains("Level text=\"Level 1\"", screen);

@@ -27,7 +27,7 @@ namespace Game.Tests
 		void Restart()
 		{
 			var saves = Path.Combine(dataPath, "saves");
-			SpinWait.SpinUntil(() => { Engine.RunFrames(1); return Directory.GetFiles(saves).Any(f => File.ReadAllText(f).Contains("\"Bobby\"")); }, 5000);
+			Assert.True(SpinWait.SpinUntil(() => { Engine.RunFrames(1); return Directory.GetFiles(saves).Any(f => File.ReadAllText(f).Contains("\"Bobby\"")); }, 5000));
 			Engine.Reset();
 			SoundManager.globalSoundsVolume = 1;
 			SoundManager.globalMusicVolume = 1;

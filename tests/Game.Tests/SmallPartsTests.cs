@@ -64,7 +64,7 @@ namespace Game.Tests
 			TimeManager.RemoveUpdateCallback(tick);
 			Engine.RunFrames(2);
 			Assert.Equal(5, calls);
-			Assert.Equal(Time.time, TimeManager.Time, 4);
+			Assert.Equal(0, TimeManager.Time);
 			TimeManager.TimeScale = 0.5f;
 			Assert.Equal(Time.time * 0.5f, TimeManager.Time, 4);
 			Assert.Equal(0.01f, TimeManager.DeltaTime, 4);
@@ -113,16 +113,33 @@ namespace Game.Tests
 		{
 			Engine.RunFrames(10);
 			SlowJob.most = 0;
-			int done = 0, tempDone = 0;
+			int done = 0;
 			for (int i = 0; i < 5; i++)
 				ThreadsManager.Instance.AddJob(new SlowJob(j => done++) { fail = i == 2 });
-			ThreadsManager.Instance.AddJob(new ThreadsTester.TempJobClass(j => tempDone++));
 			ThreadsManager.Instance.AddJob(null);
-			for (int i = 0; i < 500 && done + tempDone < 6; i++, Thread.Sleep(5))
+			for (int i = 0; i < 500 && done < 5; i++, Thread.Sleep(5))
 				Engine.RunFrames(1);
 			Engine.RunFrames(2);
-			Assert.Equal((5, 1), (done, tempDone));
+			Assert.Equal(5, done);
 			Assert.Equal(2, SlowJob.most);
+		}
+
+		// The tester queues a hundred jobs a second while useThreads is on, and the manager works
+		// them off.
+		[Fact]
+		public void TheThreadsTesterQueuesABatchOfJobsEachSecondWhileItUsesThreads()
+		{
+			Engine.RunFrames(10);
+			var queue = (System.Collections.ICollection)typeof(ThreadsManager).GetField("jobsQueue", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ThreadsManager.Instance);
+			var tester = Obj("ThreadsTester").AddComponent<ThreadsTester>();
+			Engine.RunFrames(1);
+			Assert.InRange(queue.Count, 90, 100);
+			tester.useThreads = false;
+			for (int i = 0; i < 500 && queue.Count > 0; i++, Thread.Sleep(5))
+				Engine.RunFrames(1);
+			Assert.Equal(0, queue.Count);
+			Engine.RunFrames(60);
+			Assert.Equal(0, queue.Count);
 		}
 
 		[Fact]

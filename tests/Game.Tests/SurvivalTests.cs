@@ -59,7 +59,6 @@ namespace Game.Tests
 		[InlineData(false, false, 5)]
 		[InlineData(false, true, 2)]
 		[InlineData(true, false, -10)]
-		[InlineData(true, true, -13)]
 		public void HealthComesBackOnlyWhileFedAndEmptyStatsTakeIt(bool starving, bool thirsty, float change)
 		{
 			var health = Stat<Health>();

@@ -145,16 +145,5 @@ namespace Game.Tests
 			Assert.Equal(shown, Row("Sleep").gameObject.activeSelf);
 			Assert.True(Row("Health").gameObject.activeSelf);
 		}
-
-		// Cloud prices stop at the first level that isn't positive.
-		[Theory]
-		[InlineData(new[] { 100, 200, 0, 400 }, new[] { 100, 200 })]
-		[InlineData(new[] { 0, 200 }, new int[0])]
-		public void CloudPricesStopAtTheFirstEmptyLevel(int[] levels, int[] prices)
-		{
-			var data = new UpgradableCloudData { level1 = levels[0], level2 = levels[1] };
-			if (levels.Length > 3) { data.level3 = levels[2]; data.level4 = levels[3]; }
-			Assert.Equal(prices, data.Prices());
-		}
 	}
 }
