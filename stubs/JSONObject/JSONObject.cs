@@ -1,7 +1,6 @@
 // Stand-in for JSONObject (Defective Studios' JSONObject asset): a JSON tree parsed and printed through System.Text.Json.
 // An object node has list (values) and keys (names) side by side; an array node has list only; other nodes have neither.
 // maxDepth, storeExcessLevels and strict are accepted and ignored: the whole text is always parsed.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;

@@ -23,11 +23,6 @@ public class AstarPath : MonoBehaviour
 		return names;
 	}
 
-	public string[] GetTagNames()
-	{
-		return tagNames;
-	}
-
 	void Awake()
 	{
 		active = this;

@@ -45,12 +45,6 @@ namespace Pathfinding
 			return nodes[z * width + x];
 		}
 
-		public override void GetNodes(Action<GraphNode> action)
-		{
-			foreach (var n in nodes)
-				action(n);
-		}
-
 		// A new list of the nodes whose position lies within the bounds' x and z range (y is ignored).
 		// Reads only the graph, so worker threads may call it.
 		public List<GraphNode> GetNodesInRegion(Bounds bounds)

@@ -1,13 +1,10 @@
 // Stand-in for Pathfinding.NavGraph (A* Pathfinding Project): the base of the graphs AstarPath holds.
-using System;
 using UnityEngine;
 
 namespace Pathfinding
 {
 	public abstract class NavGraph
 	{
-		public abstract void GetNodes(Action<GraphNode> action);
-
 		// The node nearest to position, walkable or not; null when the graph has none.
 		public abstract GraphNode GetNearest(Vector3 position);
 	}

@@ -19,11 +19,6 @@ namespace Pathfinding
 		public bool error;
 		public string errorLog = string.Empty;
 
-		public bool IsDone()
-		{
-			return true;
-		}
-
 		internal static Path Error(string log)
 		{
 			return new Path { error = true, errorLog = log };
@@ -36,11 +31,6 @@ namespace Pathfinding
 		public int traversableTags = -1;
 		// Bit i set: graphs[i] may be searched.
 		public int graphMask = -1;
-
-		public bool IsDone()
-		{
-			return true;
-		}
 
 		public Path StartPath(Vector3 start, Vector3 end, OnPathDelegate callback = null)
 		{

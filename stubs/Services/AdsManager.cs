@@ -5,12 +5,8 @@ public class AdsManager
 {
 	public static readonly AdsManager Instance = new AdsManager();
 
-	// Interval ads are held until this unscaled time.
-	public float HoldUntil { get; private set; }
-
 	public void HoldIntervalAdsForSeconds(float seconds)
 	{
-		HoldUntil = Time.unscaledTime + seconds;
-		Debug.Log("AdsManager: interval ads held until " + HoldUntil + " (" + seconds + " s)");
+		Debug.Log("AdsManager: interval ads held until " + (Time.unscaledTime + seconds) + " (" + seconds + " s)");
 	}
 }

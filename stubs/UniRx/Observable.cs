@@ -1,4 +1,4 @@
-// Stand-in for UniRx.Observable.AsObservable and UniRx.ObservableExtensions.Subscribe (UniRx package), on System.Reactive.
+// Stand-in for UniRx.Observable.AsObservable (UniRx package), on System.Reactive.
 using System;
 
 namespace UniRx
@@ -9,14 +9,6 @@ namespace UniRx
 		public static SubscribableObservable<T> AsObservable<T>(this IObservable<T> source)
 		{
 			return new SubscribableObservable<T>(source);
-		}
-	}
-
-	public static class ObservableExtensions
-	{
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext)
-		{
-			return source.Subscribe(System.Reactive.Observer.Create(onNext));
 		}
 	}
 

@@ -17,11 +17,6 @@ namespace UniRx
 
 		public ReactiveProperty() { }
 
-		public ReactiveProperty(T initialValue)
-		{
-			value = initialValue;
-		}
-
 		public T Value
 		{
 			get { return value; }
@@ -61,20 +56,17 @@ namespace UniRx
 	public class IntReactiveProperty : ReactiveProperty<int>
 	{
 		public IntReactiveProperty() { }
-		public IntReactiveProperty(int initialValue) : base(initialValue) { }
 	}
 
 	[Serializable]
 	public class StringReactiveProperty : ReactiveProperty<string>
 	{
 		public StringReactiveProperty() { }
-		public StringReactiveProperty(string initialValue) : base(initialValue) { }
 	}
 
 	[Serializable]
 	public class Vector3ReactiveProperty : ReactiveProperty<Vector3>
 	{
 		public Vector3ReactiveProperty() { }
-		public Vector3ReactiveProperty(Vector3 initialValue) : base(initialValue) { }
 	}
 }

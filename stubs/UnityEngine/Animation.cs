@@ -38,11 +38,7 @@ namespace UnityEngine
 		public void AddClip(AnimationClip clip, string newName)
 			=> states[newName] = new AnimationState { name = newName, clip = clip };
 
-		public bool isPlaying { get { Advance(); return playing != null; } }
-
 		public bool IsPlaying(string name) { Advance(); return playing != null && playing.name == name; }
-
-		public bool Play() => clip != null && Play(clip.name);
 
 		public bool Play(string animation)
 		{
@@ -72,8 +68,6 @@ namespace UnityEngine
 				queued.Enqueue(s);
 			return s;
 		}
-
-		public void Stop() { playing = null; queued.Clear(); }
 
 		AnimationState Find(string name)
 		{

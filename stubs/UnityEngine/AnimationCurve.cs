@@ -39,14 +39,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int length => list.Count;
-
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			float slope = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-		}
-
 		public float Evaluate(float time)
 		{
 			if (list.Count == 0)

@@ -1,10 +1,10 @@
-// Stand-in for UnityEngine.Animator (engine): keeps its parameters and the last played state; nothing is animated.
+// Stand-in for UnityEngine.Animator (engine): keeps its parameters; nothing is animated.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
+	public enum AnimatorUpdateMode { Normal, UnscaledTime = 2 }
 
 	public class Animator : Behaviour
 	{
@@ -27,22 +27,10 @@ namespace UnityEngine
 		}
 
 		public void SetBool(string name, bool value) => bools[name] = value;
-		public bool GetBool(string name) => bools.TryGetValue(name, out var v) ? v : triggers.Contains(name);
 		public void SetFloat(string name, float value) => floats[name] = value;
 		public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
 		public void SetInteger(string name, int value) => ints[name] = value;
-		public int GetInteger(string name) => ints.TryGetValue(name, out var v) ? v : 0;
 		public void SetTrigger(string name) => triggers.Add(name);
-		public void ResetTrigger(string name) => triggers.Remove(name);
-
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f)
-		{
-			this.stateName = stateName;
-			stateStart = Clock() - normalizedTime * AnimatorStateInfo.DefaultLength / Speed();
-		}
-
-		public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = 0f)
-			=> Play(stateName, layer, normalizedTimeOffset);
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 			=> new AnimatorStateInfo(stateName, Elapsed() * Speed() / AnimatorStateInfo.DefaultLength);

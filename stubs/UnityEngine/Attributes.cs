@@ -43,8 +43,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public sealed class TextAreaAttribute : PropertyAttribute
 	{
-		public readonly int minLines = 3;
-		public readonly int maxLines = 3;
 		public TextAreaAttribute() { }
 	}
 

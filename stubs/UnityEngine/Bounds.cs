@@ -35,39 +35,12 @@ namespace UnityEngine
 		public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
 		public void Encapsulate(Bounds bounds) { Encapsulate(bounds.center - bounds.extents); Encapsulate(bounds.center + bounds.extents); }
 		public void Expand(float amount) { amount *= 0.5f; m_Extents += new Vector3(amount, amount, amount); }
-		public void Expand(Vector3 amount) => m_Extents += amount * 0.5f;
 
 		public Vector3 ClosestPoint(Vector3 point)
 		{
 			Vector3 lo = min, hi = max;
 			return new Vector3(Mathf.Clamp(point.x, lo.x, hi.x), Mathf.Clamp(point.y, lo.y, hi.y), Mathf.Clamp(point.z, lo.z, hi.z));
 		}
-		public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
-		// Slab test; distance is 0 when the origin is inside.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			distance = 0f;
-			float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
-			Vector3 o = ray.origin, d = ray.direction, lo = min, hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				if (Math.Abs(d[i]) < 1e-8f)
-				{
-					if (o[i] < lo[i] || o[i] > hi[i]) return false;
-					continue;
-				}
-				float t1 = (lo[i] - o[i]) / d[i], t2 = (hi[i] - o[i]) / d[i];
-				if (t1 > t2) { float tmp = t1; t1 = t2; t2 = tmp; }
-				if (t1 > tMin) tMin = t1;
-				if (t2 < tMax) tMax = t2;
-				if (tMin > tMax) return false;
-			}
-			if (tMax < 0f) return false;
-			distance = tMin > 0f ? tMin : 0f;
-			return true;
-		}
-		public bool IntersectRay(Ray ray) => IntersectRay(ray, out _);
 
 		public static bool operator ==(Bounds lhs, Bounds rhs) => lhs.center == rhs.center && lhs.extents == rhs.extents;
 		public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);

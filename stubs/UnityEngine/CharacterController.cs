@@ -9,18 +9,14 @@ namespace UnityEngine
 		public Vector3 center = Vector3.zero;
 		public float radius = 0.5f;
 		public float height = 2f;
-		public float slopeLimit = 45f;
 		public float stepOffset = 0.3f;
-		public float skinWidth = 0.08f;
 		public bool detectCollisions = true;
 
 		private bool m_IsGrounded;
 		private Vector3 m_Velocity;
-		private CollisionFlags m_CollisionFlags;
 
 		public bool isGrounded => m_IsGrounded;
 		public Vector3 velocity => m_Velocity;
-		public CollisionFlags collisionFlags => m_CollisionFlags;
 
 		internal override bool Upright => true;
 
@@ -100,22 +96,16 @@ namespace UnityEngine
 			}
 
 			t.position = t.position + offset;
-			m_CollisionFlags = flags;
 			m_IsGrounded = (flags & CollisionFlags.Below) != 0;
 			m_Velocity = Time.deltaTime > 0f ? offset / Time.deltaTime : Vector3.zero;
 
-			Bounds end = bounds;
 			foreach (var (c, n) in hits)
 			{
 				if (c == null || this == null) continue;
 				var hit = new ControllerColliderHit
 				{
-					m_Controller = this,
 					m_Collider = c,
-					m_Point = c.bounds.ClosestPoint(end.center),
-					m_Normal = n,
 					m_MoveDirection = motion.normalized,
-					m_MoveLength = motion.magnitude
 				};
 				gameObject.SendMessage("OnControllerColliderHit", hit, SendMessageOptions.DontRequireReceiver);
 			}

@@ -34,8 +34,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
-
 		// Local center and half extents of the shape, before scale.
 		internal virtual void GetLocalShape(out Vector3 center, out Vector3 halfExtents)
 		{

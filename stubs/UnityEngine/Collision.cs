@@ -9,13 +9,9 @@ namespace UnityEngine
 		internal ContactPoint[] m_Contacts = new ContactPoint[0];
 
 		public Collider collider => m_Collider;
-		public Rigidbody rigidbody => m_Rigidbody;
 		// As Unity: the other Rigidbody's object if it has one, else the other collider's (kept even once destroyed).
 		public GameObject gameObject => (object)m_Rigidbody != null ? m_Rigidbody.gameObject : (object)m_Collider != null ? m_Collider.gameObject : null;
-		public Transform transform => (object)m_Rigidbody != null ? m_Rigidbody.transform : (object)m_Collider != null ? m_Collider.transform : null;
 		public Vector3 relativeVelocity => m_RelativeVelocity;
 		public ContactPoint[] contacts => m_Contacts;
-		public int contactCount => m_Contacts.Length;
-		public ContactPoint GetContact(int index) => m_Contacts[index];
 	}
 }

@@ -9,9 +9,6 @@ namespace UnityEngine
 		None = 0,
 		Sides = 1,
 		Above = 2,
-		Below = 4,
-		CollidedSides = 1,
-		CollidedAbove = 2,
-		CollidedBelow = 4
+		Below = 4
 	}
 }

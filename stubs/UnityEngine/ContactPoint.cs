@@ -3,16 +3,8 @@ namespace UnityEngine
 {
 	public struct ContactPoint
 	{
-		internal Vector3 m_Point;
 		internal Vector3 m_Normal;
-		internal Collider m_ThisCollider;
-		internal Collider m_OtherCollider;
-		internal float m_Separation;
 
-		public Vector3 point => m_Point;
 		public Vector3 normal => m_Normal;
-		public Collider thisCollider => m_ThisCollider;
-		public Collider otherCollider => m_OtherCollider;
-		public float separation => m_Separation;
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutine types (engine): Coroutine, YieldInstruction, WaitForSeconds, WaitForSecondsRealtime,
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, WaitUntil, WaitWhile. Engine runs them.
+// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, WaitUntil. Engine runs them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,8 +13,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_Owner;
-		internal IEnumerator m_Routine;
-		internal string m_MethodName;
 		internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
 		internal object m_Wait;
 		internal double m_WaitUntil;
@@ -52,13 +50,6 @@ namespace UnityEngine
 		readonly Func<bool> m_Predicate;
 		public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
 		public override bool keepWaiting => !m_Predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> m_Predicate;
-		public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-		public override bool keepWaiting => m_Predicate();
 	}
 
 	public class WaitForSecondsRealtime : CustomYieldInstruction

@@ -1,5 +1,5 @@
 // Host hook of the engine stand-in (not a Unity type): registers scenes, runs frames, resets; keeps the live objects,
-// sends the lifecycle messages and runs coroutines, Invoke timers and pending destroys.
+// sends the lifecycle messages and runs coroutines and pending destroys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -13,7 +13,6 @@ namespace UnityEngine
 		static readonly List<GameObject> s_Objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> s_PendingStart = new List<MonoBehaviour>();
 		static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-		static readonly List<InvokeEntry> s_Invokes = new List<InvokeEntry>();
 		static readonly List<DestroyEntry> s_DestroyQueue = new List<DestroyEntry>();
 		static readonly List<Component> s_Buffer = new List<Component>();
 
@@ -58,7 +57,6 @@ namespace UnityEngine
 				}
 				RunPendingStarts();
 				CallAll("Update");
-				RunInvokes();
 				ResumeCoroutines(Phase.Update);
 				CallAll("LateUpdate");
 				ResumeCoroutines(Phase.EndOfFrame);
@@ -94,7 +92,6 @@ namespace UnityEngine
 				s_Objects.Clear();
 				s_PendingStart.Clear();
 				s_Coroutines.Clear();
-				s_Invokes.Clear();
 				s_DestroyQueue.Clear();
 				SceneManager.ResetState();
 				Time.Reset();
@@ -222,7 +219,7 @@ namespace UnityEngine
 			{
 				object result = method.Invoke(target, args);
 				if (result is IEnumerator routine && target is MonoBehaviour mb && !mb.m_Destroyed)
-					StartCoroutine(mb, routine, null);
+					StartCoroutine(mb, routine);
 				return result;
 			}
 			catch (TargetInvocationException e)
@@ -420,7 +417,7 @@ namespace UnityEngine
 
 		enum Phase { FixedUpdate, Update, EndOfFrame }
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null)
 			{
@@ -432,31 +429,11 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+			var co = new Coroutine { m_Owner = owner };
 			co.m_Stack.Push(routine);
 			s_Coroutines.Add(co);
 			Step(co);
 			return co;
-		}
-
-		internal static IEnumerator CallForCoroutine(MonoBehaviour mb, string methodName, object value)
-		{
-			var (none, one) = Lookup(mb.GetType(), methodName);
-			var method = value != null && one != null ? one : none ?? one;
-			if (method == null || !typeof(IEnumerator).IsAssignableFrom(method.ReturnType))
-			{
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
-				return null;
-			}
-			try
-			{
-				return (IEnumerator)method.Invoke(mb, method.GetParameters().Length == 1 ? new[] { value } : null);
-			}
-			catch (TargetInvocationException e)
-			{
-				Debug.LogException(e.InnerException ?? e);
-				return null;
-			}
 		}
 
 		// Runs the coroutine until it yields something to wait for; a yielded IEnumerator (also a CustomYieldInstruction) runs nested.
@@ -534,53 +511,6 @@ namespace UnityEngine
 		{
 			foreach (var co in s_Coroutines)
 				if (ReferenceEquals(co.m_Owner, mb) && !co.m_Done && which(co)) co.m_Done = true;
-		}
-
-		// ---- Invoke ----
-
-		sealed class InvokeEntry
-		{
-			public MonoBehaviour target;
-			public string method;
-			public double at;
-			public float repeat;
-			public bool cancelled;
-		}
-
-		internal static void AddInvoke(MonoBehaviour mb, string methodName, float time, float repeatRate) =>
-			s_Invokes.Add(new InvokeEntry { target = mb, method = methodName, at = Time.timeAsDouble + time, repeat = repeatRate });
-
-		static void RunInvokes()
-		{
-			foreach (var e in s_Invokes.ToArray())
-			{
-				if (e.cancelled) continue;
-				if (Object.IsNull(e.target))
-				{
-					e.cancelled = true;
-					continue;
-				}
-				if (e.at > Time.timeAsDouble + 1e-6) continue;
-				if (e.repeat > 0f) e.at += e.repeat;
-				else e.cancelled = true;
-				var method = Lookup(e.target.GetType(), e.method).none;
-				if (method != null) Call(e.target, method, null);
-				else Debug.LogError("Trying to Invoke method: " + e.target.GetType().Name + "." + e.method + " couldn't be called.");
-			}
-			s_Invokes.RemoveAll(e => e.cancelled);
-		}
-
-		internal static void CancelInvokes(MonoBehaviour mb, string methodName)
-		{
-			foreach (var e in s_Invokes)
-				if (ReferenceEquals(e.target, mb) && (methodName == null || e.method == methodName)) e.cancelled = true;
-		}
-
-		internal static bool IsInvoking(MonoBehaviour mb, string methodName)
-		{
-			foreach (var e in s_Invokes)
-				if (!e.cancelled && ReferenceEquals(e.target, mb) && (methodName == null || e.method == methodName)) return true;
-			return false;
 		}
 	}
 }

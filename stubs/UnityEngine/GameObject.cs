@@ -14,7 +14,6 @@ namespace UnityEngine
 		internal bool m_Dying;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, new Type[0]) { }
 
 		public GameObject(string name, params Type[] components)
@@ -47,8 +46,6 @@ namespace UnityEngine
 			get => m_Tag;
 			set => m_Tag = string.IsNullOrEmpty(value) ? "Untagged" : value;
 		}
-
-		public bool CompareTag(string tag) => m_Tag == tag;
 
 		public bool activeSelf => m_ActiveSelf;
 
@@ -138,11 +135,9 @@ namespace UnityEngine
 		}
 
 		public T[] GetComponents<T>() => ToArray<T>(Collect(typeof(T), this, false, 0));
-		public Component[] GetComponents(Type type) => Collect(type, this, false, 0).ToArray();
 
 		public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
 
 		public Component GetComponentInChildren(Type type, bool includeInactive)
 		{
@@ -152,7 +147,6 @@ namespace UnityEngine
 
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => ToArray<T>(Collect(typeof(T), this, includeInactive, -1));
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Collect(type, this, includeInactive, -1).ToArray();
 
 		public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
 		public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
@@ -167,17 +161,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return null;
-		}
-
-		public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var list = new List<Component>();
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (includeInactive || t.m_GameObject.activeInHierarchy)
-					list.AddRange(Collect(typeof(T), t.m_GameObject, true, 0));
-			return ToArray<T>(list);
 		}
 
 		// depth: 0 = this object only, 1 = first match in this object and its children, -1 = all in this object and its children.
@@ -214,10 +197,6 @@ namespace UnityEngine
 
 		// ---- Messages ----
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Engine.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
@@ -225,8 +204,6 @@ namespace UnityEngine
 		}
 
 		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
 
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
 		{
@@ -235,19 +212,6 @@ namespace UnityEngine
 				if (child != m_Transform && Engine.SendMessageTo(child.m_GameObject, methodName, parameter)) received = true;
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool received = false;
-			for (Transform t = m_Transform; t != null; t = t.m_Parent)
-				if (Engine.SendMessageTo(t.m_GameObject, methodName, value)) received = true;
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
 		}
 
 		// ---- Static finds (active objects only, as Unity) ----
@@ -272,23 +236,6 @@ namespace UnityEngine
 			foreach (var go in Engine.Objects)
 				if (go.m_Name == name && go.activeInHierarchy) return go;
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			foreach (var go in Engine.Objects)
-				if (go.m_Tag == tag && go.activeInHierarchy) return go;
-			return null;
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (var go in Engine.Objects)
-				if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
-			return list.ToArray();
 		}
 	}
 }

@@ -9,21 +9,16 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>();
-		static bool mouseHeld, mouseDown, mouseUp;
+		static bool mouseHeld, mouseDown;
 		static Touch? touch, second;
 		static Vector3 framePosition, secondFrame;
 
 		public static Vector3 mousePosition { get; private set; }
 
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-		public static bool GetButton(string buttonName) => held.Contains(buttonName);
-		public static bool GetButtonDown(string buttonName) => down.Contains(buttonName);
-		public static bool GetButtonUp(string buttonName) => up.Contains(buttonName);
 
 		public static bool GetMouseButton(int button) => button == 0 && mouseHeld;
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
-		public static bool GetMouseButtonUp(int button) => button == 0 && mouseUp;
 
 		public static int touchCount => touches.Length;
 		public static Touch[] touches => new[] { touch, second }.Where(t => t.HasValue).Select(t => t.Value).ToArray();
@@ -57,7 +52,6 @@ namespace UnityEngine
 			else if (phase == TouchPhase.Ended || phase == TouchPhase.Canceled)
 			{
 				mouseHeld = false;
-				mouseUp = true;
 			}
 			else if (mouseDown || touch?.phase == TouchPhase.Moved)
 				phase = touch.Value.phase;   // began or already moved this frame: keep that phase
@@ -93,7 +87,7 @@ namespace UnityEngine
 		{
 			down.Clear();
 			up.Clear();
-			mouseDown = mouseUp = false;
+			mouseDown = false;
 			framePosition = mousePosition;
 			if (second.HasValue)
 			{
@@ -115,7 +109,7 @@ namespace UnityEngine
 			held.Clear();
 			down.Clear();
 			up.Clear();
-			mouseHeld = mouseDown = mouseUp = false;
+			mouseHeld = mouseDown = false;
 			touch = second = null;
 			mousePosition = framePosition = default;
 		}

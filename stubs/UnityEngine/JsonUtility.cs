@@ -40,20 +40,6 @@ namespace UnityEngine
 			return Encoding.UTF8.GetString(stream.ToArray());
 		}
 
-		public static T FromJson<T>(string json) => (T)FromJson(json, typeof(T));
-
-		public static object FromJson(string json, Type type)
-		{
-			if (type == null) throw new ArgumentNullException(nameof(type));
-			if (typeof(Object).IsAssignableFrom(type))
-				throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-			if (string.IsNullOrEmpty(json)) return type.IsValueType ? Activator.CreateInstance(type) : null;
-			var root = Parse(json);
-			var obj = Create(type);
-			ReadFields(root, obj, type);
-			return obj;
-		}
-
 		public static void FromJsonOverwrite(string json, object objectToOverwrite)
 		{
 			if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));

@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.LayerMask (engine): a bit mask of layers, with the project's fixed layer table.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -21,8 +20,6 @@ namespace UnityEngine
 
 		private int m_Mask;
 
-		public int value { get => m_Mask; set => m_Mask = value; }
-
 		public static implicit operator int(LayerMask mask) => mask.m_Mask;
 		public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
 
@@ -31,8 +28,6 @@ namespace UnityEngine
 			for (int i = 0; i < 32; i++) if (layerNames[i] != null && layerNames[i] == layerName) return i;
 			return -1;
 		}
-
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? layerNames[layer] ?? "" : "";
 
 		public static int GetMask(params string[] layerNames)
 		{

@@ -92,13 +92,11 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => ObjectCopier.Copy(original, null, true, null, null);
 		public static Object Instantiate(Object original, Transform parent) => ObjectCopier.Copy(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => ObjectCopier.Copy(original, parent, instantiateInWorldSpace, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => ObjectCopier.Copy(original, null, true, position, rotation);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => ObjectCopier.Copy(original, parent, true, position, rotation);
 
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Instantiate((Object)original, position, rotation, parent);
 
@@ -111,9 +109,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			Engine.QueueDestroy(obj, t);
 		}
-
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target)
 		{

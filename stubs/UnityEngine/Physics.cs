@@ -134,7 +134,7 @@ namespace UnityEngine
 			normal[axis] = sb.center[axis] >= ob.center[axis] ? 1f : -1f;
 			col.m_Contacts = new[]
 			{
-				new ContactPoint { m_Point = (lo + hi) * 0.5f, m_Normal = normal, m_ThisCollider = self, m_OtherCollider = other, m_Separation = -overlap[axis] }
+				new ContactPoint { m_Normal = normal }
 			};
 			return col;
 		}
@@ -240,17 +240,6 @@ namespace UnityEngine
 		// SphereCastAll includes colliders overlapped at the start, with distance 0 and point zero, as Unity's.
 		public static RaycastHit[] SphereCastAll(Vector3 origin, float radius, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
 			=> Cast(origin, direction, radius, maxDistance, layerMask, queryTriggerInteraction, true).ToArray();
-
-		public static RaycastHit[] SphereCastAll(Ray ray, float radius, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-			=> SphereCastAll(ray.origin, radius, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
-
-		public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-		{
-			var list = new List<Collider>();
-			foreach (var c in LiveColliders())
-				if (Accepts(c, layerMask, queryTriggerInteraction) && c.bounds.SqrDistance(position) <= radius * radius) list.Add(c);
-			return list.ToArray();
-		}
 
 		private static bool Accepts(Collider c, int layerMask, QueryTriggerInteraction q)
 		{

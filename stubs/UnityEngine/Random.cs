@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Random (engine): seeded pseudo-random numbers with Unity's Range rules.
-using System;
-
 namespace UnityEngine
 {
 	public static class Random
@@ -30,40 +28,5 @@ namespace UnityEngine
 
 		// [0, 1], both ends inclusive as Unity's.
 		public static float value { get { lock (gate) return (float)(rng.Next(0, 16777217) / 16777216.0); } }
-
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					var v = insideUnitSphere;
-					if (v.sqrMagnitude > 1e-6f) return v.normalized;
-				}
-			}
-		}
-		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
 }

@@ -12,7 +12,5 @@ namespace UnityEngine
 		public Vector3 point { get => m_Point; set => m_Point = value; }
 		public Vector3 normal { get => m_Normal; set => m_Normal = value; }
 		public float distance { get => m_Distance; set => m_Distance = value; }
-		public Transform transform => (object)m_Collider != null ? m_Collider.transform : null;
-		public Rigidbody rigidbody => (object)m_Collider != null ? m_Collider.attachedRigidbody : null;
 	}
 }

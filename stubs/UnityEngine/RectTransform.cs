@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-
 		internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
 		internal Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
@@ -14,7 +12,6 @@ namespace UnityEngine
 
 		public Vector2 anchorMin { get => m_AnchorMin; set { Vector2 p = anchoredPosition; m_AnchorMin = value; anchoredPosition = p; } }
 		public Vector2 anchorMax { get => m_AnchorMax; set { Vector2 p = anchoredPosition; m_AnchorMax = value; anchoredPosition = p; } }
-		public Vector2 pivot { get => m_Pivot; set { Vector2 p = anchoredPosition; m_Pivot = value; anchoredPosition = p; } }
 
 		Vector2 ParentSize => m_Parent is RectTransform p ? p.rect.size : Vector2.zero;
 
@@ -43,56 +40,6 @@ namespace UnityEngine
 		{
 			get { Vector2 a = AnchorReference(); return new Vector2(m_LocalPosition.x - a.x, m_LocalPosition.y - a.y); }
 			set { Vector2 a = AnchorReference(); m_LocalPosition = new Vector3(a.x + value.x, a.y + value.y, m_LocalPosition.z); }
-		}
-
-		public Vector3 anchoredPosition3D
-		{
-			get { Vector2 p = anchoredPosition; return new Vector3(p.x, p.y, m_LocalPosition.z); }
-			set { anchoredPosition = new Vector2(value.x, value.y); m_LocalPosition.z = value.z; }
-		}
-
-		public Vector2 offsetMin
-		{
-			get => anchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);
-			set
-			{
-				Vector2 offset = value - offsetMin;
-				m_SizeDelta -= offset;
-				anchoredPosition += Vector2.Scale(offset, Vector2.one - m_Pivot);
-			}
-		}
-
-		public Vector2 offsetMax
-		{
-			get => anchoredPosition + Vector2.Scale(m_SizeDelta, Vector2.one - m_Pivot);
-			set
-			{
-				Vector2 offset = value - offsetMax;
-				m_SizeDelta += offset;
-				anchoredPosition += Vector2.Scale(offset, m_Pivot);
-			}
-		}
-
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			Vector2 parentSize = ParentSize;
-			if (axis == Axis.Horizontal) m_SizeDelta.x = size - parentSize.x * (m_AnchorMax.x - m_AnchorMin.x);
-			else m_SizeDelta.y = size - parentSize.y * (m_AnchorMax.y - m_AnchorMin.y);
-		}
-
-		public void GetLocalCorners(Vector3[] fourCornersArray)
-		{
-			Rect r = rect;
-			fourCornersArray[0] = new Vector3(r.xMin, r.yMin, 0f);
-			fourCornersArray[1] = new Vector3(r.xMin, r.yMax, 0f);
-			fourCornersArray[2] = new Vector3(r.xMax, r.yMax, 0f);
-			fourCornersArray[3] = new Vector3(r.xMax, r.yMin, 0f);
-		}
-
-		public void GetWorldCorners(Vector3[] fourCornersArray)
-		{
-			GetLocalCorners(fourCornersArray);
-			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 		}
 
 		// AddComponent<RectTransform>() on an object with a plain Transform: the new one takes its place,

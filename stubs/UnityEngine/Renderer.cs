@@ -6,8 +6,6 @@ namespace UnityEngine
 		Material[] shared = new Material[0];
 		[System.NonSerialized] bool instanced;
 
-		public bool enabled { get; set; } = true;
-
 		public Material sharedMaterial
 		{
 			get => shared.Length > 0 ? shared[0] : null;
@@ -31,12 +29,6 @@ namespace UnityEngine
 				return shared[0];
 			}
 			set => sharedMaterial = value;
-		}
-
-		public Material[] materials
-		{
-			get { Instance(); return (Material[])shared.Clone(); }
-			set => sharedMaterials = value;
 		}
 
 		void Instance()

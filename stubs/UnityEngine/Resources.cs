@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources (engine): the host registers assets by path (Register); Load and LoadAll find them.
+// Stand-in for UnityEngine.Resources (engine): the host registers assets by path (Register); Load finds them.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +16,6 @@ namespace UnityEngine
 			s_Assets.Add(new KeyValuePair<string, Object>(path, asset));
 		}
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
 		public static Object Load(string path, Type systemTypeInstance)
@@ -29,27 +28,6 @@ namespace UnityEngine
 					if (found != null) return found;
 				}
 			return null;
-		}
-
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => (T[])LoadAll(path, typeof(T));
-
-		// Everything registered at `path` or in the folder `path` and below.
-		public static Object[] LoadAll(string path, Type systemTypeInstance)
-		{
-			path = Normalize(path);
-			var list = new List<Object>();
-			foreach (var pair in s_Assets)
-			{
-				bool inside = path.Length == 0
-					|| string.Equals(pair.Key, path, StringComparison.OrdinalIgnoreCase)
-					|| pair.Key.StartsWith(path + "/", StringComparison.OrdinalIgnoreCase);
-				var found = inside ? Match(pair.Value, systemTypeInstance) : null;
-				if (found != null) list.Add(found);
-			}
-			var result = (Object[])Array.CreateInstance(systemTypeInstance, list.Count);
-			for (int i = 0; i < list.Count; i++) result[i] = list[i];
-			return result;
 		}
 
 		public static AsyncOperation UnloadUnusedAssets()

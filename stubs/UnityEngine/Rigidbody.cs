@@ -6,55 +6,26 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		private Vector3 m_Velocity;
-		private Vector3 m_AngularVelocity;
-		private Vector3 m_PendingVelocity;
-		private bool m_HasMovePosition, m_HasMoveRotation;
+		private bool m_HasMovePosition;
 		private Vector3 m_MovePosition;
-		private Quaternion m_MoveRotation;
-		private bool m_Sleeping;
 
 		public float mass = 1f;
 		public float drag = 0f;
-		public float angularDrag = 0.05f;
 		public bool useGravity = true;
 		public bool isKinematic = false;
 		public RigidbodyConstraints constraints = RigidbodyConstraints.None;
 
-		public Vector3 velocity { get => m_Velocity; set { m_Velocity = value; m_Sleeping = false; } }
-		public Vector3 angularVelocity { get => m_AngularVelocity; set { m_AngularVelocity = value; m_Sleeping = false; } }
-		public Vector3 position { get => transform.position; set => transform.position = value; }
-		public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			float dt = Time.fixedDeltaTime;
-			float m = mass > 0f ? mass : 1f;
-			switch (mode)
-			{
-				case ForceMode.Force: m_PendingVelocity += force / m * dt; break;
-				case ForceMode.Acceleration: m_PendingVelocity += force * dt; break;
-				case ForceMode.Impulse: m_PendingVelocity += force / m; break;
-				default: m_PendingVelocity += force; break;
-			}
-			m_Sleeping = false;
-		}
+		public Vector3 velocity { get => m_Velocity; set => m_Velocity = value; }
 
 		// Applied at the next physics step, as Unity does.
 		public void MovePosition(Vector3 position) { m_MovePosition = position; m_HasMovePosition = true; }
-		public void MoveRotation(Quaternion rot) { m_MoveRotation = rot; m_HasMoveRotation = true; }
-
-		public void Sleep() { m_Velocity = Vector3.zero; m_AngularVelocity = Vector3.zero; m_Sleeping = true; }
-		public void WakeUp() { m_Sleeping = false; }
-		public bool IsSleeping() => m_Sleeping;
 
 		internal void Step(float dt)
 		{
 			Transform t = transform;
 			if (m_HasMovePosition) { t.position = m_MovePosition; m_HasMovePosition = false; }
-			if (m_HasMoveRotation) { t.rotation = m_MoveRotation; m_HasMoveRotation = false; }
-			Vector3 v = m_Velocity + m_PendingVelocity;
-			m_PendingVelocity = Vector3.zero;
-			if (isKinematic || m_Sleeping) return;
+			Vector3 v = m_Velocity;
+			if (isKinematic) return;
 
 			if (useGravity) v += Physics.gravity * dt;
 			if (drag > 0f) v *= Mathf.Clamp01(1f - drag * dt);
@@ -87,13 +58,6 @@ namespace UnityEngine
 			}
 			m_Velocity = v;
 			t.position = t.position + delta;
-
-			Vector3 w = m_AngularVelocity;
-			if ((constraints & RigidbodyConstraints.FreezeRotationX) != 0) w.x = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationY) != 0) w.y = 0f;
-			if ((constraints & RigidbodyConstraints.FreezeRotationZ) != 0) w.z = 0f;
-			if (w.sqrMagnitude > 0f)
-				t.rotation = Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) * t.rotation;
 		}
 	}
 }

@@ -16,10 +16,8 @@ namespace UnityEngine
 		public static float time => (float)timeAsDouble;
 		public static double timeAsDouble => s_InFixedStep ? s_FixedTime : s_Time;
 		public static float deltaTime => s_InFixedStep ? s_FixedDeltaTime : s_DeltaTime;
-		public static float smoothDeltaTime => s_DeltaTime;
 		public static float unscaledDeltaTime => s_UnscaledDeltaTime;
 		public static float unscaledTime => (float)s_UnscaledTime;
-		public static float fixedTime => (float)s_FixedTime;
 		public static float realtimeSinceStartup => (float)s_Realtime;
 		public static float timeSinceLevelLoad => (float)(s_Time - s_LevelLoadTime);
 		public static int frameCount { get; private set; }

@@ -65,7 +65,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-		public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 
 		static Vector3 DivideScale(Vector3 v, Vector3 s) =>
 			new Vector3(s.x == 0f ? 0f : v.x / s.x, s.y == 0f ? 0f : v.y / s.y, s.z == 0f ? 0f : v.z / s.z);
@@ -73,17 +72,9 @@ namespace UnityEngine
 		// ---- Movement ----
 
 		public void Translate(Vector3 translation) => position += TransformDirection(translation);
-		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
 		public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 		public void Rotate(float xAngle, float yAngle, float zAngle) => Rotate(new Vector3(xAngle, yAngle, zAngle));
-
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
-		}
 
 		public void LookAt(Transform target) => LookAt(target, Vector3.up);
 		public void LookAt(Transform target, Vector3 worldUp) { if (target != null) LookAt(target.position, worldUp); }
@@ -169,14 +160,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		public void DetachChildren()
-		{
-			foreach (var child in m_Children.ToArray()) child.SetParent(null, true);
-		}
-
 		public int GetSiblingIndex() => m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this);
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
 		public void SetSiblingIndex(int index)
 		{

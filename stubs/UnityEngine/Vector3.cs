@@ -27,28 +27,20 @@ namespace UnityEngine
 		public static Vector3 one => new Vector3(1f, 1f, 1f);
 		public static Vector3 up => new Vector3(0f, 1f, 0f);
 		public static Vector3 down => new Vector3(0f, -1f, 0f);
-		public static Vector3 left => new Vector3(-1f, 0f, 0f);
 		public static Vector3 right => new Vector3(1f, 0f, 0f);
 		public static Vector3 forward => new Vector3(0f, 0f, 1f);
-		public static Vector3 back => new Vector3(0f, 0f, -1f);
-		public static Vector3 positiveInfinity => new Vector3(float.PositiveInfinity, float.PositiveInfinity, float.PositiveInfinity);
-		public static Vector3 negativeInfinity => new Vector3(float.NegativeInfinity, float.NegativeInfinity, float.NegativeInfinity);
 
 		public float sqrMagnitude => x * x + y * y + z * z;
 		public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
 		public Vector3 normalized => Normalize(this);
 
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 		public void Normalize() { this = Normalize(this); }
-		public void Scale(Vector3 scale) { x *= scale.x; y *= scale.y; z *= scale.z; }
 
 		public static Vector3 Normalize(Vector3 value)
 		{
 			float mag = value.magnitude;
 			return mag > kEpsilon ? value / mag : zero;
 		}
-		public static float Magnitude(Vector3 v) => v.magnitude;
-		public static float SqrMagnitude(Vector3 v) => v.sqrMagnitude;
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b)
 			=> new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
@@ -61,89 +53,12 @@ namespace UnityEngine
 		public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t)
 			=> new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-		{
-			float magA = a.magnitude, magB = b.magnitude;
-			if (magA < kEpsilon || magB < kEpsilon) return LerpUnclamped(a, b, t);
-			Vector3 na = a / magA, nb = b / magB;
-			float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-			float theta = (float)Math.Acos(dot);
-			float mag = Mathf.LerpUnclamped(magA, magB, t);
-			if (theta < 1e-5f) return LerpUnclamped(a, b, t);
-			Vector3 axis;
-			if (dot < -0.99999f)
-			{
-				axis = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
-			}
-			else axis = Cross(na, nb).normalized;
-			return Quaternion.AngleAxis(theta * t * Mathf.Rad2Deg, axis) * na * mag;
-		}
-
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 d = target - current;
-			float sq = d.sqrMagnitude;
-			if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta)) return target;
-			float dist = (float)Math.Sqrt(sq);
-			return current + d / dist * maxDistanceDelta;
-		}
-
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float magC = current.magnitude, magT = target.magnitude;
-			if (magC < kEpsilon || magT < kEpsilon) return MoveTowards(current, target, maxMagnitudeDelta);
-			float angle = (float)Math.Acos(Mathf.Clamp(Dot(current / magC, target / magT), -1f, 1f));
-			float t = angle < kEpsilon ? 1f : Math.Min(1f, maxRadiansDelta / angle);
-			Vector3 dir = SlerpUnclamped(current / magC, target / magT, t).normalized;
-			return dir * Mathf.MoveTowards(magC, magT, maxMagnitudeDelta);
-		}
-
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			Vector3 change = current - target;
-			Vector3 originalTo = target;
-			change = ClampMagnitude(change, maxSpeed * smoothTime);
-			target = current - change;
-			Vector3 temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			Vector3 output = target + (change + temp) * exp;
-			if (Dot(originalTo - current, output - originalTo) > 0f)
-			{
-				output = originalTo;
-				currentVelocity = (output - originalTo) / deltaTime;
-			}
-			return output;
-		}
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime, float maxSpeed)
-			=> SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, Time.deltaTime);
-		public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime)
-			=> SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
-
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			float sq = vector.sqrMagnitude;
-			if (sq > maxLength * maxLength) return vector / (float)Math.Sqrt(sq) * maxLength;
-			return vector;
-		}
-
 		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
 		{
 			float sq = Dot(onNormal, onNormal);
 			if (sq < Mathf.Epsilon) return zero;
 			return onNormal * Dot(vector, onNormal) / sq;
 		}
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			float sq = Dot(planeNormal, planeNormal);
-			if (sq < Mathf.Epsilon) return vector;
-			return vector - planeNormal * Dot(vector, planeNormal) / sq;
-		}
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal) => -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 
 		public static float Angle(Vector3 from, Vector3 to)
 		{
@@ -151,12 +66,6 @@ namespace UnityEngine
 			if (denominator < kEpsilonNormalSqrt) return 0f;
 			float dot = Mathf.Clamp(Dot(from, to) / denominator, -1f, 1f);
 			return (float)Math.Acos(dot) * Mathf.Rad2Deg;
-		}
-		public static float SignedAngle(Vector3 from, Vector3 to, Vector3 axis)
-		{
-			float angle = Angle(from, to);
-			float s = Dot(axis, Cross(from, to));
-			return s < 0f ? -angle : angle;
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);

@@ -10,14 +10,9 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left, Right, Middle }
-
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public InputButton button { get; set; }
 	}
 }

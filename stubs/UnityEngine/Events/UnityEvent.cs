@@ -13,7 +13,6 @@ namespace UnityEngine.Events
 
 		protected void Add(Delegate call) => calls.Add(call);
 		protected void Remove(Delegate call) => calls.RemoveAll(c => c.Equals(call));
-		public void RemoveAllListeners() => calls.Clear();
 
 		// Listeners added or removed during Invoke take effect from the next Invoke.
 		protected Delegate[] Calls() => calls.ToArray();
@@ -36,7 +35,6 @@ namespace UnityEngine.Events
 	public class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
 		public void Invoke(T0 arg0)
 		{

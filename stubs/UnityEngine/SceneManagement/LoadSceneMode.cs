@@ -1,9 +1,8 @@
-// Stand-in for UnityEngine.SceneManagement.LoadSceneMode (engine): replace the loaded scene or add to it.
+// Stand-in for UnityEngine.SceneManagement.LoadSceneMode (engine): replace the loaded scene.
 namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode
 	{
 		Single = 0,
-		Additive = 1,
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name => m_Name ?? "";
 		public int buildIndex => m_Name == null ? -1 : m_BuildIndex;
-		public bool isLoaded => m_Name != null;
-		public bool IsValid() => m_Name != null;
 
 		public static bool operator ==(Scene lhs, Scene rhs) => lhs.m_Name == rhs.m_Name && lhs.m_BuildIndex == rhs.m_BuildIndex;
 		public static bool operator !=(Scene lhs, Scene rhs) => !(lhs == rhs);

@@ -29,16 +29,12 @@ namespace UnityEngine.SceneManagement
 
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-		public static int sceneCount => s_Active.IsValid() ? 1 : 0;
-		public static int sceneCountInBuildSettings => s_Scenes.Count;
-
 		public static Scene GetActiveScene() => s_Active;
 
 		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Request(Find(sceneBuildIndex, null), mode, null, sceneBuildIndex.ToString());
 		public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(Find(-1, sceneName), mode, null, sceneName);
 
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Request(Find(sceneBuildIndex, null), mode, new AsyncOperation(), sceneBuildIndex.ToString());
-		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(Find(-1, sceneName), mode, new AsyncOperation(), sceneName);
 
 		internal static void Register(int buildIndex, string name, Action build)
 		{
@@ -79,7 +75,6 @@ namespace UnityEngine.SceneManagement
 			{
 				if (p.operation != null && !p.operation.allowSceneActivation)
 				{
-					p.operation.SetProgress(0.9f);
 					s_Pending.Add(p);
 					continue;
 				}

@@ -1,22 +1,14 @@
-// Stand-in for UnityEngine.UI.Button (engine): a click invokes onClick when the button is active and interactable.
+// Stand-in for UnityEngine.UI.Button (engine): onClick, which the host invokes for a click.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
-				return;
-			onClick.Invoke();
-		}
 	}
 }

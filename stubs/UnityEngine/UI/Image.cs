@@ -3,7 +3,7 @@ namespace UnityEngine.UI
 {
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
+		public enum Type { Simple, Filled = 3 }
 
 		float fill = 1f;
 

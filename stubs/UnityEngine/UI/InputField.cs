@@ -9,14 +9,10 @@ namespace UnityEngine.UI
 		[Serializable]
 		public class OnChangeEvent : UnityEvent<string> { }
 
-		[Serializable]
-		public class SubmitEvent : UnityEvent<string> { }
-
 		string value = "";
 
 		public Text textComponent { get; set; }
 		public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-		public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
 
 		public string text
 		{

@@ -32,11 +32,5 @@ namespace UnityEngine.UI
 			get => position.x;
 			set => normalizedPosition = new Vector2(value, position.y);
 		}
-
-		public float verticalNormalizedPosition
-		{
-			get => position.y;
-			set => normalizedPosition = new Vector2(position.x, value);
-		}
 	}
 }
