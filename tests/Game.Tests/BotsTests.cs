@@ -67,17 +67,8 @@ namespace Game.Tests
 		[Fact]
 		public void AnAreasSearchQueuedAsTheSceneGoesIsDropped()
 		{
-			var errors = 0;
-			Application.LogCallback count = (_, _, type) => errors += type == LogType.Exception || type == LogType.Error ? 1 : 0;
-			Application.logMessageReceived += count;
 			BotManager.Instance.StartCoroutine(BotManager.Instance.botAreas[0].GetGraphPoints(true));
-			Commands.Run("click Pause");
-			Commands.Run("click MainMenu");
-			Engine.RunFrames(10);
-			// Time for a search thread to have run.
-			System.Threading.Thread.Sleep(200);
-			Application.logMessageReceived -= count;
-			Assert.Equal(0, errors);
+			Assert.Equal(0, ErrorsLeavingForTheMenu());
 		}
 
 		[Fact]

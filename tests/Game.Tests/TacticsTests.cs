@@ -102,17 +102,8 @@ namespace Game.Tests
 		[Fact]
 		public void AWanderingSearchQueuedAsTheSceneGoesIsDropped()
 		{
-			var errors = 0;
-			Application.LogCallback count = (_, _, type) => errors += type == LogType.Exception || type == LogType.Error ? 1 : 0;
-			Application.logMessageReceived += count;
 			Only<WalkingAroundTacticsAbility>(Spawn("Lynx", 150, 0)).Act();
-			Commands.Run("click Pause");
-			Commands.Run("click MainMenu");
-			Engine.RunFrames(10);
-			// Time for a search thread to have run.
-			System.Threading.Thread.Sleep(200);
-			Application.logMessageReceived -= count;
-			Assert.Equal(0, errors);
+			Assert.Equal(0, ErrorsLeavingForTheMenu());
 		}
 
 		[Fact]
