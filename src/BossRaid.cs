@@ -123,8 +123,8 @@ public class BossRaid : MonoBehaviour
 
     private void EndRaid()
     {
-        // Only RequestSended and Fight have an ending path; any other status is forced to Ended
-        // and then throws, so ResetRaid is skipped on that path.
+        // Only RequestSended, Countdown and Fight have an ending path; any other status is forced
+        // to Ended and then throws, so ResetRaid is skipped on that path.
         switch (Status)
         {
             case RaidStatus.RequestSended:
@@ -136,6 +136,17 @@ public class BossRaid : MonoBehaviour
                     TeleportParticipantsBack();
                     Status = RaidStatus.Ended;
                 }
+                break;
+            case RaidStatus.Countdown:
+                // Too few are left before the boss comes: the countdown stops and the raid aborts.
+                if (countdownCoroutine != null)
+                {
+                    StopCoroutine(countdownCoroutine);
+                    countdownCoroutine = null;
+                }
+                Debug.Log("Abort raid");
+                TeleportParticipantsBack();
+                Status = RaidStatus.Ended;
                 break;
             case RaidStatus.Fight:
                 // A boss death with someone still listed is a win; reaching zero participants,
@@ -267,6 +278,7 @@ public class BossRaid : MonoBehaviour
             if (countdownCoroutine != null)
             {
                 StopCoroutine(countdownCoroutine);
+                countdownCoroutine = null;
             }
             EndRaid();
         }

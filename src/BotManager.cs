@@ -193,13 +193,15 @@ public class BotManager : MonoBehaviour
                 {
                     globalPoints[iPoint] = (Vector3)globalNodes[iPoint];
                 }
+                list.AddRange(globalPoints);
                 yield return 0;
                 var steps = 0;
+                // Keep only the ring between the inner and outer bounds.
                 for (var i = 0; i < list.Count; i++)
                 {
-                    if (!innerBounds.Contains(list[i]))
+                    if (innerBounds.Contains(list[i]))
                     {
-                        list.Add(list[i]);
+                        list.RemoveAt(i);
                         i--;
                     }
                     steps++;
@@ -510,6 +512,8 @@ public class BotManager : MonoBehaviour
                 }
                 yield return 0;
             }
+            // Also waits a frame when there is no area, so the loop never holds the main thread.
+            yield return 0;
         }
     }
 

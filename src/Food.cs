@@ -105,8 +105,10 @@ public class Food : MonoBehaviour
                 }
                 else
                 {
-                    // Infinite food starts over and can be eaten again.
+                    // Infinite food starts over and can be eaten again; this bite added what
+                    // took it to 1.
                     progress = 0;
+                    return 1f - lastProgress;
                 }
             }
         }

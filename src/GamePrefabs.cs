@@ -123,6 +123,8 @@ public class GamePrefabs : MonoBehaviour
             {
                 go = _go;
                 graphPoint = _point;
+                // Bounds start at the node; storeBounds replaces them with the collider's.
+                bounds = new Bounds((Vector3)_point, Vector3.zero);
             }
         }
 
@@ -206,7 +208,7 @@ public class GamePrefabs : MonoBehaviour
 
             if (spawnAll)
             {
-                for (int i = 0; i < points.Length && i < graphPoints.Count; i++)
+                for (int i = 0; i < graphPoints.Count; i++)
                 {
                     SpawnItem(graphPoints[i]);
                 }

@@ -206,8 +206,9 @@ public class LocationManager: MonoBehaviour
 				StopCoroutine(manageObjectsCoroutine);
 				manageObjectsCoroutine = null;
 			}
-			itemsToDestroy.Clear();
-			itemsToSpawn.Clear();
+			// New lists, as an aborted job's thread may still be filling the old ones.
+			itemsToDestroy = new System.Collections.Generic.List<LocationItem>();
+			itemsToSpawn = new System.Collections.Generic.List<LocationItem>();
 
 			int count = locationItems.Count;
 
@@ -319,7 +320,7 @@ public class LocationManager: MonoBehaviour
 			var locationItem = itemsToSpawn[i];
 			lock (locationItem)
 			{
-				locationItem.spawnedGameObject = Instantiate(locationItem.gameObject, locationItem.gameObject.transform.localPosition, locationItem.gameObject.transform.localRotation, containerTransform);
+				locationItem.spawnedGameObject = Instantiate(locationItem.gameObject, locationItem.gameObject.transform.position, locationItem.gameObject.transform.rotation, containerTransform);
 				locationItem.spawned           = true;
 			}
 
@@ -429,8 +430,9 @@ public class LocationManager: MonoBehaviour
 			StopCoroutine(manageObjectsCoroutine);
 		}
 
-		itemsToSpawn.Clear();
-		itemsToDestroy.Clear();
+		// New lists, as an aborted job's thread may still be filling the old ones.
+		itemsToSpawn = new System.Collections.Generic.List<LocationItem>();
+		itemsToDestroy = new System.Collections.Generic.List<LocationItem>();
 		forceLoadThread              = CreateJob();
 		forceLoadThread.targetBounds = bounds;
 		forceLoadThread.CheckItems();

@@ -55,6 +55,10 @@ public class MapLegendController : MonoBehaviour {
     /// Assumes LegendPanels has at least one entry; the first panel is always the one used.
     /// </summary>
     void Awake() {
+        // HasType may have run it already.
+        if (initialized)
+            return;
+
         currentMapPanel = LegendPanels[0];
 
         if (interfaceChanger == null) {
@@ -138,8 +142,7 @@ public class MapLegendController : MonoBehaviour {
     }
 
     /// <summary>
-    /// May run Awake early so the filtered mark list exists; an extra Awake call would run the
-    /// setup twice.
+    /// May run Awake early so the filtered mark list exists; Unity's own Awake then does nothing.
     /// </summary>
     public bool HasType(LegendPointType pointType) {
         if (!initialized) {
@@ -187,7 +190,7 @@ public class MapLegendController : MonoBehaviour {
     /// matching legend entry; with no match the behaviour stays None.
     /// </summary>
     public GameObject CreateMapMark(LegendPointType pointType, Transform targetPos) {
-        float height = MapController.Instance.cameraHeight;
+        float height = CameraHeight;
         GameObject newLegendPoint = null;
         if (currentMapPanel.MapMarkTemplate != null && targetPos != null) {
             // Placed at the target's X and Z at camera height so the map camera sees it above the

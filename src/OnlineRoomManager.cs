@@ -212,6 +212,8 @@ public class OnlineRoomManager : Singleton<OnlineRoomManager>
         // Subscribers are told before the user leaves the list and before the object is destroyed,
         // so they can still read it.
         players.Remove(iUser);
+        // Its profile can be handed out again.
+        usingUserInfos.Remove(iUser.GetUserInfo());
         Destroy(aIPlayer.mapMark);
         Destroy(aIPlayer.gameObject);
     }

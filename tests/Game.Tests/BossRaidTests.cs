@@ -80,6 +80,41 @@ namespace Game.Tests
 			Assert.Contains("InvitePanel", Commands.Screen());
 		}
 
+		// Too few left alive in the countdown, with no answer to wait for: the raid is aborted and
+		// no boss comes; the next raid counts down again.
+		[Fact]
+		public void ARaidLeftTooSmallInItsCountdownEndsAndTheNextCountsDownAgain()
+		{
+			ToRaidPoint();
+			foreach (var remote in Object.FindObjectsOfType<AIPlayer>())
+				typeof(AIPlayer).GetField("acceptRaidRequestPossibility", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(remote, 1f);
+			// Long enough for the last answers (up to 12 s each) to come before the boss.
+			Raid.countdownStartTime = 30;
+			Commands.Run("click Yes");
+			for (int i = 0; i < 2000 && (Raid.Status != BossRaid.RaidStatus.Countdown || Raid.awaitedPlayersList.Count > 0); i++) Engine.RunFrames(1);
+			var remotes = Raid.participantsList.OfType<AIPlayer>().ToArray();
+			foreach (var remote in remotes.Skip(Raid.minParticipantsCount - 2))
+				remote.GetAbility<Health>().ApplyDamage(null, "test", 1000);
+			// A late answer from one still standing.
+			((IUser)remotes[0]).RequestRaid(remotes[0]);
+			for (int i = 0; i < 650 && Raid.Status == BossRaid.RaidStatus.Countdown; i++) Engine.RunFrames(1);
+			Assert.Equal(BossRaid.RaidStatus.Ended, Raid.Status);
+			Assert.Empty(Raid.participantsList);
+			Assert.False(Raid.wallCollidersGameObject.activeSelf);
+			Engine.RunFrames(800);
+			Assert.DoesNotContain("Bear(Clone)", Commands.Screen());
+
+			Raid.minParticipantsCount = 2;
+			var player = Object.FindObjectOfType<Player>();
+			player.transform.position = new Vector3(2, 0, -20);
+			Engine.RunFrames(5);
+			player.transform.position = new Vector3(2, 0, 12);
+			Engine.RunFrames(5);
+			Commands.Run("click Yes");
+			for (int i = 0; i < 2000 && Raid.Status != BossRaid.RaidStatus.Countdown; i++) Engine.RunFrames(1);
+			Assert.Equal(BossRaid.RaidStatus.Countdown, Raid.Status);
+		}
+
 		// A remote player answers each request once, however often the raid has asked for its
 		// answer.
 		[Fact]

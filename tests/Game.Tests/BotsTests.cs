@@ -71,6 +71,36 @@ namespace Game.Tests
 			Assert.Equal(0, ErrorsLeavingForTheMenu());
 		}
 
+		// A game whose bot manager has no area at all runs on.
+		[Fact]
+		public void AGameWithoutBotAreasRunsOn()
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (_, _) => Object.FindObjectOfType<BotManager>()?.botAreas.Clear();
+			var frames = System.Threading.Tasks.Task.Run(() => { Restart(); Engine.RunFrames(10); });
+			Assert.True(frames.Wait(10000), "the game froze");
+			Assert.NotNull(BotManager.Instance);
+		}
+
+		// A grid group spawning on all its free nodes (the default) keeps them about the player, also
+		// without stored bounds.
+		[Fact]
+		public void AGraphGroupSpawnsOnAllItsFreeNodesAndKeepsThemAboutThePlayer()
+		{
+			Go(-100, -100, 1);
+			var clover = new GamePrefabs.GameItem
+			{
+				name = "Clover", tag = "", items = GamePrefabs.Instance.items.Find(g => g.name == "Flowers").items, useGraphData = true,
+				spawnBounds = new Bounds(Vector3.zero, new Vector3(12, 10, 12)),
+			};
+			GamePrefabs.Instance.items.Add(clover);
+			clover.InitialSpawn();
+			var grown = clover.spawned.Select(f => f.go).ToArray();
+			Assert.NotEmpty(grown);
+			Engine.RunFrames(60);
+			Assert.Equal(grown, clover.spawned.Select(f => f.go));
+			Assert.All(grown, go => Assert.True(go != null));
+		}
+
 		[Fact]
 		public void APeacefulBotStandingStillFleesAtOnceWhenHurt()
 		{

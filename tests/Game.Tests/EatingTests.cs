@@ -82,6 +82,20 @@ namespace Game.Tests
 			Assert.InRange(Stat<Satiety>().Value, 62.5f, 64);
 		}
 
+		// The bite that finishes the bush counts too: all it ate is satiety, 10 a whole bush.
+		[Fact]
+		public void TheBiteThatFinishesTheBerryBushCounts()
+		{
+			var bush = GameObject.Find("BerryBush").GetComponent<Food>();
+			bush.progress = 0.95f;
+			StandAt(-8);
+			Stat<Satiety>().Value = 50;
+			Act("Eat", 3);
+			var ate = 50 + 10 * (0.05f + bush.progress);
+			// Less the little it wore off meanwhile.
+			Assert.InRange(Stat<Satiety>().Value, ate - 0.2f, ate);
+		}
+
 		// A living boar is no food; its corpse is, whether it dies in reach or the player comes to it.
 		[Theory]
 		[InlineData(true)]

@@ -122,6 +122,21 @@ namespace Game.Tests
 			Assert.All(names, n => Assert.Contains(n, saved));
 		}
 
+		// A player who left frees its profile: with reuse always chosen, later ones come back with it.
+		[Fact]
+		public void ALeavingPlayersProfileIsUsedAgain()
+		{
+			SceneManager.sceneLoaded += (_, _) => Object.FindObjectOfType<OnlineRoomManager>(true).generateUserInfoPossibility = 0;
+			Play("Multiplayer");
+			var met = new HashSet<AIPlayer>();
+			for (int i = 0; i < 60; i++)
+			{
+				Engine.RunFrames(25);
+				met.UnionWith(Remotes);
+			}
+			Assert.True(OnlineRoomManager.Instance.userInfosContainer.userInfos.Count < met.Count);
+		}
+
 		[Fact]
 		public void ALostConnectionShowsConnectFailedThenTheMainMenu()
 		{

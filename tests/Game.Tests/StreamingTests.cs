@@ -60,6 +60,15 @@ namespace Game.Tests
 			Assert.NotNull(Object.FindObjectsOfType<AwakeBatch>().Single().transform.Find("Roof"));
 		}
 
+		// A piece comes where it stands in the world, also inside a container off the origin.
+		[Fact]
+		public void APieceInARaisedContainerComesWhereItStands()
+		{
+			LocationManager.Instance.transform.Find("Pieces/Land/Village").position = new Vector3(0, 5, 0);
+			Go(-88, 86, 20);
+			Assert.Contains("piece House(Clone) at (-90.0, 5.0, 90.0)", Commands.Screen());
+		}
+
 		[Fact]
 		public void ForceLoadBoundsLoadsAPlaceAtOnceAndWalkingThereLoadsItNoMore()
 		{
