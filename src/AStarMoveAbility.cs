@@ -26,10 +26,10 @@ public class AStarMoveAbility : BaseMoveAbility
             mainMoveAbility = changeMoveTypeAbility.currentMove;
         }
 
-        // AI players switch mode by their active state; other animals with ChangeMoveTypeAbility
-        // switch by distance to the player.
+        // With a ChangeMoveTypeAbility, AI players switch mode by their active state and other
+        // animals by distance to the player.
         AIPlayer aiPlayer = animal as AIPlayer;
-        if (aiPlayer != null)
+        if (aiPlayer != null && changeMoveTypeAbility != null)
         {
             aiPlayer.ActiveStateChanged += OnActiveStateChanged;
         }

@@ -72,6 +72,7 @@ public class AgressiveAbility : PassiveAbility, IItemChecker
 			{
 				pathFinder.SetTarget(this, ability.animal.animalTransform);
 				agroTarget = ability.animal;
+				agressiveStartPos = animal.animalTransform.position;
 			}
 		}
 	}

@@ -88,7 +88,7 @@ public class AllyAbility : PassiveAbility, IItemChecker
 		else
 		{
 			var targetAnimal = pathFindAbility.target.GetComponent<Animal>();
-			var targetHealth = targetAnimal.GetAbility<Health>();
+			var targetHealth = targetAnimal != null ? targetAnimal.GetAbility<Health>() : null;
 			if (pathFindAbility.target == ally.transform || targetAnimal != null && targetHealth.Value == 0)
 			{
 				// A dead target is let go: the ally is followed unless another enemy is found.
@@ -162,7 +162,7 @@ public class AllyAbility : PassiveAbility, IItemChecker
 	public void SetAlly(Animal animal)
 	{
 		// Stops being managed as a bot before it changes side.
-		BotManager.Instance.RemoveBot(animal as Bot);
+		BotManager.Instance.RemoveBot(this.animal as Bot);
 
 		if (pathFindAbility != null)
 		{
@@ -176,7 +176,7 @@ public class AllyAbility : PassiveAbility, IItemChecker
 
 		isAlly = true;
 		ally = animal;
-		animal.side = Animal.Side.Ally;
+		this.animal.side = Animal.Side.Ally;
 		pathFindAbility.SetTarget(this, ally.transform);
 		triggerCollider.itemCheckers.Add(this);
 

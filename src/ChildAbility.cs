@@ -29,8 +29,8 @@ public class ChildAbility : PassiveAbility
 	}
 
 	/// <summary>
-	/// Also run by ForceStart, so it may run more than once; each run adds deactivators and a new
-	/// run-target object again.
+	/// Also run by ForceStart, so it may run more than once; each run adds deactivators again and
+	/// keeps the one run-target object.
 	/// </summary>
 	public override void AbilityStart()
 	{
@@ -51,7 +51,8 @@ public class ChildAbility : PassiveAbility
 
 		if (home != null)
 		{
-			runTargetTransform = new GameObject("childRunTarget").transform;
+			if (runTargetTransform == null)
+				runTargetTransform = new GameObject("childRunTarget").transform;
 			runTargetTransform.position = home.spawnObjectsTarget.position;
 		}
 	}
@@ -66,7 +67,7 @@ public class ChildAbility : PassiveAbility
 	protected override void OnDeactivate()
 	{
 		base.OnDeactivate();
-		// The peaceful deactivator added in OnActivate is not removed here.
+		peacefulAbility.RemoveDeactivator(this);
 		allyAbility.RemoveDeactivator(this);
 	}
 

@@ -47,9 +47,8 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
     {
         base.Act();
 
-        // RemoveAll works on the allies list itself, so mates filtered out here are dropped from
-        // getAllysAbility.allies, not just from this pick.
-        List<AllyAbility> availableMates = getAllysAbility.allies;
+        // RemoveAll works on a copy, so mates filtered out here stay in getAllysAbility.allies.
+        List<AllyAbility> availableMates = new List<AllyAbility>(getAllysAbility.allies);
         availableMates.RemoveAll(o => o.iFuckedWithYou || (o.GetAbility<ChildAbility>() != null && o.GetAbility<ChildAbility>().active));
         AllyAbility female = availableMates.RandomItem();
 
@@ -177,6 +176,7 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
         if (Done != null) Done();
 
         moveAbility.RemoveDeactivator(this);
+        RemoveDeactivator(this);
 
         // Remaining activators are cleared so the ability waits for the home trigger again before
         // it can act.
@@ -212,8 +212,8 @@ public class MakeChildAbility : ActiveAbility, IItemChecker
             childAbility.parentFemale = female.animal;
         childAbility.parent = parentAbility;
 
-        // Each child deactivates this ability, so no further breeding happens until the child
-        // removes that deactivator.
+        // Each child deactivates this ability, so no further breeding happens until the parent
+        // removes that deactivator as the child grows up or dies.
         AddDeactivator(childAbility);
 
         if (ChildBorn != null) ChildBorn(childAbility);

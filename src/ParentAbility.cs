@@ -44,6 +44,7 @@ public class ParentAbility : Ability
         {
             var child = SpawnChild();
             child.animal.animalTransform.position = child.animal.animalTransform.position.RandomizeXZ(1);
+            childs.Add(child);
         }
         foreach (ChildAbility child in childs)
         {
@@ -65,6 +66,8 @@ public class ParentAbility : Ability
             ChildAbility child = SpawnChild();
             child.ForceStart();
             child.animal.animalTransform.position = pos;
+            child.GetAbility<AgeAbility>().Set(growUpAge);
+            child.GetAbility<AllyAbility>().BecameAlly += OnChildBecomeAlly;
             GrownChild grownChild = new GrownChild(child, pos);
             grownChilds.Add(grownChild);
         }
@@ -92,19 +95,21 @@ public class ParentAbility : Ability
     }
     public void GrowChilds()
     {
-        // GrowChild removes the first child each pass, so the loop stops; ChildsGrown then always
-        // receives an empty list.
+        // GrowChild removes the first child each pass, so the loop stops; ChildsGrown receives the
+        // children as they were before.
+        var grown = new List<ChildAbility>(childs);
         while(childs.Count > 0)
         {
             GrowChild(childs[0]);
         }
-        ChildsGrown?.Invoke(this, childs);
+        ChildsGrown?.Invoke(this, grown);
     }
     private void GrowChild(ChildAbility grownChild)
     {
         AgeAbility childAge = grownChild.GetAbility<AgeAbility>();
         childAge.Set(growUpAge);
         childs.Remove(grownChild);
+        makeChildAbility.RemoveDeactivator(grownChild);
         GrownChild grown = new GrownChild(grownChild, grownChild.animal.animalTransform.position);
         Instantiate(GamePrefabs.Prefabs.childGrowUpParticles, grownChild.transform.position, GamePrefabs.Prefabs.childGrowUpParticles.transform.rotation);
         grownChilds.Add(grown);

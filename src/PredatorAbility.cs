@@ -43,8 +43,8 @@ public class PredatorAbility : Ability, IItemChecker
                     }
                     else
                     {
-                        // Living enemies are watched; the death subscription is never removed, so
-                        // one animal can be subscribed more than once.
+                        // Living enemies are watched, each animal once however often it comes in.
+                        otherAnimalHealth.Death -= OnOtherAnimalDies;
                         otherAnimalHealth.Death += OnOtherAnimalDies;
                     }
                 }

@@ -119,6 +119,65 @@ namespace Game.Tests
 			Assert.DoesNotContain("Kit", Commands.Screen());
 		}
 
+		// The grown kits are named to who listens, go their own way, and one of them can be the mate of
+		// the next birth.
+		[Fact]
+		public void GrownKitsAreNamedGoTheirWayAndLetAnotherBirthCome()
+		{
+			MakeKits();
+			var kits = Parent.childs.ToList();
+			System.Collections.Generic.List<ChildAbility> named = null;
+			Parent.ChildsGrown += (parent, grown) => named = grown;
+			Parent.GrowChilds();
+			Assert.Equal(kits, named);
+			Assert.All(kits, k => Assert.True(k.GetAbility<PeacefulAbility>().active));
+			StandAt(30, 30);
+			var kit = kits[0].transform;
+			StandAt(kit.position.x + 1, kit.position.z);
+			Assert.Null(Commands.Run("click Recruit"));
+			StandAt(30, 30);
+			StandAt(10, 8);
+			Assert.Null(Commands.Run("click MakeChild"));
+		}
+
+		// Saved grown kits come back grown and leave the list once recruited; saved young ones come
+		// back as allies.
+		[Fact]
+		public void SavedKitsComeBack()
+		{
+			MakeKits();
+			Parent.GrowChilds();
+			Restart();
+			StandAt(30, 30);
+			var kit = Parent.grownChilds[0].child.transform;
+			StandAt(kit.position.x + 1, kit.position.z);
+			Assert.Null(Commands.Run("click Recruit"));
+			Assert.Single(Parent.grownChilds);
+			Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+
+			PlayerPrefs.SetInt("childsCount", 1);
+			Restart();
+			Assert.Equal(2, Player.Instance.GetAbility<GetAllysAbility>().allies.Count);
+		}
+
+		// A fox of the pack that can make no child stays in it while another is the mate.
+		[Fact]
+		public void AnAllyThatCannotMateStaysInThePackThroughABirth()
+		{
+			var pack = Player.Instance.GetAbility<GetAllysAbility>();
+			pack.level = 1;
+			StandAt(7.5f, 2);
+			Commands.Run("click Recruit");
+			Commands.Run("click Recruit");
+			var mated = pack.allies[0];
+			mated.iFuckedWithYou = true;
+			StandAt(10, 8);
+			Assert.Null(Commands.Run("click MakeChild"));
+			Engine.RunFrames(350);
+			Assert.Equal(new[] { mated }, pack.allies);
+			Assert.Equal(1, PlayerPrefs.GetInt("alliesCount"));
+		}
+
 		// Laid eggs hatch into the kits after their timer.
 		[Fact]
 		public void EggsHatchIntoKits()

@@ -97,6 +97,59 @@ namespace Game.Tests
 			Assert.Equal(0, errors);
 		}
 
+		// A lynx that cannot hunt wanders while it finds no food.
+		[Fact]
+		public void AHungryLynxThatCannotHuntWandersWhileItFindsNoFood()
+		{
+			var prefab = BotManager.Instance.botAreas.SelectMany(a => a.botsPrefabs).First(b => b.name == "Lynx");
+			var lynx = Object.Instantiate(prefab, prefab.transform.parent);
+			Object.Destroy(lynx.GetComponentInChildren<HuntTacticsAbility>(true).gameObject);
+			Engine.RunFrames(1);
+			lynx.transform.SetParent(null);
+			lynx.transform.position = new Vector3(150, 0, 0);
+			Engine.RunFrames(1);
+			Fed(lynx).Value = 10;
+			var errors = 0;
+			Application.LogCallback count = (_, _, type) => errors += type == LogType.Exception || type == LogType.Error ? 1 : 0;
+			Application.logMessageReceived += count;
+			Engine.RunFrames(600);
+			Application.logMessageReceived -= count;
+			Assert.Equal(0, errors);
+			Assert.True(Vector3.Distance(new Vector3(150, 0, 0), lynx.transform.position) > 5);
+		}
+
+		// Prey that ran out of view is let go for the nearest one in view.
+		[Fact]
+		public void AHunterLetsGoOfPreyThatRanOutOfView()
+		{
+			Player.Instance.transform.position = new Vector3(124, 0, -28);
+			var lynx = Spawn("Lynx", 130, -20);
+			var elk = Spawn("Elk", 136, -20);
+			Engine.RunFrames(1);
+			var hunt = lynx.GetAbility<HuntTacticsAbility>();
+			hunt.Act();
+			elk.transform.position = new Vector3(300, 0, -20);
+			var near = Spawn("Elk", 124, -20);
+			Engine.RunFrames(1);
+			hunt.Act();
+			hunt.Act();
+			Assert.Equal(near.transform.position, hunt.targetPosition);
+		}
+
+		// A wolf bitten before it chased anyone goes for the biter, far from the world's origin too.
+		[Fact]
+		public void AWolfBittenBeforeItChasedGoesForTheBiter()
+		{
+			Player.Instance.transform.position = new Vector3(100, 0, -10);
+			var wolf = Spawn("Wolf", 100, -8.5f);
+			Engine.RunFrames(1);
+			Assert.Null(Commands.Run("click Attack"));
+			Engine.RunFrames(20);
+			Assert.True(wolf.GetAbility<Health>().Value < 60);
+			wolf.GetAbility<AgressiveAbility>().Act();
+			Assert.Same(Player.Instance.animalTransform, wolf.GetAbility<PathFindAbility>().target);
+		}
+
 		// A wandering search still queued as the player leaves for the menu is dropped with its
 		// scene: it doesn't run on without the scene's grid.
 		[Fact]

@@ -75,7 +75,7 @@ namespace Animals.Abilities.AI
             {
                 // Fresh kills are tried before searching the world; a kill is removed once it is
                 // chosen as food.
-                if (huntTacticsAbility.killedAnimals.Count > 0)
+                if (huntTacticsAbility && huntTacticsAbility.killedAnimals.Count > 0)
                 {
                     foreach (var bot in huntTacticsAbility.killedAnimals)
                     {
@@ -112,7 +112,7 @@ namespace Animals.Abilities.AI
                             }
                         }
                         requestedJob = null;
-                        // Nothing found: it hunts, as while searching, and searches again next tick.
+                        // Nothing found: it falls back, as while searching, and searches again next tick.
                         if (targetFood == null)
                         {
                             DoFalloffTactics();
@@ -120,8 +120,8 @@ namespace Animals.Abilities.AI
                     }
                     else
                     {
-                        // While the search is still running the creature hunts instead of standing
-                        // still.
+                        // While the search is still running the creature falls back to hunting (or
+                        // wandering) instead of standing still.
                         DoFalloffTactics();
                     }
                 }
@@ -151,11 +151,10 @@ namespace Animals.Abilities.AI
 
         private void DoFalloffTactics()
         {
-            // Always falls back to hunting, even though falloffTacticsAbility can hold the
-            // wandering tactics.
-            huntTacticsAbility.Act();
-            targetPosition = huntTacticsAbility.targetPosition;
-            targetRotation = huntTacticsAbility.targetRotation;
+            // Hunting, or wandering for a creature that cannot hunt.
+            falloffTacticsAbility.Act();
+            targetPosition = falloffTacticsAbility.targetPosition;
+            targetRotation = falloffTacticsAbility.targetRotation;
         }
 
         public bool CheckTarget()

@@ -50,6 +50,12 @@ namespace Animals.Abilities.AI
         {
             base.Act();
 
+            // A target that left the view is let go.
+            if (huntTargetBot != null && !viewBounds.Contains(huntTargetBot.animalTransform.position))
+            {
+                huntTargetBot = null;
+            }
+
             if (huntTargetBot == null)
             {
                 // A target is kept until cleared; a new one is chosen only when none is held.

@@ -202,6 +202,8 @@ namespace Animals.Abilities.AI
                             break;
                         }
                     }
+                    // Only the tactic the roll landed on gets the chance.
+                    break;
                 }
                 prevPriority += tactics.priority;
             }
