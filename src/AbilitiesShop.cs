@@ -29,9 +29,8 @@ public class AbilitiesShop : ShopPanel
         if (shopsCtrl == null)
         {
             Debug.LogError("Магазин скинов не инициализировался!", this);
+            return;
         }
-        // A missing SkinsShop is only logged here, so the next line still dereferences it and
-        // throws.
         selectedSkin = shopsCtrl.selectedSkin;
         skin = shopsCtrl.skins[selectedSkin];
 
@@ -195,13 +194,17 @@ public class AbilitiesShop : ShopPanel
     {
         foreach (UpgradableAbility upgradableAbility in upgradableAbilities)
         {
+            // Writes every ability for the current skin; a row with no ability on the player (logged
+            // on load) is skipped, so the rows after it are still saved.
+            if (upgradableAbility.ability == null)
+                continue;
             int plus = upgradableAbility.baseUpgrade ? skin.minValue : 0;
-            // Writes every ability for the current skin; a null ability throws here and nothing
-            // after it is saved, because this loop has no catch.
             PlayerPrefs.SetInt(AbilityName(upgradableAbility, selectedSkin) + "_level", (upgradableAbility.ability.level - plus));
         }
         foreach (BuyableAbility buyableAbility in buyableAbilities)
         {
+            if (buyableAbility.ability == null)
+                continue;
             PlayerPrefs.SetInt(AbilityName(buyableAbility, selectedSkin) + "_bought", buyableAbility.bought ? 1 : 0);
         }
     }

@@ -30,7 +30,7 @@ public class NicknamePanel : MonoBehaviour
                 return;
             }
             needToAssign = true;
-            CheckNickname(username.Value);
+            CheckNickname(username != null ? username.Value : null);
         }
     }
 

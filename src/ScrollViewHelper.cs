@@ -16,6 +16,7 @@ public class ScrollViewHelper : MonoBehaviour
 
     private float scrollTarget = 0;
     private Coroutine moveScrollCoroutine;
+    private bool moving;
 
     Color transparentColor;
      
@@ -33,6 +34,8 @@ public class ScrollViewHelper : MonoBehaviour
 
         scrollRect.normalizedPosition = scrollViewStartPos;
         scrollRect.onValueChanged.AddListener(UpdateBorders);
+        // A drag (any change while no move runs) becomes the target the arrows step from.
+        scrollRect.onValueChanged.AddListener(p => { if (!moving) scrollTarget = p.x; });
 
         // Counts items either under the content's first child (e.g. a grid inside content) or
         // directly under content; ScrollRight/Left divide by this count.
@@ -83,6 +86,7 @@ public class ScrollViewHelper : MonoBehaviour
         // Stops any running move so two presses never fight over the scroll position.
         if (moveScrollCoroutine != null)
             StopCoroutine(moveScrollCoroutine);
+        moving = true;
         moveScrollCoroutine = StartCoroutine(MoveScrollCoroutine());
     }
 
@@ -97,5 +101,6 @@ public class ScrollViewHelper : MonoBehaviour
             distance = Mathf.Abs(scrollTarget - scrollRect.horizontalNormalizedPosition);
             yield return 0;
         }
+        moving = false;
     }
 }

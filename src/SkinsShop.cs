@@ -189,9 +189,10 @@ public class SkinsShop : ShopPanel
                 skinsItems[i].Initialize();
             }
 
-            // The template is destroyed here, yet SetTemplateCustomize still uses templateSkin and
-            // templateCustomizeAbility later.
-            Destroy(this.templateSkin.gameObject);
+            // The alternative UI keeps the template as its preview, which SetTemplateCustomize
+            // updates; otherwise the clones replace it.
+            if (!GameManager.Instance.isAlternativeUI)
+                Destroy(this.templateSkin.gameObject);
             SelectSkin(this.customize.selected);
 
             otherItems = new List<ShopItem>(base.transform.root.GetComponentsInChildren<ShopItem>(true));

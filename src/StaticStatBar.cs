@@ -49,9 +49,8 @@ public class StaticStatBar : MonoBehaviour {
             // Below a quarter fill the fader alpha follows a sine over 0..PI, going 0.5, 1, then
             // 0.5 before wrapping; otherwise it stays solid.
             if (fillAmount < 0.25f) {
-                // Ticks every 0.1 s but adds only one frame's delta, so the pulse runs much slower
-                // than real time.
-                faderTimer += Time.unscaledDeltaTime;
+                // Each 0.1 s tick adds its 0.1 s, so the pulse follows game time.
+                faderTimer += 0.1f;
                 if (faderTimer >= Mathf.PI) {
                     faderTimer -= Mathf.PI;
                 }

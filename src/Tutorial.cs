@@ -28,10 +28,8 @@ public class Tutorial : MonoBehaviour{
     void OnEnable()
     {
         stateOnEnabling = GameManager.Instance.state;
-        // In multiplayer the saved time scale is not refreshed, so NextPanel restores whatever was
-        // captured on an earlier enable (zero if never set).
-        if (!GameManager.Instance.IsMultiplayer)
-            timeScaleOnEnabling = Time.timeScale;
+        // Saved in every mode, since play is paused in every mode and NextPanel restores it.
+        timeScaleOnEnabling = Time.timeScale;
         Time.timeScale = 0;
         currentPanel = 0;
         UpdatePanels();

@@ -2,8 +2,7 @@
 // food home, kill a rabbit and raise a family; the last one done pays its money and XP, and then
 // tasks are drawn from the available ones the player's level allows. The HUD's Task button opens
 // the full task panel (pausing the game) with the task and its progress; the mini panel (progress
-// bar, and a time bar hidden while no time runs) shows with the alternative interface and once the
-// full panel is closed.
+// bar, and a time bar hidden while no time runs) shows with the alternative interface only.
 using System.Collections.Generic;
 using Animals.Missions;
 using Animals.Missions.Tasks;

@@ -165,7 +165,35 @@ namespace Game.Tests
 			var screen = Commands.Screen();
 			Assert.DoesNotContain("TaskPanel", screen);
 			Assert.DoesNotContain("TaskTimeBar", screen);
-			Assert.Contains("TaskProgressBar\n          Fill fill=0.50", screen);
+			// The classic interface keeps the mini panel hidden; its bar still follows the task.
+			Assert.DoesNotContain("TaskMiniPanel", screen);
+			Assert.Equal(0.5f, Object.FindObjectOfType<TaskInterfaceController>().ProgressTaskBar.bar.fillAmount);
+		}
+
+		[Fact]
+		public void WithLaunchNextTheLastTaskReportsTheMissionCompleteOnce()
+		{
+			int completes = 0;
+			Mission.Instance.launchNext = true;
+			Mission.Instance.MissionComplete += m => completes++;
+			Finish(6);
+			Assert.Equal(1, completes);
+		}
+
+		// Plant food brought home and taken away again was never counted for meat, so takes nothing.
+		[Fact]
+		public void FoodOfAnotherTypeTakenFromHomeLeavesATypedTasksProgress()
+		{
+			Finish(6);
+			for (int i = 0; i < 30 && Current.name != "Bring meat home"; i++)
+				Finish();
+			Assert.Equal("Bring meat home", Current.name);
+			StandAt(-8, -3, 180);
+			Act("Grab", 2);
+			StandAt(10, 10, 180);
+			Act("Grab", 2);
+			Act("Grab", 2);
+			Assert.Equal(0, Current.currentProgress);
 		}
 
 		// Outside mission mode the tasks run on with nothing on the HUD listening to them.

@@ -1,5 +1,7 @@
 using Host;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -139,6 +141,41 @@ namespace Game.Tests
 			for (int i = 0; i < 4; i++) Click("ScrollLeft");
 			Engine.RunFrames(10);
 			Assert.InRange(cards.horizontalNormalizedPosition, 0f, 0.01f);
+		}
+
+		// The alternative interface previews each skin on the one template card.
+		[Fact]
+		public void InTheAlternativeInterfaceTheArrowsChangeThePreview()
+		{
+			UnityAction<Scene, LoadSceneMode> alternative = (scene, mode) =>
+			{
+				if (InterfaceChanger.Instance != null)
+					InterfaceChanger.Instance.interfaceType = InterfaceTypes.Alternative;
+			};
+			SceneManager.sceneLoaded += alternative;
+			IntoGameWithMoney(0);
+			SceneManager.sceneLoaded -= alternative;
+			Click("ShopButton");
+			Click("NextSkin");
+			var template = ShopController.Instance.skinsShop.templateSkin;
+			Assert.True(template);
+			Assert.Equal("Red", template.skinName.text);
+			Assert.Equal(1, template.mannequin.mainCustomize.selected);
+		}
+
+		// After a drag the arrows page on from where the cards were left.
+		[Fact]
+		public void AfterADragTheArrowsPageFromWhereTheCardsAre()
+		{
+			IntoGameWithMoney(0);
+			Click("ShopButton");
+			var cards = ShopController.Instance.skinsShop.GetComponentInChildren<ScrollRect>();
+			Click("ScrollRight");
+			Engine.RunFrames(10);
+			cards.horizontalNormalizedPosition = 1;
+			Click("ScrollLeft");
+			Engine.RunFrames(10);
+			Assert.InRange(cards.horizontalNormalizedPosition, 2 / 3f - 0.01f, 2 / 3f + 0.01f);
 		}
 
 		// A bot (no player) gets a random skin of its own; an index past the last wraps to the first.

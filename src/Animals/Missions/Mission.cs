@@ -182,7 +182,7 @@ namespace Animals.Missions
 				}
 				else if (launchNext)
 				{
-					MissionComplete?.Invoke(this);
+					// MissionComplete above has told its handlers to launch the next mission.
 				}
 				else
 				{

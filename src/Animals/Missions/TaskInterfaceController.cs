@@ -129,7 +129,8 @@ namespace Animals.Missions
             {
                 TaskPanel.SetActive(false);
             }
-            if (MiniPanel)
+            // The mini panel comes back only where Start showed it.
+            if (MiniPanel && (changer == null || (changer.interfaceType == InterfaceTypes.Alternative && Singleton<MissionManager>.Instance != null)))
             {
                 MiniPanel.SetActive(true);
             }

@@ -41,7 +41,9 @@ namespace Animals.Missions.Tasks
 
 		protected virtual void OnFoodRemoved(Home home1, Food food)
 		{
-			collectedFood.Remove(food);
+			// Only food this task counted takes its progress back.
+			if (!collectedFood.Remove(food))
+				return;
 			// AddProgress adds one back, so the net change is minus one. For example, 3 becomes 2,
 			// and listeners and the completion check still run.
 			currentProgress -= 2;
