@@ -15,6 +15,7 @@ public abstract class Ability : MonoBehaviour
 	private event AbilityEvent OnUpdateLevel;
 
 	public bool initialized { get; protected set; }
+	private bool changingState;
 
 	[Header("Ability")]
 	public bool disableAbilityItself = true;
@@ -49,8 +50,9 @@ public abstract class Ability : MonoBehaviour
 
 	protected virtual void OnEnable()
 	{
-		// Skips the first enable before AbilityStart; state is set up there instead.
-		if (initialized)
+		// Skips the first enable before AbilityStart; state is set up there instead. Skips too the
+		// enable that ChangeState's own SetActive makes, as ChangeState runs the hooks itself.
+		if (initialized && !changingState)
 		{
 			CheckState();
 			ChangeState();
@@ -59,7 +61,7 @@ public abstract class Ability : MonoBehaviour
 
 	protected virtual void OnDisable()
 	{
-		if (initialized)
+		if (initialized && !changingState)
 		{
 			active = false;
 			OnDeactivate();
@@ -75,7 +77,9 @@ public abstract class Ability : MonoBehaviour
 		// and enable do not raise it.
 		if (active != oldState)
 		{
+			changingState = true;
 			ChangeState();
+			changingState = false;
 
 			StateChanged?.Invoke(this);
 		}
