@@ -50,7 +50,7 @@ public class AnimationsHelper : MonoBehaviour
 	void Update()
 	{
 		// Legacy Animation path only: when the current clip has stopped, currentAction is resynced
-		// to the action whose animationName matches the clip now set on the component.
+		// to the action whose clip is playing now (a queued one that has started).
 		if(animator == null)
 		{
 			// Requires currentAction and animation to be set whenever there is no Animator.
@@ -58,7 +58,7 @@ public class AnimationsHelper : MonoBehaviour
 			{
 				foreach(CharacterAction action in actions)
 				{					
-					if(action.animationName == animation.clip.name)
+					if(animation.IsPlaying(action.animationName))
 					{
 						currentAction = action;
 						break;

@@ -69,8 +69,9 @@ public class AttackAbility : ActiveAbility
 
 	public override void Act()
 	{
-		// A new attack cannot start while one is still waiting to land.
-		if (attackStartTimer < 0)
+		// A new attack cannot start while one is still waiting to land, nor without the endurance
+		// it costs.
+		if (attackStartTimer < 0 && CheckEndurance())
 		{
 			base.Act();
 			attackStartTimer = Time.time;
@@ -82,8 +83,7 @@ public class AttackAbility : ActiveAbility
 			moveAbility.delay = animationDuration;
 			if (endurance != null)
 			{
-				// Always takes 5 endurance, whatever enduranceCost is set to.
-				endurance.Change(-5);
+				endurance.Change(-enduranceCost);
 			}
 		}
 	}

@@ -144,7 +144,7 @@ public class FlyAbility : BaseMoveAbility, IItemChecker
 
         Vector3 up = Vector3.up * moveDirection.y * moveSpeed;
 
-        if (onEnterWaterMove != null && !fallOnWater)
+        if (onEnterWaterMove == null || !fallOnWater)
         {
             up = CheckWaterCollision(up);
         }

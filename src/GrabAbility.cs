@@ -22,6 +22,7 @@ public class GrabAbility : ActiveAbility, IItemChecker, IFixedUpdatable
 
     public Food foodInMouth;
     Rigidbody foodRigidbody;
+    bool foodWasTrigger;
 
     public Image buttonImage;
     public Sprite grabSprite;
@@ -90,6 +91,7 @@ public class GrabAbility : ActiveAbility, IItemChecker, IFixedUpdatable
             }
             Release?.Invoke(foodInMouth);
             foodInMouth.transform.parent = null;
+            foodInMouth.SetTrigger(foodWasTrigger);
 
             foreach (Ability ability in abilitiesToDeactivate)
                 ability.RemoveDeactivator(this);
@@ -114,7 +116,9 @@ public class GrabAbility : ActiveAbility, IItemChecker, IFixedUpdatable
         else
             foodInMouth.transform.Set(mouth);
 
-        // Turned into a trigger so it cannot collide with the carrier.
+        // Turned into a trigger so it cannot collide with the carrier; release gives it back what
+        // it was.
+        foodWasTrigger = foodInMouth.colliders.Exists(c => c != null && c.isTrigger);
         foodInMouth.SetTrigger(true);
     }
 

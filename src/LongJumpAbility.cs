@@ -112,9 +112,9 @@ public class LongJumpAbility : PassiveAbility
 		}
 		else
 		{
-			// Starting a jump needs at least one tick's worth of endurance; with no endurance
-			// ability it always may start.
-			if (endurance == null || endurance.Value >= fatique.currentFatigue * refreshTime)
+			// Starting a jump needs this ability to be its own only blocker, and at least one tick's
+			// worth of endurance; with no endurance ability it always may start.
+			if (!deactivators.Exists(o => o != this) && (endurance == null || endurance.Value >= fatique.currentFatigue * refreshTime))
 			{
 				// The angle is in degrees in the local Y-Z plane: 0 jumps straight forward, 90
 				// straight up.
@@ -219,6 +219,16 @@ public class LongJumpAbility : PassiveAbility
 				{
 					wma.FallOff();
 				}
+			}
+		}
+
+		// Ended in the air, the jump gives back gravity and collisions as a landing does.
+		if (!active)
+		{
+			animal.useGravity = true;
+			if (animal.cc != null)
+			{
+				animal.cc.detectCollisions = true;
 			}
 		}
 	}

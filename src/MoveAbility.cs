@@ -135,6 +135,8 @@ public class MoveAbility : BaseMoveAbility
             slopeCoefficient = 1 - Vector3.Angle(Vector3.up, animal.animalTransform.up) / 90;
         }
         totalVelocity = animal.animalTransform.forward.XZ().normalized * moveDirection.z * moveSpeed * speedMultiplier * slopeCoefficient;
+        // Uses up this step's contacts with other animals; the walk keeps its own velocity.
+        trimmedVelocity = CheckContactedAnimals();
         if (animal.cc != null)
         {
             if (animal.useGravity)

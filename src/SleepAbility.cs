@@ -43,7 +43,8 @@ public class SleepAbility : ActiveAbility, IItemChecker
         base.Act();
 
         // A regen of 10000 refills sleepiness fully, assuming the stat clamps to its maximum.
-        StartCoroutine(SleepCoroutine(10000));
+        if (sleepCoroutine == null)
+            sleepCoroutine = StartCoroutine(SleepCoroutine(10000));
     }
 
     public void CheckItem(GameObject item)
@@ -68,14 +69,12 @@ public class SleepAbility : ActiveAbility, IItemChecker
     {
         AddActivator(this);
 
-        if (sleepCoroutine != null)
+        if (sleepCoroutine == null)
         {
-            // Stops a sleep already in progress so two coroutines never restore constraints or
-            // timeScale out of step.
-            StopCoroutine(sleepCoroutine);
+            // A sleep already in progress runs on to its waking, so two coroutines never restore
+            // constraints or timeScale out of step and its own restore is never skipped.
+            sleepCoroutine = StartCoroutine(SleepCoroutine(forcedSleepRegen));
         }
-
-        sleepCoroutine = StartCoroutine(SleepCoroutine(forcedSleepRegen));
     }
 
     private IEnumerator SleepCoroutine(float sleepinnessRegen)
@@ -152,5 +151,6 @@ public class SleepAbility : ActiveAbility, IItemChecker
         // Removes the self-activator added by ForcedSleep; when sleeping at a home it matches
         // nothing this method added.
         RemoveActivator(this);
+        sleepCoroutine = null;
     }
 }

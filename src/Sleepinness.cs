@@ -60,8 +60,8 @@ public class Sleepinness : StatAbility
             }
             else
             {
-                // Runs on every tick while the value is low, restarting sleep each time until
-                // regen raises it.
+                // Runs on every tick while the value is low; a sleep already under way runs on
+                // until its regen raises it.
                 sleepAbility.ForcedSleep();
             }
         }

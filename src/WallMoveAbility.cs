@@ -178,7 +178,8 @@ public class WallMoveAbility : BaseMoveAbility {
 
 	private IEnumerator FallCoroutine()
 	{
-		buttonFall.SetActive(false);
+		if (buttonFall != null)
+			buttonFall.SetActive(false);
 		falling = true;
 		// Lifts slightly and keeps only yaw so the fall starts upright and clear of the surface.
 		animal.animalTransform.Translate(Vector3.up * 0.1f);

@@ -65,6 +65,19 @@ namespace Game.Tests
 			Assert.Contains("Home with " + brought + " food brought", Commands.Screen());
 		}
 
+		// A solid food is a trigger only while it is carried.
+		[Fact]
+		public void FoodDroppedIsSolidAgain()
+		{
+			var apple = System.Array.Find(Object.FindObjectsOfType<Food>(), f => f.transform.position.z == -3).GetComponent<BoxCollider>();
+			apple.isTrigger = false;
+			StandAt(-4, -2.5f, 180);
+			Grab();
+			Assert.True(apple.isTrigger);
+			Grab();
+			Assert.False(apple.isTrigger);
+		}
+
 		[Fact]
 		public void GrabbingWithNothingInReachCarriesNothing()
 		{

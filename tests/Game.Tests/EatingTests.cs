@@ -137,6 +137,26 @@ namespace Game.Tests
 			Assert.Contains("Drink [button]", Commands.Screen());
 		}
 
+		// A sleep forced while another is under way leaves that one to wake the animal fully.
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void ASleepForcedDuringAnotherWakesTheAnimalFully(bool atHome)
+		{
+			var sleep = player.GetAbility<SleepAbility>();
+			StandAt(12, 12);
+			if (atHome)
+				Act("Sleep", 20);
+			else
+				sleep.ForcedSleep();
+			Engine.RunFrames(20);
+			sleep.ForcedSleep();
+			Engine.RunFrames(500);
+			Assert.Equal(1, Time.timeScale);
+			Assert.True(player.cc.enabled && Stat<Satiety>().active);
+			Assert.Equal(RigidbodyConstraints.None, player.rb.constraints);
+		}
+
 		[Fact]
 		public void SleepingAtHomeFadesOutPassesTimeAndRefillsSleepinessAndHealth()
 		{

@@ -141,6 +141,22 @@ namespace Game.Tests
 			Assert.Equal(8, fly.moveSpeed, 2);
 		}
 
+		// Without a fall button, as a bot has, falling off still drops the crawler to the foot.
+		[Fact]
+		public void ACrawlerWithoutAFallButtonFallsOffToo()
+		{
+			var wall = player.GetAbility<WallMoveAbility>();
+			wall.buttonFall = null;
+			StandAt(2, -17, 180);
+			Run("click Climb");
+			Run("axis Vertical 1", 150);
+			Assert.InRange(P.y, 2, 5);
+			Run("axis Vertical 0");
+			wall.FallOff();
+			Engine.RunFrames(100);
+			Assert.Equal(0, P.y, 1);
+		}
+
 		// At the wall the crawler goes up it; the fall button drops it to the foot.
 		[Fact]
 		public void AtTheWallTheCrawlerClimbsAndTheFallButtonDropsIt()

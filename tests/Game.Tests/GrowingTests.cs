@@ -102,6 +102,15 @@ namespace Game.Tests
 			Assert.Contains("Level text=\"Level 6\"", Commands.Screen());
 		}
 
+		// Past the last preset, each level adds the last step (0.1) again.
+		[Fact]
+		public void PastTheLastPresetEachLevelAddsTheLastStep()
+		{
+			user.level.Value = 5;
+			Assert.Equal(1.5f, player.GetAbility<AttackAbility>().damageMultiplier, 3);
+			Assert.Equal(150, player.GetAbility<Health>().maxValue, 3);
+		}
+
 		[Fact]
 		public void AnAgeSwitchesAbilitiesOffAndTheNextAgeBackOn()
 		{

@@ -82,6 +82,39 @@ namespace Game.Tests
 			Assert.InRange(Endurance.Value, 63, 68);
 		}
 
+		// While something else blocks the long jump, a press neither moves the animal nor leaves a
+		// jump to start when that lets go; one ended in the air gives back gravity and collisions.
+		[Fact]
+		public void ABlockedLongJumpStartsNothingAndOneEndedInTheAirCollidesAgain()
+		{
+			var player = Player.Instance;
+			var jump = player.GetAbility<LongJumpAbility>();
+			jump.AddDeactivator(player);
+			jump.Act();
+			Assert.True(player.useGravity && player.cc.detectCollisions);
+			jump.RemoveDeactivator(player);
+			Engine.RunFrames(10);
+			Assert.Equal(0, Y, 2);
+			Assert.Equal(2, Z, 2);
+
+			Endurance.Value = 3;
+			Frames("click LongJump", 40);
+			Assert.Equal(0, Y, 1);
+			Assert.True(player.useGravity && player.cc.detectCollisions);
+		}
+
+		// Brushing past a rabbit, the walk goes on and keeps no pile of contacts.
+		[Fact]
+		public void WalkingPastAnAnimalKeepsNoContacts()
+		{
+			StandAt(1.5f, 4);
+			Player.Instance.transform.eulerAngles = Vector3.zero;
+			Frames("axis Vertical 1", 100);
+			Assert.True(Z > 8);
+			var contacts = typeof(MoveAbility).GetField("animalsContacts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+			Assert.True(((System.Collections.IList)contacts.GetValue(Player.Instance.GetAbility<MoveAbility>())).Count <= 1);
+		}
+
 		[Fact]
 		public void APlainJumpPushesTheAnimalUpAndForwardAndSpendsEndurance()
 		{

@@ -171,6 +171,26 @@ namespace Game.Tests
 			Assert.True(animation.IsPlaying("idle"));
 		}
 
+		// The queued action that starts playing becomes the current one, whatever the default clip.
+		[Fact]
+		public void AnimationsHelperTakesTheQueuedActionThatStartsForCurrent()
+		{
+			Engine.RunFrames(10);
+			var model = Obj("Model", Obj("Animal").transform);
+			var animation = model.AddComponent<Animation>();
+			foreach (var n in new[] { "die", "idle", "walk" })
+				animation.clip = new AnimationClip { name = n };
+			var helper = model.transform.parent.gameObject.AddComponent<AnimationsHelper>();
+			helper.actions = new[] {
+				new CharacterAction { name = "Die", animationName = "die", interrupt = true, mustEnd = true, speed = 2, events = new CharacterAction.AnimationEvent[0] },
+				new CharacterAction { name = "Idle", animationName = "idle", events = new CharacterAction.AnimationEvent[0] } };
+			helper.SetTrigger("Die");
+			helper.SetTrigger("Idle");
+			Engine.RunFrames(30);
+			Assert.True(animation.IsPlaying("idle"));
+			Assert.Equal("Idle", helper.currentAction.name);
+		}
+
 		[Fact]
 		public void SwipePanelFollowsThePointerBetweenItsBorders()
 		{

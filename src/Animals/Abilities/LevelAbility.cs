@@ -115,9 +115,9 @@ namespace Animals.Abilities
 		{
 			LevelPreset prevLevelPreset = null;
 			var diff = 0;
-			// Past the last preset the modifiers extrapolate linearly: with 5 presets and level 7,
-			// diff is 3, so modifier = 4 * last + preset[3]. Needs at least two presets, or
-			// levels[diff] is out of range.
+			// Past the last preset the modifiers extrapolate linearly by the last step: with 5
+			// presets and level 7, diff is 3, so modifier = preset[3] + 4 * (last - preset[3]).
+			// Needs at least two presets, or levels[diff] is out of range.
 			if (level >= levels.Count)
 			{
 				currentLevel = levels.LastItem();
@@ -143,7 +143,7 @@ namespace Animals.Abilities
 
 			float speedModifier = prevLevelPreset == null 
 				? currentLevel.moveSpeedModifier 
-				: (level - diff) * currentLevel.moveSpeedModifier + prevLevelPreset.moveSpeedModifier;
+				: (level - diff) * (currentLevel.moveSpeedModifier - prevLevelPreset.moveSpeedModifier) + prevLevelPreset.moveSpeedModifier;
 			
 			var moves = animal.GetAbilities<BaseMoveAbility>();
 			// Keyed by this ability, so each call replaces the earlier multiplier rather than
@@ -156,7 +156,7 @@ namespace Animals.Abilities
 
 			float attackModifier = prevLevelPreset == null 
 				? currentLevel.attackModifier 
-				: (level - diff) * currentLevel.attackModifier + prevLevelPreset.attackModifier;
+				: (level - diff) * (currentLevel.attackModifier - prevLevelPreset.attackModifier) + prevLevelPreset.attackModifier;
 			
 			AttackAbility attackAbility = animal.GetAbility<AttackAbility>();
 			attackAbility.damageMultiplier = attackModifier;
@@ -165,7 +165,7 @@ namespace Animals.Abilities
 
 			float healthModifier = prevLevelPreset == null 
 				? currentLevel.healthModifier 
-				: (level - diff) * currentLevel.healthModifier + prevLevelPreset.healthModifier;
+				: (level - diff) * (currentLevel.healthModifier - prevLevelPreset.healthModifier) + prevLevelPreset.healthModifier;
 			
 			Health healthAbility = animal.GetAbility<Health>();
 			healthAbility.maxValueMultiplier = healthModifier;
@@ -175,7 +175,7 @@ namespace Animals.Abilities
 
 			float enduranceModifier = prevLevelPreset == null 
 				? currentLevel.enduranceModifier 
-				: (level - diff) * currentLevel.enduranceModifier + prevLevelPreset.enduranceModifier;
+				: (level - diff) * (currentLevel.enduranceModifier - prevLevelPreset.enduranceModifier) + prevLevelPreset.enduranceModifier;
 			
 			Endurance enduranceAbility = animal.GetAbility<Endurance>();
 			enduranceAbility.maxValueMultiplier = enduranceModifier;
@@ -185,7 +185,7 @@ namespace Animals.Abilities
 			
 			float hungerModifier = prevLevelPreset == null 
 				? currentLevel.satietyModifier 
-				: (level - diff) * currentLevel.satietyModifier + prevLevelPreset.satietyModifier;
+				: (level - diff) * (currentLevel.satietyModifier - prevLevelPreset.satietyModifier) + prevLevelPreset.satietyModifier;
 			
 			Satiety hungerAbility = animal.GetAbility<Satiety>();
 			hungerAbility.maxValueMultiplier = hungerModifier;
@@ -195,7 +195,7 @@ namespace Animals.Abilities
 
 			float sleepModifier = prevLevelPreset == null 
 				? currentLevel.sleepModifier 
-				: (level - diff) * currentLevel.sleepModifier + prevLevelPreset.sleepModifier;
+				: (level - diff) * (currentLevel.sleepModifier - prevLevelPreset.sleepModifier) + prevLevelPreset.sleepModifier;
 			
 			Sleepinness sleepinessAbility = animal.GetAbility<Sleepinness>();
 			sleepinessAbility.maxValueMultiplier = sleepModifier;
