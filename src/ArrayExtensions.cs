@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class ArrayExtensions
@@ -11,8 +12,8 @@ public static class ArrayExtensions
 	}
 
     /// <summary>
-    /// Items are unique only when count is smaller than the array length; otherwise repeats are
-    /// allowed, so a count of 5 from 3 items always works.
+    /// Items are unique only when count is smaller than the number of different items; otherwise
+    /// repeats are allowed, so a count of 5 from 3 items always works.
     /// </summary>
     public static T[] RandomArray<T>(this T[] array, int count)
     {
@@ -20,11 +21,12 @@ public static class ArrayExtensions
 
         for(int i = 0 ; i < count; i++)
         {
-            if(count < array.Length)
+            if(count < array.Distinct().Count())
             {
                 T randomItem = array.RandomItem();
                 // Uniqueness relies on Equals, so an array with duplicate values still gives
-                // distinct results, and null items are never treated as already taken.
+                // distinct results, and null items are never treated as already taken. Duplicates
+                // don't count towards the different items, so the loop always finds a new one.
                 while(randomizedArray.Contains(randomItem))
                     randomItem = array.RandomItem();
                 randomizedArray[i] = randomItem;  
@@ -45,7 +47,7 @@ public static class ArrayExtensions
 
         for(int i = 0 ; i < count; i++)
         {
-            if(count < array.Length)
+            if(count < array.Distinct().Count())
             {
                 T randomItem = array.RandomItem();
                 if(!canRepeat)

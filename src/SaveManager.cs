@@ -20,6 +20,7 @@ public class SaveManager : Singleton<SaveManager>
         public int instanceId;
         public Object instance;
         public bool saved;
+        public bool saving;
 
         public InstantiatedObject (int saveId, Object instance)
         {
@@ -41,7 +42,7 @@ public class SaveManager : Singleton<SaveManager>
     public delegate void Loaded();
     public Loaded loaded;    
 
-    private SaveJob currentSaveJob;
+    private readonly List<SaveJob> currentSaveJobs = new List<SaveJob>();
     private bool inUpdate = false;
 
     private readonly List<InstantiatedObject> instantiatedObjectsList = new List<InstantiatedObject>();
@@ -290,11 +291,18 @@ public class SaveManager : Singleton<SaveManager>
         }
 
         string saveInfo = string.Join(string.Empty, saveList.ToArray());
-        
-        JsonUtility.FromJsonOverwrite(saveInfo, obj);
 
+        // Registered before its own references are loaded, so one that refers back to it gets
+        // this instance instead of loading it again.
         existingObject = new InstantiatedObject(saveId, obj);
         instantiatedObjectsList.Add(existingObject);
+
+        // Its own references are loaded and swapped for live instance IDs, as in
+        // LoadScriptableObject.
+        LoadFieldReferences(obj, saveInfo);
+        saveInfo = ReplaceFieldReferences(saveInfo);
+
+        JsonUtility.FromJsonOverwrite(saveInfo, obj);
 
         if (obj is ISavable savable)
             savable.SetNeedToSaveListener(SaveSaveable);
@@ -499,9 +507,10 @@ public class SaveManager : Singleton<SaveManager>
         {
             InstantiatedObject instantiated = instantiatedObjectsList.Find(target => target.instance == obj);
 
+            // An object loaded by name is not tracked, so it is written under its name at once.
             if (instantiated == null)
             {
-                instantiated = new InstantiatedObject(GenerateID(), obj);
+                SaveObject(obj);
             }
 
             if (instantiated != null)
@@ -560,7 +569,25 @@ public class SaveManager : Singleton<SaveManager>
         string fileName = id;
 
         if (!overwrite && File.Exists(Path.Combine(location, fileName))) return;
-        Save(targetObject, location, fileName);
+
+        // A tracked object that is being written further up the same save (two objects that refer
+        // to each other) is not entered again.
+        if (instantiated != null)
+        {
+            if (instantiated.saving)
+                return;
+            instantiated.saving = true;
+        }
+
+        try
+        {
+            Save(targetObject, location, fileName);
+        }
+        finally
+        {
+            if (instantiated != null)
+                instantiated.saving = false;
+        }
 
         if (instantiated != null)
             instantiated.saved = true;
@@ -581,8 +608,9 @@ public class SaveManager : Singleton<SaveManager>
         }
         catch (Exception e)
         {
+            // Passed on, so the job fails and its target is saved again on the main thread.
             Debug.LogError(e);
-            return;
+            throw;
         }
     }
 
@@ -668,7 +696,8 @@ public class SaveManager : Singleton<SaveManager>
 
                 string replacementString = reference + additionalString;
 
-                json = json.Replace(reference, replacementString);
+                // The word boundary keeps a longer number that starts with the same digits as it is.
+                json = Regex.Replace(json, Regex.Escape(reference) + "\\b", replacementString);
             }
         }
 
@@ -724,10 +753,10 @@ public class SaveManager : Singleton<SaveManager>
 
     private void CheckJobs ()
     {
-        if (currentSaveJob == null)
+        if (currentSaveJobs.Count == 0)
         {
             // The queues are drained only when CheckJobs is called from Update. inUpdate is
-            // cleared on every path, so a call from anywhere else only polls the running job.
+            // cleared on every path, so a call from anywhere else only polls the running jobs.
             if (inUpdate)
             {
                 inUpdate = false;
@@ -764,12 +793,17 @@ public class SaveManager : Singleton<SaveManager>
                     {
                         if (needToSaveSavables[index] != null)
                         {
-                            currentSaveJob = new SaveJob
+                            // Referenced objects are registered here, on the main thread, so the job
+                            // only reads the tracked list and never calls PlayerPrefs.
+                            SaveFieldsReferences(needToSaveSavables[index].instance);
+
+                            SaveJob saveJob = new SaveJob
                             {
                                 saveTarget = needToSaveSavables[index]
                             };
 
-                            Singleton<MyTools.Threads.ThreadsManager>.Instance.AddJob(currentSaveJob);
+                            currentSaveJobs.Add(saveJob);
+                            Singleton<MyTools.Threads.ThreadsManager>.Instance.AddJob(saveJob);
                         }
                     }
 
@@ -781,15 +815,15 @@ public class SaveManager : Singleton<SaveManager>
         {
             inUpdate = false;
             
-            if (currentSaveJob.IsDone)
+            foreach (SaveJob saveJob in currentSaveJobs.FindAll(job => job.IsDone))
             {
-                if (!currentSaveJob.successful)
+                if (!saveJob.successful)
                 {
                     // A failed background save moves its target to the main-thread queue.
-                    needToSaveOnMainThreadSavables.Add(currentSaveJob.saveTarget);
+                    needToSaveOnMainThreadSavables.Add(saveJob.saveTarget);
                 }
 
-                currentSaveJob = null;
+                currentSaveJobs.Remove(saveJob);
             }
         }
     }

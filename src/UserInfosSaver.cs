@@ -42,8 +42,9 @@ public class UserInfosSaver : MonoBehaviour{
 
     public void Reset()
     {
-        playerUserInfo = null;
-        Singleton<SaveManager>.Instance.SaveObject(this, overwrite: false);
+        // A blank profile replaces the saved entry, so the next start loads it and saves it on.
+        playerUserInfo = ScriptableObject.CreateInstance<UserInfo>();
+        Singleton<SaveManager>.Instance.SaveObject(this);
     }
     
 }

@@ -107,5 +107,95 @@ namespace Game.Tests
 			Assert.Equal("Bobby", Profile.username.Value);
 			Assert.Empty(errors);
 		}
+
+		// The profile's save fails on its thread, queued in the same frame as a task's: it is
+		// written again on the main thread.
+		[Fact]
+		public void AProfileSaveThatFailsOnItsThreadIsWrittenOnTheMainThread()
+		{
+			IntoGame("Missions");
+			string file = null;
+			Assert.True(SpinWait.SpinUntil(() =>
+			{
+				Engine.RunFrames(1);
+				file = Directory.GetFiles(Path.Combine(dataPath, "saves")).FirstOrDefault(f => File.ReadAllText(f).StartsWith("UserInfo\n"));
+				return file != null;
+			}, 5000));
+			Engine.RunFrames(10);
+			Thread.Sleep(100);
+			File.Delete(file);
+			Directory.CreateDirectory(file);
+			int errors = 0;
+			Application.LogCallback log = (text, stack, type) => { if (type == LogType.Error) errors++; };
+			Application.logMessageReceived += log;
+			Profile.username.Value = "Carol";
+			Mission.Instance.tasks[1].AddProgress();
+			Assert.True(SpinWait.SpinUntil(() => { Engine.RunFrames(1); return errors > 0; }, 5000));
+			Application.logMessageReceived -= log;
+			Directory.Delete(file);
+			Assert.True(SpinWait.SpinUntil(() => { Engine.RunFrames(1); return File.Exists(file) && File.ReadAllText(file).Contains("Carol"); }, 5000));
+		}
+
+		// A task's own reference (an age) comes back after a restart, also when the age's
+		// instance id starts with the digits of the profile's, which is tracked first.
+		[Fact]
+		public void ATasksOwnReferencesComeBackAfterARestart()
+		{
+			IntoGame("Missions");
+			var prefix = Profile.GetInstanceID().ToString();
+			Age age;
+			do age = ScriptableObject.CreateInstance<Age>(); while (!age.GetInstanceID().ToString().StartsWith(prefix));
+			age.Scale = 3;
+			Mission.Instance.tasks[1].ages.Add(age);
+			Mission.Instance.tasks[1].AddProgress();
+
+			Restart("\"Scale\": 3", "\"currentProgress\": 1");
+			age.Scale = 0;
+			Engine.RunFrames(10);
+			Assert.Null(Commands.Run("click Missions"));
+			Engine.RunFrames(5);
+			Assert.Equal(3, Mission.Instance.tasks[1].ages.Single().Scale);
+		}
+
+		// A reset profile is blank at the next start, and the one named then is kept.
+		[Fact]
+		public void AResetProfileIsBlankAtTheNextStartAndTheNewOneIsKept()
+		{
+			IntoGame("Missions");
+			Object.FindObjectOfType<UserInfosSaver>().Reset();
+			Restart();
+			Engine.RunFrames(10);
+			Assert.Equal("", Profile.username.Value);
+			Commands.Run("type NicknameInput Alice");
+			Assert.Null(Commands.Run("click OK"));
+			Restart("\"Alice\"");
+			Engine.RunFrames(10);
+			Assert.Equal("Alice", Profile.username.Value);
+		}
+
+		public class Link : ScriptableObject
+		{
+			public Link other;
+		}
+
+		// A change to an object loaded by name is saved under that name; two objects that refer
+		// to each other are saved.
+		[Fact]
+		public void ObjectsLoadedByNameOrReferringToEachOtherAreSaved()
+		{
+			IntoGame("Missions");
+			var saves = Path.Combine(dataPath, "saves");
+			var container = SaveManager.Instance.LoadObject<OnlineRoomManager.UserInfosContainer>("OnlineRoomManager+UserInfosContainer");
+			container.userInfos.Add(Profile);
+			container.Save();
+			Assert.Contains("saveManagerID", File.ReadAllText(Path.Combine(saves, "OnlineRoomManager+UserInfosContainer")));
+
+			var a = ScriptableObject.CreateInstance<Link>();
+			a.other = ScriptableObject.CreateInstance<Link>();
+			a.other.other = a;
+			a.name = "Links";
+			SaveManager.Instance.SaveObject(a);
+			Assert.Contains("saveManagerID", File.ReadAllText(Path.Combine(saves, "Links")));
+		}
 	}
 }

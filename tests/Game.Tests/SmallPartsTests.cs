@@ -108,6 +108,16 @@ namespace Game.Tests
 			Assert.Equal(new[] { 1, 2, 2, 1 }, new[] { a.count, a1.count, a2.count, b.count });
 		}
 
+		// Four items with two different values can't give three different ones: repeats come back.
+		[Fact]
+		public void ARandomArrayLongerThanItsDifferentValuesEnds()
+		{
+			var items = new[] { 1, 1, 1, 2 };
+			var pick = System.Threading.Tasks.Task.Run(() => items.RandomArray(3));
+			Assert.True(pick.Wait(2000));
+			Assert.All(pick.Result, i => Assert.Contains(i, items));
+		}
+
 		[Fact]
 		public void ThreadsManagerRunsTwoJobsAtATimeAndTheirCallbacksComeBack()
 		{

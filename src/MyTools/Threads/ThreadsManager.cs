@@ -70,7 +70,8 @@ namespace MyTools.Threads
 
         void CheckThreads ()
         {
-            for (int j = 0; j < currentThreads.Count; j++) {
+            // Backwards, so a job removed here or by OnJobFinished doesn't make the loop skip the next.
+            for (int j = currentThreads.Count - 1; j >= 0; j--) {
                 var thread = currentThreads [j];
                 // A job whose CheckStatus returns true frees its slot for the next frame's
                 // CreateThread.
