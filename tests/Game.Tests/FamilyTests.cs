@@ -27,6 +27,17 @@ namespace Game.Tests
 			Engine.RunFrames(frames);
 		}
 
+		// The first grown kit taken into the pack: it leaves the grown list, also in the save.
+		static void RecruitAGrownKit()
+		{
+			StandAt(30, 30);
+			var kit = Parent.grownChilds[0].child.transform;
+			StandAt(kit.position.x + 1, kit.position.z);
+			Assert.Null(Commands.Run("click Recruit"));
+			Assert.Single(Parent.grownChilds);
+			Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+		}
+
 		// Food from the ground into the mouth, then to the kits at Home.
 		static void Feed(float x, float z)
 		{
@@ -95,12 +106,7 @@ namespace Game.Tests
 		{
 			MakeKits();
 			Parent.GrowChilds();
-			StandAt(30, 30);
-			var kit = Parent.grownChilds[0].child.transform;
-			StandAt(kit.position.x + 1, kit.position.z);
-			Assert.Null(Commands.Run("click Recruit"));
-			Assert.Single(Parent.grownChilds);
-			Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+			RecruitAGrownKit();
 
 			Restart();
 			var screen = Commands.Screen();
@@ -148,12 +154,7 @@ namespace Game.Tests
 			MakeKits();
 			Parent.GrowChilds();
 			Restart();
-			StandAt(30, 30);
-			var kit = Parent.grownChilds[0].child.transform;
-			StandAt(kit.position.x + 1, kit.position.z);
-			Assert.Null(Commands.Run("click Recruit"));
-			Assert.Single(Parent.grownChilds);
-			Assert.Equal(1, PlayerPrefs.GetInt("grownChildsCount"));
+			RecruitAGrownKit();
 
 			PlayerPrefs.SetInt("childsCount", 1);
 			Restart();
