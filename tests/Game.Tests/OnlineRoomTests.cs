@@ -49,16 +49,19 @@ namespace Game.Tests
 				Assert.NotNull(p.mapMark);
 			}
 
+			// Counted by player, not name: a profile freed by one who left can come back with another.
+			var met = new HashSet<AIPlayer>();
 			var seen = new HashSet<string>();
 			var chat = new HashSet<string>();
 			for (int i = 0; i < 60; i++)
 			{
 				Engine.RunFrames(25);
+				met.UnionWith(Remotes);
 				seen.UnionWith(Remotes.Select(Name));
 				chat.UnionWith(GameObject.Find("ChatPanel").GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text));
 			}
 			Assert.Contains(chat, line => seen.Any(n => line == "<color=\"green\">" + n + " connected to the game</color>"));
-			Assert.True(seen.Count > Remotes.Length, "some remote players left");
+			Assert.True(met.Count > Remotes.Length, "some remote players left");
 			var room = OnlineRoomManager.Instance;
 			Assert.InRange(Remotes.Length + 1, room.minRoomMembers, room.maxRoomMembers - 1);
 			// Those who left took their map marks with them.
