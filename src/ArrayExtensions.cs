@@ -18,10 +18,11 @@ public static class ArrayExtensions
     public static T[] RandomArray<T>(this T[] array, int count)
     {
         T[] randomizedArray = new T[count];
+        bool unique = count < array.Distinct().Count();
 
         for(int i = 0 ; i < count; i++)
         {
-            if(count < array.Distinct().Count())
+            if(unique)
             {
                 T randomItem = array.RandomItem();
                 // Uniqueness relies on Equals, so an array with duplicate values still gives
@@ -44,10 +45,11 @@ public static class ArrayExtensions
     public static T[] RandomArray<T>(this T[] array, int count, bool canRepeat)
     {
         T[] randomizedArray = new T[count];
+        bool unique = count < array.Distinct().Count();
 
         for(int i = 0 ; i < count; i++)
         {
-            if(count < array.Distinct().Count())
+            if(unique)
             {
                 T randomItem = array.RandomItem();
                 if(!canRepeat)
