@@ -109,12 +109,7 @@ namespace Game.Tests
 			lynx.transform.position = new Vector3(150, 0, 0);
 			Engine.RunFrames(1);
 			Fed(lynx).Value = 10;
-			var errors = 0;
-			Application.LogCallback count = (_, _, type) => errors += type == LogType.Exception || type == LogType.Error ? 1 : 0;
-			Application.logMessageReceived += count;
-			Engine.RunFrames(600);
-			Application.logMessageReceived -= count;
-			Assert.Equal(0, errors);
+			Assert.Equal(0, ErrorsWhile(() => Engine.RunFrames(600)));
 			Assert.True(Vector3.Distance(new Vector3(150, 0, 0), lynx.transform.position) > 5);
 		}
 

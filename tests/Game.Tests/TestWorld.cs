@@ -49,19 +49,25 @@ namespace Game.Tests
 			Engine.RunFrames(5);
 		}
 
-		// Pause, then the main menu, with time for a search thread to have run: the errors this logs.
-		protected static int ErrorsLeavingForTheMenu()
+		// The errors and exceptions logged while the given steps run.
+		protected static int ErrorsWhile(Action steps)
 		{
 			var errors = 0;
 			Application.LogCallback count = (_, _, type) => errors += type == LogType.Exception || type == LogType.Error ? 1 : 0;
 			Application.logMessageReceived += count;
+			steps();
+			Application.logMessageReceived -= count;
+			return errors;
+		}
+
+		// Pause, then the main menu, with time for a search thread to have run: the errors this logs.
+		protected static int ErrorsLeavingForTheMenu() => ErrorsWhile(() =>
+		{
 			Host.Commands.Run("click Pause");
 			Host.Commands.Run("click MainMenu");
 			Engine.RunFrames(10);
 			System.Threading.Thread.Sleep(200);
-			Application.logMessageReceived -= count;
-			return errors;
-		}
+		});
 
 		// The player put at (x, 0, z), then a few frames for its triggers.
 		protected static void StandAt(float x, float z, int frames = 2)
