@@ -38,10 +38,10 @@ public class CarAbility : PassiveAbility
 			{
 				this.animal.cc.enabled = false;
 			}
-			var propsAtack = animal.GetAbility<Health>();
-			if (propsAtack != null)
+			var victimHealth = animal.GetAbility<Health>();
+			if (victimHealth != null)
 			{
-				propsAtack.ApplyDamage(this, "hit by car", 50, false);
+				victimHealth.ApplyDamage(this, "hit by car", 50, false);
 			}
 
 			// The wreck stays for 120 seconds, and the car is then killed with infinite damage.
