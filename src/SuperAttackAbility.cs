@@ -44,9 +44,9 @@ public class SuperAttackAbility : ActiveAbility
         base.OnActiveAbilityUpdate();
 
         // With no Endurance component the cost check always passes.
-        var enduranceCost = endurance == null || endurance.Value >= this.enduranceCost;
+        var enoughEndurance = endurance == null || endurance.Value >= this.enduranceCost;
 
-        if (enduranceCost && attackAbility.active)
+        if (enoughEndurance && attackAbility.active)
         {
             AddActivator(this);
         }
