@@ -37,7 +37,7 @@ namespace Animals.Abilities
 		/// Holds, for each stat, the change from the last applied modifier and the last modifier
 		/// itself; sleep is not tracked here.
 		/// </summary>
-		public class DlyaTogoChtoProducerPridumalKostyl
+		public class LevelUpBonus
 		{
 			public float speed;
 			public float attack;
@@ -52,7 +52,7 @@ namespace Animals.Abilities
 			public float prevHunger;
 		}
 
-		public DlyaTogoChtoProducerPridumalKostyl dlyaTogoChtoProducerPridumalKostyl;
+		public LevelUpBonus dlyaTogoChtoProducerPridumalKostyl;
 		
 		private UserInfo userInfo;
 		public List<LevelPreset> levels;
@@ -61,7 +61,7 @@ namespace Animals.Abilities
 
 		public override void AbilityStart()
 		{
-			dlyaTogoChtoProducerPridumalKostyl = new DlyaTogoChtoProducerPridumalKostyl();
+			dlyaTogoChtoProducerPridumalKostyl = new LevelUpBonus();
 			
 			// Presets are reloaded from the balance sheet on start, replacing the list set in the
 			// inspector when the sheet has one; index in the list is the level number.
