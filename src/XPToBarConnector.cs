@@ -44,7 +44,7 @@ public class XPToBarConnector : MonoBehaviour {
     {
         if (prevLevel != level) {
             prevLevel = level;
-            var effect = Player.Instance.GetAbility<LevelAbility>().dlyaTogoChtoProducerPridumalKostyl;
+            var effect = Player.Instance.GetAbility<LevelAbility>().levelUpBonus;
 
             // Health, endurance and hunger bonuses are fractions of each stat's maximum before the
             // level's multiplier, which is already applied here; speed and attack fractions are

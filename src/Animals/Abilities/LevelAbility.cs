@@ -52,7 +52,7 @@ namespace Animals.Abilities
 			public float prevHunger;
 		}
 
-		public LevelUpBonus dlyaTogoChtoProducerPridumalKostyl;
+		public LevelUpBonus levelUpBonus;
 		
 		private UserInfo userInfo;
 		public List<LevelPreset> levels;
@@ -61,7 +61,7 @@ namespace Animals.Abilities
 
 		public override void AbilityStart()
 		{
-			dlyaTogoChtoProducerPridumalKostyl = new LevelUpBonus();
+			levelUpBonus = new LevelUpBonus();
 			
 			// Presets are reloaded from the balance sheet on start, replacing the list set in the
 			// inspector when the sheet has one; index in the list is the level number.
@@ -151,8 +151,8 @@ namespace Animals.Abilities
 			moves.ForEach(move => move.AddMultiplier(this, speedModifier));
 			
 			// Delta from the previously applied value, e.g. 1.2 then 1.5 gives 0.3.
-			dlyaTogoChtoProducerPridumalKostyl.speed = speedModifier - dlyaTogoChtoProducerPridumalKostyl.prevSpeed;
-			dlyaTogoChtoProducerPridumalKostyl.prevSpeed = speedModifier;
+			levelUpBonus.speed = speedModifier - levelUpBonus.prevSpeed;
+			levelUpBonus.prevSpeed = speedModifier;
 
 			float attackModifier = prevLevelPreset == null 
 				? currentLevel.attackModifier 
@@ -160,8 +160,8 @@ namespace Animals.Abilities
 			
 			AttackAbility attackAbility = animal.GetAbility<AttackAbility>();
 			attackAbility.damageMultiplier = attackModifier;
-			dlyaTogoChtoProducerPridumalKostyl.attack = attackModifier - dlyaTogoChtoProducerPridumalKostyl.prevAttack;
-			dlyaTogoChtoProducerPridumalKostyl.prevAttack = attackModifier;
+			levelUpBonus.attack = attackModifier - levelUpBonus.prevAttack;
+			levelUpBonus.prevAttack = attackModifier;
 
 			float healthModifier = prevLevelPreset == null 
 				? currentLevel.healthModifier 
@@ -170,8 +170,8 @@ namespace Animals.Abilities
 			Health healthAbility = animal.GetAbility<Health>();
 			healthAbility.maxValueMultiplier = healthModifier;
 			healthAbility.UpdateLevel();
-			dlyaTogoChtoProducerPridumalKostyl.health = healthModifier - dlyaTogoChtoProducerPridumalKostyl.prevHealth;
-			dlyaTogoChtoProducerPridumalKostyl.prevHealth = healthModifier;
+			levelUpBonus.health = healthModifier - levelUpBonus.prevHealth;
+			levelUpBonus.prevHealth = healthModifier;
 
 			float enduranceModifier = prevLevelPreset == null 
 				? currentLevel.enduranceModifier 
@@ -180,8 +180,8 @@ namespace Animals.Abilities
 			Endurance enduranceAbility = animal.GetAbility<Endurance>();
 			enduranceAbility.maxValueMultiplier = enduranceModifier;
 			enduranceAbility.UpdateLevel();
-			dlyaTogoChtoProducerPridumalKostyl.endurance = enduranceModifier - dlyaTogoChtoProducerPridumalKostyl.prevEndurance;
-			dlyaTogoChtoProducerPridumalKostyl.prevEndurance = enduranceModifier;
+			levelUpBonus.endurance = enduranceModifier - levelUpBonus.prevEndurance;
+			levelUpBonus.prevEndurance = enduranceModifier;
 			
 			float hungerModifier = prevLevelPreset == null 
 				? currentLevel.satietyModifier 
@@ -190,8 +190,8 @@ namespace Animals.Abilities
 			Satiety hungerAbility = animal.GetAbility<Satiety>();
 			hungerAbility.maxValueMultiplier = hungerModifier;
 			hungerAbility.UpdateLevel();
-			dlyaTogoChtoProducerPridumalKostyl.hunger = hungerModifier - dlyaTogoChtoProducerPridumalKostyl.prevHunger;
-			dlyaTogoChtoProducerPridumalKostyl.prevHunger = hungerModifier;
+			levelUpBonus.hunger = hungerModifier - levelUpBonus.prevHunger;
+			levelUpBonus.prevHunger = hungerModifier;
 
 			float sleepModifier = prevLevelPreset == null 
 				? currentLevel.sleepModifier 
