@@ -13,10 +13,10 @@ public class Endurance : StatAbility
     public override void AbilityStart()
     {
         moveAbility = this.GetAbility<BaseMoveAbility>();
-        var moveAbility1 = this.GetAbility<ChangeMoveTypeAbility>();
-        if (moveAbility1)
+        var changeMoveTypeAbility = this.GetAbility<ChangeMoveTypeAbility>();
+        if (changeMoveTypeAbility)
         {
-            moveAbility1.MoveTypeChanged += ChangeMove;
+            changeMoveTypeAbility.MoveTypeChanged += ChangeMove;
         }
 
         attackAbility = this.GetAbility<AttackAbility>();
