@@ -50,8 +50,8 @@ public class AllyAbility : PassiveAbility, IItemChecker
 			// Unsubscribes so the ally list is not changed twice.
 			health.Death -= OnDeath;
 
-			var allyAbility = ally.GetAbility<GetAllysAbility>();
-			allyAbility.allies.Remove(this);
+			var getAllysAbility = ally.GetAbility<GetAllysAbility>();
+			getAllysAbility.allies.Remove(this);
 		}
 	}
 
