@@ -74,25 +74,25 @@ namespace Animals.Abilities.AI
 
         public void CheckItem(GameObject item)
         {
-            Animal animalAbility = item.GetComponent<Animal>();
-            if (animalAbility != null)
+            Animal otherAnimal = item.GetComponent<Animal>();
+            if (otherAnimal != null)
             {
-                BossAbility bossAbility = animalAbility.GetAbility<BossAbility>();
+                BossAbility bossAbility = otherAnimal.GetAbility<BossAbility>();
 
                 // A boss entering the trigger again is not added twice.
-                if (bossAbility != null && !bosses.Contains(animalAbility))
+                if (bossAbility != null && !bosses.Contains(otherAnimal))
                 {
-                    bosses.Add(animalAbility);
+                    bosses.Add(otherAnimal);
                 }
             }
         }
 
         public void UncheckItem(GameObject item)
         {
-            Animal animalAbility = item.GetComponent<Animal>();
-            if (animalAbility != null)
+            Animal otherAnimal = item.GetComponent<Animal>();
+            if (otherAnimal != null)
             {
-                bosses.Remove(animalAbility);
+                bosses.Remove(otherAnimal);
             }
         }
     }
