@@ -93,9 +93,9 @@ namespace Animals.Abilities.AI
             }
         }
 
-        private void RaidRequestReplyAction(IUser user1, bool b)
+        private void RaidRequestReplyAction(IUser replier, bool reply)
         {
-            if (b)
+            if (reply)
             {
                 // Accepting a raid request applies the raid's current status at once.
                 OnRaidStatusChanged(BossRaid.Instance);
