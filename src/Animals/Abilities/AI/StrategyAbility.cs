@@ -171,16 +171,16 @@ namespace Animals.Abilities.AI
 
             // Only positive priorities join the draw; if none are positive the sum is 0 and
             // nothing changes.
-            var notNulTactics = availableTacticsAbilities.Where(tactics => tactics.priority > 0);
+            var positiveTactics = availableTacticsAbilities.Where(tactics => tactics.priority > 0);
 
-            overallPriority = notNulTactics.Sum(tactics => tactics.priority);
+            overallPriority = positiveTactics.Sum(tactics => tactics.priority);
             // Roulette pick: with priorities 2, 3 and 5, a roll of 4 lands on the second tactic.
             float randomPriority = UnityEngine.Random.Range(0, overallPriority);
 
             float prevPriority = 0;
             float checkCoefficient = UnityEngine.Random.value;
 
-            foreach (var tactics in notNulTactics)
+            foreach (var tactics in positiveTactics)
             {
                 if (tactics.priority + prevPriority >= randomPriority)
                 {
