@@ -89,9 +89,9 @@ public abstract class StatAbility : PassiveAbility
 
 	public override void ApplyCloudData(Animal.CloudAbilitiesData data)
 	{
-		baseStats = (float)data.baseLevel;
-		perLevelBonus = (float)data.perLevelBonus;
-		baseRegeneration = (float)data.regeneration;
-		perLevelRegenerationBonus = (float)data.perLevelRegenerationBonus;
+		baseStats = data.baseLevel;
+		perLevelBonus = data.perLevelBonus;
+		baseRegeneration = data.regeneration;
+		perLevelRegenerationBonus = data.perLevelRegenerationBonus;
 	}
 }
