@@ -132,7 +132,7 @@ public class Health : StatAbility
             }
         }
 
-        Rigidbody rigidbody = (animal).GetComponent<Rigidbody>();
+        Rigidbody rigidbody = animal.GetComponent<Rigidbody>();
 
         if (triggerColliderOnDeath)
         {
@@ -148,7 +148,7 @@ public class Health : StatAbility
                 rigidbody.constraints = RigidbodyConstraints.FreezeAll;
             }
 
-            var colliders = (animal).GetComponents<Collider>();
+            var colliders = animal.GetComponents<Collider>();
 
             foreach (var coll in colliders)
             {
