@@ -75,7 +75,6 @@ public class ParentAbility : Ability
     public void OnChildBorn(ChildAbility child)
     {
         childs.Add(child);
-        AgeAbility ageAbility = child.GetAbility<AgeAbility>();
         Health health = child.GetAbility<Health>();
         health.Death += OnChildDies;
     }
