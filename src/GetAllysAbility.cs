@@ -76,8 +76,7 @@ public class GetAllysAbility : ActiveAbility, IItemChecker
             prefab = GamePrefabs.Prefabs.allies.RandomItem();
 
         // Spawned 4 to 6 units from the player on the XZ plane so the ally does not overlap it.
-        Animal tempAnimal = Instantiate(prefab, animal.animalTransform.position.RandomizeXZ(4, 6), animal.animalTransform.rotation);
-        return tempAnimal;
+        return Instantiate(prefab, animal.animalTransform.position.RandomizeXZ(4, 6), animal.animalTransform.rotation);
     }
 
     private static void LoadCustomizes(int i, Animal tempAnimal)
