@@ -99,8 +99,8 @@ namespace Game.Tests
 			var a1 = Obj("A1", a.transform).AddComponent<Receiver>();
 			var a2 = Obj("A2", a1.transform).AddComponent<Receiver>();
 			var b = Obj("B").AddComponent<Receiver>();
-			Go2732gkY10310684WTMONArz.Tools.BroadcastAll("OnPing", "hi");
-			Go2732gkY10310684WTMONArz.Tools.BroadcastAll("NobodyHasThis", "hi");
+			MyTools.Tools.BroadcastAll("OnPing", "hi");
+			MyTools.Tools.BroadcastAll("NobodyHasThis", "hi");
 			Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { a.count, a1.count, a2.count, b.count });
 			var click = Obj("Button").AddComponent<ClickBehaviour>();
 			click.clickObject = a1.gameObject;

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Go2732gkY10310684WTMONArz
+namespace MyTools
 {
 	public class Tools
 	{
