@@ -36,7 +36,7 @@ public class AIPlayer : Animal, IUser
 	{
 		base.Start();
 		
-		if (mapMark == null && MapLegendController.Instance != null && MapLegendController.Instance != null && MapLegendController.Instance.HasType(LegendPointType.RemotePlayer))
+		if (mapMark == null && MapLegendController.Instance != null && MapLegendController.Instance.HasType(LegendPointType.RemotePlayer))
 		{
 			mapMark = MapLegendController.Instance.CreateMapMark(LegendPointType.RemotePlayer, transform);
 			mapMarkTransform = mapMark.transform;

@@ -63,7 +63,7 @@ public class Home : MonoBehaviour {
     }
 
     void CreateMapMark() {
-        if (MapLegendController.Instance != null && MapLegendController.Instance != null) {
+        if (MapLegendController.Instance != null) {
             MapLegendController.Instance.CreateMapMark(LegendPointType.Home, transform);
         }
         else {

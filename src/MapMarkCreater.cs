@@ -11,7 +11,7 @@ public class MapMarkCreater : MonoBehaviour {
     /// Start, not Awake, so ObjectType set after AddComponent is applied first.
     /// </summary>
     void Start () {
-        if (MapLegendController.Instance != null && MapLegendController.Instance != null) {
+        if (MapLegendController.Instance != null) {
             mapMark = MapLegendController.Instance.CreateMapMark(ObjectType, transform);
         }
     }
