@@ -420,7 +420,7 @@ public class GamePrefabs : MonoBehaviour
         foreach (var item in items)
         {
             T result = (T)item.items.Find(match);
-            if ((bool)result)
+            if (result)
             {
                 return result;
             }
