@@ -33,8 +33,7 @@ public class Food : MonoBehaviour
         {
             return null;
         }
-        Food result = target.GetComponent<Food>() ?? target.GetComponentInParent<Food>();
-        return result;
+        return target.GetComponent<Food>() ?? target.GetComponentInParent<Food>();
     }
 
     void Awake()

@@ -233,9 +233,8 @@ public class GamePrefabs : MonoBehaviour
         void SpawnItem(Transform point)
         {
             var rot = randomYRotation ? QuaternionExtensions.RandomYRotation() : point.rotation;
-            UnityEngine.Object objItem = Instantiate(items.RandomItem(), point.position, rot);
             // The cast requires every entry in items to be a GameObject.
-            var go = ((GameObject)objItem);
+            var go = (GameObject)Instantiate(items.RandomItem(), point.position, rot);
             go.transform.parent = container;
             if (!string.Equals(tag, string.Empty))
             {
@@ -263,8 +262,7 @@ public class GamePrefabs : MonoBehaviour
         {
             var rot = QuaternionExtensions.RandomYRotation();
             // Converts the node's integer grid coordinates to world units.
-            UnityEngine.Object objItem = Instantiate(items.RandomItem(), (Vector3)intPosition, rot);
-            var go = ((GameObject)objItem);
+            var go = (GameObject)Instantiate(items.RandomItem(), (Vector3)intPosition, rot);
             go.transform.parent = container;
             if (!string.Equals(tag, string.Empty))
             {
@@ -292,8 +290,7 @@ public class GamePrefabs : MonoBehaviour
         {
             var rot = randomYRotation ? QuaternionExtensions.RandomYRotation() : Quaternion.identity;
 
-            UnityEngine.Object objItem = Instantiate(items.RandomItem(), parent);
-            GameObject go = ((GameObject)objItem);
+            GameObject go = (GameObject)Instantiate(items.RandomItem(), parent);
 
             var newItem = go.GetComponent<TSpawned>();
             go.transform.localRotation = rot;
@@ -433,8 +430,7 @@ public class GamePrefabs : MonoBehaviour
         List<UnityEngine.Object> result = new List<UnityEngine.Object>();
         foreach (var item in items)
         {
-            List<UnityEngine.Object> res = item.items.FindAll(match);
-            result.AddRange(res);
+            result.AddRange(item.items.FindAll(match));
         }
         return result;
     }
