@@ -354,9 +354,9 @@ public class OnlineRoomManager : Singleton<OnlineRoomManager>
         return boundsPlayers;
     }
 
-    public void OnPlayerDeath(Health health1, string s)
+    public void OnPlayerDeath(Health health, string s)
     {
-        var user = health1.animal as IUser;
+        var user = health.animal as IUser;
         if (user == null) return;
         var userInfo = user.GetUserInfo();
         if (userInfo != null)
