@@ -33,14 +33,14 @@ namespace Animals.UI.Modules {
             invitePanel.Show();
         }
 
-        void OnStatusChanged(BossRaid obj) {
-            switch (obj.Status) {
+        void OnStatusChanged(BossRaid raid) {
+            switch (raid.Status) {
                 case BossRaid.RaidStatus.RequestSended:
                     // The first participant decides the panel: the local player sees the invite
                     // panel, any other requester sees the request panel.
-                    if (obj.participantsList.Count > 0) {
-                        var user = obj.participantsList[0];
-                        if (obj.participantsList[0] is Player) {
+                    if (raid.participantsList.Count > 0) {
+                        var user = raid.participantsList[0];
+                        if (raid.participantsList[0] is Player) {
                             invitePanel.Show();
                         }
                         else if (user != null) {
