@@ -191,22 +191,22 @@ public class MapLegendController : MonoBehaviour {
     /// </summary>
     public GameObject CreateMapMark(LegendPointType pointType, Transform targetPos) {
         float height = CameraHeight;
-        GameObject newLegendPoint = null;
+        GameObject newMapMark = null;
         if (currentMapPanel.MapMarkTemplate != null && targetPos != null) {
             // Placed at the target's X and Z at camera height so the map camera sees it above the
             // terrain.
-            newLegendPoint = Instantiate(currentMapPanel.MapMarkTemplate, targetPos.position.XZ(height), Quaternion.identity);
+            newMapMark = Instantiate(currentMapPanel.MapMarkTemplate, targetPos.position.XZ(height), Quaternion.identity);
             if (MapMarksContainer != null)
-                newLegendPoint.transform.SetParent(MapMarksContainer);
+                newMapMark.transform.SetParent(MapMarksContainer);
 
             MapObject newMapObject = new MapObject() {
-                mapMark = newLegendPoint.transform,
+                mapMark = newMapMark.transform,
                 mapObjectTransform = targetPos,
                 objectType = pointType,
             };
 
-            SpriteRenderer pointSprite = newLegendPoint.GetComponentInChildren<SpriteRenderer>();
-            MeshRenderer pointMesh = newLegendPoint.GetComponentInChildren<MeshRenderer>();
+            SpriteRenderer pointSprite = newMapMark.GetComponentInChildren<SpriteRenderer>();
+            MeshRenderer pointMesh = newMapMark.GetComponentInChildren<MeshRenderer>();
             if (pointSprite != null || pointMesh != null) {
                 if (currentMapPanel.mapMarks.Count > 0) {
                     for (int i = 0; i < currentMapPanel.mapMarks.Count; i++) {
@@ -237,7 +237,7 @@ public class MapLegendController : MonoBehaviour {
             if (parentAnimal != null) {
                 newMapObject.isPlayer = parentAnimal == Player.Instance;
                 newMapObject.objectAnimal = parentAnimal;
-                parentAnimal.mapMark = newLegendPoint;
+                parentAnimal.mapMark = newMapMark;
                 var parentAnimalAbility = parentAnimal.GetAbility<Health>();
                 if (parentAnimalAbility != null) {
                     parentAnimalAbility.Death += DeleteMapMark;
@@ -247,7 +247,7 @@ public class MapLegendController : MonoBehaviour {
             mapObjectsList.Add(newMapObject);
         }
 
-        return newLegendPoint;
+        return newMapMark;
     }
 
     /// <summary>
