@@ -104,11 +104,11 @@ public class MapController : MonoBehaviour {
                     if (item != null) {
                         // Each mark is parented to its target at local zero so it follows the
                         // target; MapMarkCreater then makes the legend mark.
-                        var ob = new GameObject("targetMapMark").AddComponent<MapMarkCreater>();
-                        ob.transform.SetParent(item);
-                        ob.transform.localPosition = Vector3.zero;
-                        ob.ObjectType = LegendPointType.TargetMark;
-                        targets.Add(ob.transform);
+                        var targetMapMark = new GameObject("targetMapMark").AddComponent<MapMarkCreater>();
+                        targetMapMark.transform.SetParent(item);
+                        targetMapMark.transform.localPosition = Vector3.zero;
+                        targetMapMark.ObjectType = LegendPointType.TargetMark;
+                        targets.Add(targetMapMark.transform);
                     }
                 }
             }
