@@ -4,14 +4,14 @@ using UnityEngine;
 
 namespace TELLEREN
 {
-    [CreateAssetMenu(menuName = "TELLEREN/New module", fileName = "YtsWoAppnh5063Dri102841163")]
+    [CreateAssetMenu(menuName = "TELLEREN/New module", fileName = "TELLEREN_Module")]
     public class TELLEREN_ModuleBasic : ScriptableObject
     {
         public List<TELLEREN_Event> availableEvents;
     }
 
 
-    [CreateAssetMenu(menuName = "TELLEREN/New Racing module", fileName = "Elx5945lNZe10286k120YoYujPMcRj")]
+    [CreateAssetMenu(menuName = "TELLEREN/New Racing module", fileName = "TELLEREN_RacingModule")]
     public class TELLEREN_RacingModule : TELLEREN_ModuleBasic, IExtEvent
     {
         [System.NonSerialized]
@@ -87,7 +87,7 @@ namespace TELLEREN
         }
     }
 
-    [CreateAssetMenu(menuName = "TELLEREN/New Hello module", fileName = "EFGyM2988V10280gtzC686aujzxUWAasT")]
+    [CreateAssetMenu(menuName = "TELLEREN/New Hello module", fileName = "TELLEREN_HelloModule")]
     public class TELLEREN_HelloModule : TELLEREN_ModuleBasic, IExtEvent
     {
         [System.NonSerialized]
