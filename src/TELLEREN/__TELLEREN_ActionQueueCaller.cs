@@ -13,8 +13,8 @@ namespace TELLEREN
         public List<CallQueue> callActionQueues = new List<CallQueue> { new CallQueue() };         
 
         /// <summary>
-        /// Button listeners and Awake queues are wired here. The index is copied into idxx because
-        /// idx keeps changing while the lambdas are created.
+        /// Button listeners and Awake queues are wired here. The index is copied into queueIndex
+        /// because idx keeps changing while the lambdas are created.
         /// </summary>
         void Awake()
         {
@@ -28,8 +28,8 @@ namespace TELLEREN
                         var button = GetComponent<Button>();
                         if (button)
                         {
-                            int idxx = idx;
-                            button.onClick.AddListener(() => { ExecuteActionQueue(idxx); });
+                            int queueIndex = idx;
+                            button.onClick.AddListener(() => { ExecuteActionQueue(queueIndex); });
                         }
                         break;
                     case ExecuteOn.Awake:
