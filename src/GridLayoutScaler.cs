@@ -35,24 +35,23 @@ public class GridLayoutScaler : MonoBehaviour
 
         float height = layoutGroup.cellSize.y;
         float width = layoutGroup.cellSize.x;
-        float heightSpace = layoutGroup.spacing.x;
-        float widthSpace = layoutGroup.spacing.y;
+        float spacingX = layoutGroup.spacing.x;
+        float spacingY = layoutGroup.spacing.y;
 
 
         float totalWidth = 0;
         if (shopCtrl)
         {
-            // Despite their names, heightSpace holds spacing.x and widthSpace holds spacing.y.
-            totalWidth = (shopCtrl.tabs.Where(o => o.show).Count() * (width + heightSpace)) - heightSpace;
+            totalWidth = (shopCtrl.tabs.Where(o => o.show).Count() * (width + spacingX)) - spacingX;
             if (totalWidth > maxWidth)
             {
                 // For example, 4 tabs of width 100 with spacing 10 take 430; in a 344-wide rect k
                 // = 80, and the spacing becomes 8, giving 4×88−8 = 344.
                 float k = (maxWidth * width) / totalWidth;
 
-                if (heightSpace > 0)
+                if (spacingX > 0)
                 {
-                    layoutGroup.spacing = new Vector2(heightSpace * (k / width), widthSpace);
+                    layoutGroup.spacing = new Vector2(spacingX * (k / width), spacingY);
                 }
                 layoutGroup.cellSize = new Vector2(k, height);
             }
