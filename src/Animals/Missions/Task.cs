@@ -5,7 +5,7 @@ using UnityEngine.Serialization;
 
 namespace Animals.Missions
 {
-	[CreateAssetMenu(fileName = "NewTask", menuName = "Create new task", order = (int)1001)]
+	[CreateAssetMenu(fileName = "NewTask", menuName = "Create new task", order = 1001)]
 	public abstract class Task : ScriptableObject, ICloneable, ISavable
 	{
 		public Action<Task> TaskChangedAction;
