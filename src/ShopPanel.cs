@@ -17,7 +17,7 @@ public class ShopPanel : MonoBehaviour {
 	protected void CallBuyEvent(int item, int? type = null, float? level = null){
 		m_buyEvent.CallWithParams(
 			item,
-			type != null ? (int?)(type+itemIdxOffset) : null,
+			type != null ? type+itemIdxOffset : null,
 			level
 		);
 		
