@@ -221,10 +221,9 @@ public class AbilitiesShop : ShopPanel
             Ability a = upgradable.ability;
             if (a.level < (upgradable.baseUpgrade ? skin.maxValue : upgradable.levelsPrices.Length))
             {
-                int maxLevel = a.level;
                 // Price index equals the current level, so upgrading from level 2 charges
                 // levelsPrices[2].
-                if (GameManager.Instance.Buy(upgradable.levelsPrices[maxLevel]))
+                if (GameManager.Instance.Buy(upgradable.levelsPrices[a.level]))
                 {
                     a.level++;
                     a.UpdateLevel();
