@@ -49,18 +49,18 @@ public class ScrollViewHelper : MonoBehaviour
 
     void UpdateBorders(Vector2 position)
     {
-        var helper = Vector2.Scale(scrollRect.content.sizeDelta, position);
+        var contentPosition = Vector2.Scale(scrollRect.content.sizeDelta, position);
         var cellSize = scrollRect.content.GetComponentInChildren<GridLayoutGroup>().cellSize;
         if (topBorder)
         {
             // Fades the top border over one cell height: fully white at the top edge, transparent
             // once scrolled one cell further.
-            var o = ((helper.y - scrollRect.content.sizeDelta.y) + cellSize.y) / cellSize.y;
+            var o = ((contentPosition.y - scrollRect.content.sizeDelta.y) + cellSize.y) / cellSize.y;
             topBorder.color = Color.Lerp(Color.white, transparentColor, o);
         }
 
         if (bottomBorder)
-            bottomBorder.color = Color.Lerp(transparentColor, Color.white, (helper.y) / cellSize.y);
+            bottomBorder.color = Color.Lerp(transparentColor, Color.white, (contentPosition.y) / cellSize.y);
     }
 
     public void ScrollRight()
