@@ -86,7 +86,7 @@ namespace Host
 		{
 			var go = Root("Player");
 			go.transform.position = position;
-			var cc = Add<CharacterController>(go, c => { c.height = 1; c.radius = 0.5f; c.center = new Vector3(0, 0.5f, 0); });
+			Add<CharacterController>(go, c => { c.height = 1; c.radius = 0.5f; c.center = new Vector3(0, 0.5f, 0); });
 			Child("Model", go.transform).AddComponent<Animator>();
 			return Add<Player>(go, p => p.side = Animal.Side.Ally);
 		}

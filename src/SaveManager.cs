@@ -316,8 +316,6 @@ public class SaveManager : Singleton<SaveManager>
     /// <param name="name">уникальный идентификатор в системе</param>
     public T LoadObject<T>(string name, T target = null) where T : UnityEngine.Object
     {
-        string saveName = name;
-
         // A caller-supplied target is overwritten in place, and its name is left as is.
         if (target == null)
         {
@@ -333,7 +331,7 @@ public class SaveManager : Singleton<SaveManager>
             target.name = name;
         }
         
-        string filePath = Path.Combine(SavesPath, saveName);
+        string filePath = Path.Combine(SavesPath, name);
         
         if (File.Exists(filePath))
         {
@@ -349,12 +347,10 @@ public class SaveManager : Singleton<SaveManager>
     /// <param name="name">уникальный идентификатор в системе</param>
     public T LoadScriptableObject<T>(string name) where T : ScriptableObject
     {
-        string saveName = name;
-
         T savedElement = ScriptableObject.CreateInstance<T>();
         savedElement.name = name;
         
-        string filePath = Path.Combine(SavesPath, saveName);
+        string filePath = Path.Combine(SavesPath, name);
 
         if (File.Exists(filePath))
         {
@@ -539,12 +535,10 @@ public class SaveManager : Singleton<SaveManager>
 
     public void SaveObject (Object targetObject, bool saveInstantiatedOnly = false, bool excludeSavables = true, bool overwrite = true)
     {
-        Object myObj = targetObject;
-
-        if (myObj == null)
+        if (targetObject == null)
             return;
 
-        if (saveInstantiatedOnly && myObj.GetInstanceID () >= 0)
+        if (saveInstantiatedOnly && targetObject.GetInstanceID () >= 0)
             return;
 
         InstantiatedObject instantiated = instantiatedObjectsList.Find(obj => obj.instance == targetObject);
@@ -553,14 +547,14 @@ public class SaveManager : Singleton<SaveManager>
         {
             // An ISavable that was already written is not written again while excludeSavables is
             // set.
-            if (myObj is ISavable savable && instantiated != null && instantiated.saved)
+            if (targetObject is ISavable savable && instantiated != null && instantiated.saved)
                 return;            
         }
 
         // File name choice: a tracked object uses its saveId. Otherwise the instance ID is used
         // with saveInstantiatedOnly, or the name without it, which matches the name that
         // LoadObject<T>(string) reads.
-        string id = saveInstantiatedOnly ? myObj.GetInstanceID().ToString() : myObj.name;
+        string id = saveInstantiatedOnly ? targetObject.GetInstanceID().ToString() : targetObject.name;
 
         if (instantiated != null)
             id = instantiated.saveId.ToString();
@@ -595,9 +589,7 @@ public class SaveManager : Singleton<SaveManager>
 
     static void SaveObjectThreadSafe (InstantiatedObject instantiated)
     {
-        string id = instantiated.saveId.ToString();
-
-        string fileName = id;
+        string fileName = instantiated.saveId.ToString();
 
         try
         {
@@ -616,9 +608,7 @@ public class SaveManager : Singleton<SaveManager>
 
     static void SaveObjectOnMainThread(InstantiatedObject instantiated)
     {        
-        string id = instantiated.saveId.ToString();
-
-        string fileName = id;
+        string fileName = instantiated.saveId.ToString();
 
         Instance.Save(instantiated.instance, SavesPath, fileName);
 
