@@ -665,19 +665,19 @@ public class SaveManager : Singleton<SaveManager>
             Regex fieldRegex = new Regex(fieldString, RegexOptions.Multiline | RegexOptions.IgnoreCase);
             MatchCollection fieldMatches = fieldRegex.Matches(json);
 
-            List<string> findedReferences = new List<string>();
+            List<string> foundReferences = new List<string>();
 
             // Distinct match texts are collected first, so each text is passed to Replace once and
             // is not appended to twice.
             foreach (Match match in fieldMatches)
             {
-                if (!findedReferences.Contains(match.Value))
+                if (!foundReferences.Contains(match.Value))
                 {
-                    findedReferences.Add(match.Value);
+                    foundReferences.Add(match.Value);
                 }
             }
 
-            foreach (string reference in findedReferences)
+            foreach (string reference in foundReferences)
             {
                 // Tags each reference with the stable save ID, because instance IDs change between
                 // sessions. For example, "m_FileID": -5678 becomes "m_FileID": -5678, then
