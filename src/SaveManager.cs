@@ -442,14 +442,14 @@ public class SaveManager : Singleton<SaveManager>
 
     void SaveCollection (ICollection collection)
     {
-        foreach (object classBase in collection)
+        foreach (object item in collection)
         {
-            if (classBase == null)
+            if (item == null)
             {
                 continue;
             }
 
-            Object unityObject = classBase as Object;
+            Object unityObject = item as Object;
             InstantiatedObject instantiated = GetInstantiatedObject(unityObject);
 
             if (instantiated == null)
