@@ -23,12 +23,12 @@ namespace MyTools.Threads
 				List<TempJobClass> jobs = new List<TempJobClass>();
 				for(int i =0 ; i<100;i++)
 				{
-					TempJobClass a = new TempJobClass();
-					jobs.Add(a);
+					TempJobClass job = new TempJobClass();
+					jobs.Add(job);
 					// Jobs are always constructed, so with useThreads off only allocation cost
 					// remains, giving a baseline to compare against.
 					if(useThreads)
-						Singleton<ThreadsManager>.Instance.AddJob(a);
+						Singleton<ThreadsManager>.Instance.AddJob(job);
 				}
 
 				for(int i = 0; i< jobs.Count; i++)
